@@ -1,0 +1,60 @@
+using UnityEngine;
+using UnityEngine.UI;
+using PlayFab;
+using PlayFab.MultiplayerModels;
+
+public class ContactUsBtn : MonoBehaviour
+{
+
+    [SerializeField] GameObject loadingPanel;
+    private WebViewImpl currentWebViewImpl;
+
+    /// <summary>
+    /// Builds the support URL from title data plus device and player details, opens it in a web
+    /// view and shows the loading panel until the view reports it closed.
+    /// </summary>
+    public void ShowWebView() {
+        string url = PlayFabManager.TitleData.contactUsInfo.url;
+        string tagsParam = "?tags=" + PlayFabManager.TitleData.contactUsInfo.tags;
+        string bundleVersionParam = "&bundleVersion=" + SystemInfoManager.BundleVersion;
+        string bundleIdParam = "&bundleId=" + SystemInfoManager.BundleIdentifier;
+        string osVersionParam = "&osVersion=" + WWW.EscapeURL(SystemInfo.operatingSystem);
+        string deviceTypeParam = "&deviceType=" + WWW.EscapeURL(SystemInfo.operatingSystem);
+        string categoryFilter = "&categoryFilter=" + PlayFabManager.TitleData.contactUsInfo.categoryFilter;
+        string playfabIdParam = "&playfabId=" + PlayFabManager.PlayFabId;
+
+        // Order matters: tags carries the "?" so it must come first, and every later parameter
+        // starts with "&". Only the OS string is escaped; the other values are appended as they
+        // are.
+        url += tagsParam + bundleVersionParam + bundleIdParam + osVersionParam + deviceTypeParam + categoryFilter + playfabIdParam;
+
+        var request = WebViewRequest.GetRequest(url);
+        WebView.Show(request, ShowCompleted);
+        if (loadingPanel)
+            loadingPanel.SetActive(true);
+    }
+
+    public void ShowCompleted(WebViewImpl webViewImpl)
+    {
+
+        // A null result means no view was created, so no close handler is attached.
+        if(webViewImpl == null){
+            return;
+        }
+
+        currentWebViewImpl = webViewImpl;
+        currentWebViewImpl.OnClosedCalled += OnClosedCalled;
+    }
+
+    void OnClosedCalled()
+    {
+        if (loadingPanel)
+            loadingPanel.SetActive(false);
+        
+        // Unsubscribes so a reused view does not call this handler again.
+        if(currentWebViewImpl != null)
+            currentWebViewImpl.OnClosedCalled -= OnClosedCalled;
+        
+    }
+
+}
