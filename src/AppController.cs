@@ -10,7 +10,6 @@ using Zalnorel.Backgammon.Audio;
 using Zalnorel.Backgammon.Persistence;
 using Zalnorel.Backgammon.Tutorial;
 using Zalnorel.Backgammon.AI;
-using Zalnorel.Backgammon.Util;
 
 /// <summary>
 /// Single persistent controller for the app's state flow. The static members all go through
@@ -90,6 +89,7 @@ public class AppController : MonoBehaviour {
 
 		DebugListener.Start();
         GameAnalytics.Initialize();
+        StoreManager.Load();
 
         // Tags are re-sent on every "playfabLogin" post. Any nonzero spend counts as Payer.
         NotificationManager.AddObserver("playfabLogin", (n) => {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using PlayFab;
-using Facebook.Unity;
 
 public class AppsFlyerManager : MonoBehaviour
 {

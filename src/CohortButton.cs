@@ -1,5 +1,4 @@
 using PlayFab.ClientModels;
-using PlayFab.EconomyModels;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using PlayFab;
-using PlayFab.MultiplayerModels;
 
 public class ContactUsBtn : MonoBehaviour
 {

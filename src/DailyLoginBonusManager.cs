@@ -5,32 +5,10 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using PlayFab;
 using PlayFab.ClientModels;
-using PlayFab.EconomyModels;
 using System.Collections.Generic;
 using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.Persistence;
 using Zalnorel.Backgammon.LevelingSystem;
-
-[Serializable]
-public class FirstDRBPrizeConfig
-{
-    public string prize;
-    public bool forcePrize;
-}
-
-[Serializable]
-public class WeeklySetupConfig
-{
-    public string id;
-    public string[] prizes;
-}
-
-[Serializable]
-public class DailyLoginBonusConfig
-{
-    public WeeklySetupConfig[] weeklyDRBSetups;
-    public FirstDRBPrizeConfig[] firstDRBPrizes;
-}
 
 /// <summary>
 /// Drives the daily login reward flow: checks whether a bonus is due, loads the week's setup,

@@ -1,11 +1,8 @@
 using UnityEngine;
 using PlayFab;
 using PlayFab.ClientModels;
-using PlayFab.AuthenticationModels;
 using Newtonsoft.Json;
 using Zalnorel.Backgammon.Persistence;
-using Stores;
-using Stores.Abstraction;
 using Zalnorel.Backgammon.Review;
 using Zalnorel.Backgammon;
 
@@ -52,7 +49,7 @@ public class DebugConsole : PresentableCanvas
 
             if (error != null)
             {
-                ErrorDialog.Show(error, null);
+                ErrorDialog.Show(error);
             }
         });
     }

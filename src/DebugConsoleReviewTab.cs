@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Zalnorel.Backgammon.Review;
+using Zalnorel.Backgammon;
 
 /// <summary>
 /// Shows the review prompt state every frame: declines, and the next player level where a review

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
-using MoPubInternal.ThirdParty.MiniJSON;
 
 /* MoPub Ad Zones
  * Set these zone identifiers in the AdLocationConfiguration.

@@ -137,8 +137,8 @@ public class NotificationManager {
 		PostNotification(aSender, aName, null); 
 	}
 
-	public static void PostNotification(object aSender, string aName, object aData) {
-		SharedManager.PostNotification(new Notification(aSender, aName, aData)); 
+	public static void PostNotification(object sender, string id, object data) {
+		SharedManager.PostNotification(new Notification(sender, id, data)); 
 	}
 
 	void PostNotification(Notification aNotification) {

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using TMPro;
-using Zalnorel.Backgammon.AssetNameEncapsulation;
 
 /// <summary>
 /// Shows the first reward's currency and, on click, collects every reward in turn before raising

@@ -1,14 +1,11 @@
-using Facebook.Unity;
 using Newtonsoft.Json;
 using PlayFab;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Fadeout;
 using TMPro;
 
-using PDollarGestureRecognizer;
 using PlayFab.ClientModels;
 
 /// <summary>

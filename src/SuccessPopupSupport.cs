@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Zalnorel.Backgammon;
-using Zalnorel.Backgammon.ExtensionMethods;
 using Zalnorel.Backgammon.UI;
 
 /// <summary>

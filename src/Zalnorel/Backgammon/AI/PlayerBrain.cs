@@ -1,4 +1,3 @@
-using Zalnorel.Backgammon.Analytics;
 
 namespace Zalnorel.Backgammon.AI {
 

@@ -30,7 +30,7 @@ namespace Zalnorel.Backgammon.Commands
 		{
 			this.board.MoveChecker(origin, destiny, false, teleportMove);
 			caller.MatchStatus().checkersMoved += 1;
-			if (capturedPiece != Player.PlayerColor.None)
+			if (capturedPiece != Player.PlayerColor.NONE)
 			{
 				caller.MatchStatus().blotHit += 1;
 			}
@@ -42,7 +42,7 @@ namespace Zalnorel.Backgammon.Commands
 			// prison to the destination. The counters reverse exactly what Execute added.
 			this.board.MoveChecker(destiny, origin, true, false);
 			caller.MatchStatus().checkersMoved -= 1;
-			if (capturedPiece != Player.PlayerColor.None)
+			if (capturedPiece != Player.PlayerColor.NONE)
 			{
 				board.MoveChecker(board.GetPrison(capturedPiece), destiny, true, false);
 				caller.MatchStatus().blotHit -= 1;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PelviRa.GameShared;
 using PlayFab;
 using PlayFab.ClientModels;
 

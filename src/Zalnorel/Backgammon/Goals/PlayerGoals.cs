@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelviRa.GameShared;
 using Newtonsoft.Json;
 using PlayFab;
 using PlayFab.ClientModels;
-using Zalnorel.Backgammon.FinalHand;
 using UnityEngine;
 
 namespace Zalnorel.Backgammon.Goals

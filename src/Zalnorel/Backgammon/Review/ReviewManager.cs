@@ -2,9 +2,7 @@ using System;
 using System.Text;
 using PlayFab.ClientModels;
 using UnityEngine;
-using Useful;
 using PlayFab;
-using Zalnorel.Reports;
 
 namespace Zalnorel.Backgammon.Review {
     /// <summary>
@@ -150,8 +148,8 @@ namespace Zalnorel.Backgammon.Review {
 
             ReviewMeCanvas.Show(
                 message: LocalizationManager.GetLocalizedString(Settings.reviewPresentationMessageKey),
-                buttons: buttons,
-                buttonPressHandler: (button) => {
+                buttonTitles: buttons,
+                handler: (button) => {
                     if(button == buttons[0]) {
                         ShowReviewRequest(completionHandler);
                     } else {
@@ -168,10 +166,10 @@ namespace Zalnorel.Backgammon.Review {
             string[] buttons = new string[] { LocalizationManager.GetLocalizedString(Settings.reviewRequestYesKey), LocalizationManager.GetLocalizedString(Settings.reviewRequestNoKey) };
 
             ReviewMeCanvas.Show(
-                fiveStars: true, 
+                changeImage: true, 
                 message: LocalizationManager.GetLocalizedString(Settings.reviewRequestMessageKey),
-                buttons: buttons,
-                buttonPressHandler: (button) => {
+                buttonTitles: buttons,
+                handler: (button) => {
                     if(button == buttons[0]) {
                         AnalyticsManager.Log_ReviewResult("PositiveClick");
                         // Stored before the store opens, so the player counts as reviewed even if
@@ -201,8 +199,8 @@ namespace Zalnorel.Backgammon.Review {
 
             ReviewMeCanvas.Show(
                 message: LocalizationManager.GetLocalizedString(Settings.reviewConsolationPrizeMessageKey),
-                buttons: buttons,
-                buttonPressHandler: (button) => {
+                buttonTitles: buttons,
+                handler: (button) => {
                     GivePrizeToUser();
                     if(completionHandler != null) {
                         completionHandler();

@@ -1,6 +1,5 @@
 #region
 
-using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using Zalnorel.Backgammon.Boards;
-using Zalnorel.Backgammon.Multiplayer.Pun;
 using UnityEngine.UI;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using Zalnorel.Backgammon.Audio;
-using Zalnorel.Backgammon.Boards;
 
 namespace Zalnorel.Backgammon.UI
 {

@@ -1,0 +1,74 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using static Backgammon.Host.SceneKit;
+
+namespace Backgammon.Host.Scenes
+{
+    /// <summary>The UI pieces every scene composes: event system, canvases, screens, texts, buttons.</summary>
+    public static class Common
+    {
+        public static void EventSystem(Transform parent)
+        {
+            Add<EventSystem>(Obj("EventSystem", parent));
+        }
+
+        public static void Canvas(GameObject go)
+        {
+            Add<Canvas>(go);
+            Add<CanvasGroup>(go);
+        }
+
+        /// <summary>
+        /// The picker of black's AI from the brain configurations, easiest first: one win in a row
+        /// against a brain raises it a step, one loss lowers it.
+        /// </summary>
+        public static Component EnemyAIPicker(Transform parent)
+        {
+            var picker = Add(Obj("EnemyAIPicker", parent), "Zalnorel.Backgammon.EnemyAIPicker");
+            Set(picker, "player", "BLACK");
+            Set(picker, "brains", new object[]
+            {
+                Resources.Load<ScriptableObject>("Data/AI/EnemyBrainEasy"),
+                Resources.Load<ScriptableObject>("Data/AI/EnemyBrainMedium"),
+                Resources.Load<ScriptableObject>("Data/AI/EnemyBrainHard"),
+            });
+            Set(picker, "numberOfGamesWonToChangeDiff", 1);
+            Set(picker, "numberOfGamesLostToChangeDiff", 1);
+            return picker;
+        }
+
+        /// <summary>A screen object of the given screen type under a screen manager's canvas.</summary>
+        public static Component Screen(GameObject canvas, string name, string type)
+        {
+            var go = Obj(name, canvas.transform);
+            Add<RectTransform>(go);
+            return Add(go, type);
+        }
+
+        /// <summary>A text label.</summary>
+        public static TextMeshProUGUI Text(GameObject parent, string name, string text)
+        {
+            var go = Obj(name, parent.transform);
+            var label = Add<TextMeshProUGUI>(go);
+            label.text = text;
+            return label;
+        }
+
+        /// <summary>A button with a label and, when given, an onClick listener.</summary>
+        public static Button Button(GameObject parent, string name, string label, UnityAction onClick)
+        {
+            var go = Obj(name, parent.transform);
+            Add<Image>(go);
+            var button = Add<Button>(go);
+            Text(go, "Label", label);
+            if (onClick != null)
+            {
+                button.onClick.AddListener(onClick);
+            }
+            return button;
+        }
+    }
+}

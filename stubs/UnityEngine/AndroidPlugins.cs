@@ -1,0 +1,47 @@
+// Stand-in for the Java side of the game's Android plug-ins (com.zalnorel.core.SystemInfo,
+// .WebViewPlugin, .LocalNotifications) reached through AndroidJavaClass/AndroidJavaObject. They
+// answer from the simulated device (Application, SystemInfo): an English phone on Wi-Fi. As on a
+// device, SystemInfo's Initialize reports reachability back by UnitySendMessage to the
+// "SystemInfoManager" object on a later frame. Other classes answer their type's default.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    internal static class AndroidPlugins
+    {
+        /// <summary>The value for a call, or null when the plug-in has nothing to say.</summary>
+        internal static object Answer(string cls, string method, object[] args)
+        {
+            switch (cls + "." + method)
+            {
+                case "com.zalnorel.core.SystemInfo.Initialize":
+                    string reach = Application.internetReachability == NetworkReachability.NotReachable ? "NotReachable"
+                        : Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork ? "ReachableViaWWAN" : "ReachableViaWiFi";
+                    Engine.Post(() => UnitySendMessage("SystemInfoManager", "onReachabilityUpdated", reach));
+                    return null;
+                case "com.zalnorel.core.SystemInfo.SystemLocale": return Application.systemLanguage == SystemLanguage.English ? "en_US" : Application.systemLanguage.ToString();
+                case "com.zalnorel.core.SystemInfo.DeviceType": return SystemInfo.deviceType == DeviceType.Handheld ? "Phone" : "Desktop";
+                case "com.zalnorel.core.SystemInfo.FullBundleVersion": return Application.version;
+                case "com.zalnorel.core.SystemInfo.BundleIdentifier": return Application.identifier;
+                case "com.zalnorel.core.SystemInfo.AdvertisingIdentifier":
+                    return Guid.ParseExact(SystemInfo.deviceUniqueIdentifier.PadRight(32, '0').Substring(0, 32), "N").ToString();
+                case "com.zalnorel.core.SystemInfo.IsPackageFromAmazon": return false;
+                case "com.zalnorel.core.SystemInfo.GetApiLevel": return 29f;
+                case "com.zalnorel.core.SystemInfo.SetClipboardString":
+                    GUIUtility.systemCopyBuffer = args != null && args.Length > 0 ? args[0] as string ?? "" : "";
+                    return null;
+            }
+            return null;
+        }
+
+        /// <summary>Unity's native-to-script message: SendMessage to the active object of that name.</summary>
+        internal static void UnitySendMessage(string objectName, string method, string message)
+        {
+            var go = GameObject.Find(objectName);
+            if (go == null) { Debug.LogWarning("UnitySendMessage: no object " + objectName); return; }
+            go.SendMessage(method, message, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}

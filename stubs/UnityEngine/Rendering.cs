@@ -1,0 +1,277 @@
+// Stand-in for UnityEngine's assets and renderers: Sprite, Texture/Texture2D, Material, Shader,
+// Font, AudioClip, TextAsset, AssetBundle (none ship here), Renderer/MeshRenderer/SpriteRenderer,
+// ParticleSystem, Canvas, CanvasGroup, AudioSource. No art ships and nothing is drawn: these keep
+// their state (colours, sprites, order, playing flags) so the game's code and the host can read it.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    /// <summary>A blank image; Resources gives one named after its path when no file ships.</summary>
+    public class Texture : Object
+    {
+        public virtual int width { get; set; } = 2;
+        public virtual int height { get; set; } = 2;
+    }
+
+    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Texture2D : Texture
+    {
+        byte[] m_Data;
+        internal Texture2D() : this(2, 2) { }
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
+        /// <summary>Keeps the encoded bytes; size stays as given (no decoder here).</summary>
+        public bool LoadImage(byte[] data) { m_Data = data; return data != null && data.Length > 0; }
+        public byte[] EncodeToPNG() => m_Data ?? new byte[0];
+        public void Apply() { }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; internal set; }
+        public Rect rect { get; internal set; }
+        public Vector2 pivot { get; internal set; }
+        public Bounds bounds => new Bounds(Vector3.zero, new Vector3(rect.width, rect.height, 0));
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+            => new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
+        public Shader shader { get; set; }
+        internal Material() { }
+        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
+        public Material(Material source)
+        {
+            name = source.name; shader = source.shader;
+            foreach (var kv in source.m_Props) m_Props[kv.Key] = kv.Value;
+        }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
+        public void SetColor(string n, Color c) => m_Props[n] = c;
+        public Color GetColor(string n) => m_Props.TryGetValue(n, out var v) && v is Color c ? c : Color.white;
+        public void SetFloat(string n, float f) => m_Props[n] = f;
+        public float GetFloat(string n) => m_Props.TryGetValue(n, out var v) && v is float f ? f : 0f;
+        public void SetTexture(string n, Texture t) => m_Props[n] = t;
+        public Texture GetTexture(string n) => m_Props.TryGetValue(n, out var v) ? v as Texture : null;
+        public bool HasProperty(string n) => m_Props.ContainsKey(n);
+    }
+
+    public class Font : Object { }
+
+    public class AudioClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+
+    /// <summary>Text (and raw bytes) of a resource file.</summary>
+    public class TextAsset : Object
+    {
+        readonly byte[] m_Bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
+        public string text
+        {
+            get
+            {
+                var t = Encoding.UTF8.GetString(m_Bytes);
+                return t.Length > 0 && t[0] == '\uFEFF' ? t.Substring(1) : t;
+            }
+        }
+        public byte[] bytes => m_Bytes;
+        public override string ToString() => text;
+    }
+
+    /// <summary>No asset bundles exist here: loading one gives null.</summary>
+    public class AssetBundle : Object
+    {
+        public static AssetBundle LoadFromFile(string path) => null;
+        public string[] GetAllAssetNames() => new string[0];
+        public string[] GetAllScenePaths() => new string[0];
+        public bool Contains(string name) => false;
+        public T LoadAsset<T>(string name) where T : Object => null;
+        public Object LoadAsset(string name) => null;
+        public void Unload(bool unloadAllLoadedObjects) { }
+    }
+
+    public class Renderer : Component
+    {
+        Material m_Shared;
+        [NonSerialized] Material m_Instance;
+        public bool enabled { get; set; } = true;
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public Material sharedMaterial { get => m_Shared; set { m_Shared = value; m_Instance = null; } }
+        /// <summary>Like Unity: the first read makes a copy of the shared material for this renderer.</summary>
+        public Material material
+        {
+            get
+            {
+                if (m_Instance == null) m_Instance = m_Shared != null ? new Material(m_Shared) { name = m_Shared.name + " (Instance)" } : new Material((Shader)null);
+                return m_Instance;
+            }
+            set { m_Shared = value; m_Instance = value; }
+        }
+        public Material[] materials { get => new[] { material }; set { material = value != null && value.Length > 0 ? value[0] : null; } }
+        public Material[] sharedMaterials { get => new[] { sharedMaterial }; set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; } }
+        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+    }
+
+    /// <summary>Keeps play state and module values; emits nothing.</summary>
+    public class ParticleSystem : Component
+    {
+        internal bool m_Playing;
+        internal Color m_StartColor = Color.white;
+        internal Color m_TrailColor = Color.white;
+        internal float m_Duration = 1f;
+        internal bool m_Loop = true, m_PlayOnAwake = true;
+
+        public bool isPlaying => m_Playing;
+        public bool isStopped => !m_Playing;
+        public bool isPaused { get; private set; }
+        public bool isEmitting => m_Playing;
+        public int particleCount => 0;
+        public float time { get; set; }
+
+        void Awake() { if (m_PlayOnAwake) m_Playing = true; }
+
+        public void Play() => Play(true);
+        public void Play(bool withChildren) { m_Playing = true; isPaused = false; if (withChildren) ForChildren(p => p.Play(false)); }
+        public void Stop() => Stop(true);
+        public void Stop(bool withChildren) { m_Playing = false; if (withChildren) ForChildren(p => p.Stop(false)); }
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => Stop(withChildren);
+        public void Pause() { isPaused = true; m_Playing = false; }
+        public void Clear() { }
+        public void Clear(bool withChildren) { }
+        public void Simulate(float t) { }
+        public void Emit(int count) { }
+        public bool IsAlive() => m_Playing;
+        public bool IsAlive(bool withChildren) => m_Playing;
+
+        void ForChildren(Action<ParticleSystem> a)
+        {
+            foreach (var p in GetComponentsInChildren<ParticleSystem>(true)) if (!ReferenceEquals(p, this)) a(p);
+        }
+
+        public MainModule main => new MainModule(this);
+        public TrailModule trails => new TrailModule(this);
+
+        public struct MainModule
+        {
+            readonly ParticleSystem m_Owner;
+            internal MainModule(ParticleSystem owner) { m_Owner = owner; }
+            public MinMaxGradient startColor { get => new MinMaxGradient(m_Owner.m_StartColor); set => m_Owner.m_StartColor = value.color; }
+            public float duration { get => m_Owner.m_Duration; set => m_Owner.m_Duration = value; }
+            public bool loop { get => m_Owner.m_Loop; set => m_Owner.m_Loop = value; }
+            public bool playOnAwake { get => m_Owner.m_PlayOnAwake; set => m_Owner.m_PlayOnAwake = value; }
+        }
+
+        public struct TrailModule
+        {
+            readonly ParticleSystem m_Owner;
+            internal TrailModule(ParticleSystem owner) { m_Owner = owner; }
+            public MinMaxGradient colorOverTrail { get => new MinMaxGradient(m_Owner.m_TrailColor); set => m_Owner.m_TrailColor = value.color; }
+        }
+
+        public struct MinMaxGradient
+        {
+            public Color color { get; set; }
+            public MinMaxGradient(Color color) { this.color = color; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+    }
+
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+    public sealed class Canvas : Behaviour
+    {
+        public Camera worldCamera { get; set; }
+        public int sortingOrder { get; set; }
+        public bool overrideSorting { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public RenderMode renderMode { get; set; }
+        public float scaleFactor { get; set; } = 1f;
+        public float planeDistance { get; set; } = 100f;
+        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
+        public Canvas rootCanvas
+        {
+            get
+            {
+                Canvas top = this;
+                for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) top = c; }
+                return top;
+            }
+        }
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+
+    public sealed class CanvasRenderer : Component
+    {
+        public Color color { get; private set; } = Color.white;
+        public void SetColor(Color c) { color = c; }
+        public Color GetColor() => color;
+        public void SetAlpha(float a) { var c = color; c.a = a; color = c; }
+        public float GetAlpha() => color.a;
+    }
+
+    /// <summary>Plays nothing; keeps clip, volume and playing state (a one-shot counts as played).</summary>
+    public sealed class AudioSource : Behaviour
+    {
+        float m_StartedAt = -1;
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float time { get; set; }
+        public bool isPlaying => m_StartedAt >= 0 && (loop || clip == null || Time.unscaledTime - m_StartedAt < clip.length);
+        public readonly List<AudioClip> PlayedClips = new List<AudioClip>();
+        public void Play() { m_StartedAt = Time.unscaledTime; if (clip != null) PlayedClips.Add(clip); }
+        public void Play(ulong delay) => Play();
+        public void PlayOneShot(AudioClip c) { if (c != null) PlayedClips.Add(c); }
+        public void PlayOneShot(AudioClip c, float volumeScale) => PlayOneShot(c);
+        public void Stop() { m_StartedAt = -1; }
+        public void Pause() { m_StartedAt = -1; }
+        public void UnPause() { m_StartedAt = Time.unscaledTime; }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+}

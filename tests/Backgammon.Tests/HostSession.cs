@@ -1,0 +1,61 @@
+using System;
+using System.IO;
+using System.Linq;
+using Backgammon.Host;
+using Backgammon.Host.Scenes;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Backgammon.Tests
+{
+    /// <summary>
+    /// A run of the start program inside a test: a fresh data folder, the engine reset, the host's
+    /// scenes registered and "Launch" loaded, and the host's typed commands to play.
+    /// </summary>
+    public sealed class HostSession : IDisposable
+    {
+        public readonly string DataFolder;
+        public readonly StringWriter Output = new StringWriter();
+        public readonly Commands Commands;
+
+        public HostSession(bool tutorialDone, int seed = 7)
+        {
+            DataFolder = Path.Combine(Path.GetTempPath(), "bg-host-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("BACKGAMMON_DATA", DataFolder);
+            Environment.SetEnvironmentVariable("BACKGAMMON_OFFLINE", null);
+            Engine.Reset();
+            UnityEngine.Random.InitState(seed);
+            if (tutorialDone)
+            {
+                LocalUserSettings.HasRunFTUE = true;
+                PlayerPrefs.Save();
+            }
+            Commands = new Commands(Output);
+        }
+
+        public void Start()
+        {
+            Program.Start();
+        }
+
+        public static string Scene => SceneManager.GetActiveScene().name;
+
+        public static Button ActiveButton(string name)
+        {
+            return Commands.ActiveButtons().FirstOrDefault(b => b.gameObject.name == name && b.interactable);
+        }
+
+        public bool RunUntil(Func<bool> done, float seconds)
+        {
+            return Engine.RunUntil(done, seconds);
+        }
+
+        public void Dispose()
+        {
+            Engine.Reset();
+            try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+        }
+    }
+}

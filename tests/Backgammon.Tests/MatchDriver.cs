@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using Backgammon.Host;
+using UnityEngine;
+
+namespace Backgammon.Tests
+{
+    /// <summary>
+    /// Plays white through the host's typed commands as a person would: rolls, taps the first
+    /// legal move that `moves` lists, ends the turn, answers the initiative and the doubles.
+    /// </summary>
+    public static class MatchDriver
+    {
+        /// <summary>One action when one is due, else a short wait; false when nothing was due.</summary>
+        public static bool Act(Commands commands, bool acceptDoubles = true)
+        {
+            foreach (var name in new[] { "ButtonRollInitiative", "ButtonRoll", "ButtonContinue", acceptDoubles ? "ButtonAccept" : "ButtonDecline", "ButtonAutoplayNo" })
+            {
+                if (HostSession.ActiveButton(name) != null)
+                {
+                    return commands.Press(name);
+                }
+            }
+            var input = UnityEngine.Object.FindObjectOfType<Zalnorel.Backgammon.InputHandler>();
+            var board = UnityEngine.Object.FindObjectOfType<Zalnorel.Backgammon.Board>();
+            if (input != null && input.enabled && board != null && !board.Locked)
+            {
+                var moves = commands.Moves(false);
+                if (moves.Count > 0)
+                {
+                    commands.Tap(moves[0].from);
+                    commands.Tap(moves[0].to);
+                    Engine.Run(0.1f);
+                    return true;
+                }
+            }
+            if (HostSession.ActiveButton("ButtonDone") != null)
+            {
+                return commands.Press("ButtonDone");
+            }
+            Engine.Run(0.25f);
+            return false;
+        }
+
+        /// <summary>Plays until done() holds or the game time runs out.</summary>
+        public static bool PlayUntil(Commands commands, Func<bool> done, float maxSeconds, bool acceptDoubles = true)
+        {
+            float end = Time.time + maxSeconds;
+            while (!done())
+            {
+                if (Time.time > end) return false;
+                Act(commands, acceptDoubles);
+            }
+            return true;
+        }
+    }
+}
