@@ -206,6 +206,15 @@ namespace Backgammon.Host
                 }
             }
 
+            // The tutorial's steps live on their own canvas, outside the screen managers.
+            var tutorial = GameObject.Find("TutorialCanvas");
+            if (tutorial != null && tutorial.GetComponentsInChildren<TMP_Text>().Length > 0)
+            {
+                shownScreens.Add(tutorial);
+                output.WriteLine("tutorial:");
+                PrintContents(tutorial, "  ");
+            }
+
             // Alerts and dialogs live outside the screen managers.
             var alertType = FindType("GameAlert");
             if (alertType != null)
@@ -275,6 +284,8 @@ namespace Backgammon.Host
             if (cube != null) line += "  cube: " + Get(cube, "doublingCubeValue") + " (" + Get(cube, "lastPlayerBet") + ")";
             var input = UnityEngine.Object.FindObjectOfType(FindType("Zalnorel.Backgammon.InputHandler")) as Behaviour;
             if (input != null && input.enabled) line += "  your move";
+            var selected = BoardPositionType.GetProperty("Selected").GetValue(null) as Component;
+            if (selected != null) line += "  picked: " + Name(selected);
             if ((bool)Get(board, "Locked"))
             {
                 var moving = Get(board, "movingCheckers") as IDictionary;
@@ -312,6 +323,11 @@ namespace Backgammon.Host
             if (board == null || white == null || Get(white, "RolledDice") == null)
             {
                 if (print) output.WriteLine("moves: none (no match in progress)");
+                return result;
+            }
+            if ((bool)Get(board, "Locked"))
+            {
+                if (print) output.WriteLine("moves: wait (checkers moving)");
                 return result;
             }
             var dice = Get(white, "RolledDice");

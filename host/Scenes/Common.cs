@@ -40,12 +40,18 @@ namespace Backgammon.Host.Scenes
             return picker;
         }
 
-        /// <summary>A screen object of the given screen type under a screen manager's canvas.</summary>
+        /// <summary>
+        /// A screen object of the given screen type under a screen manager's canvas. It waits
+        /// inactive, as a panel does in a scene, until its manager shows it (the default screen
+        /// is shown at the manager's Start).
+        /// </summary>
         public static Component Screen(GameObject canvas, string name, string type)
         {
             var go = Obj(name, canvas.transform);
             Add<RectTransform>(go);
-            return Add(go, type);
+            var screen = Add(go, type);
+            go.SetActive(false);
+            return screen;
         }
 
         /// <summary>A text label.</summary>

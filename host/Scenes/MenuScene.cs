@@ -65,16 +65,55 @@ namespace Backgammon.Host.Scenes
             Set(director, "LevelSlider", levelSlider);
             Wire(levelSlider, "onFinishTween", director, "ExecuteNextEventOnFlow");
 
+            // The location goals bar: one key per goal of the location just played.
+            var boxGo = Obj("LocationSlider", gameOver.transform);
+            Add<Slider>(boxGo);
+            var keysGo = Obj("Keys", boxGo.transform);
+            var keys = Add(keysGo, "Zalnorel.Backgammon.UI.BoxLocationKeys");
+            var keysParent = Add<RectTransform>(Obj("KeysParent", keysGo.transform));
+            keysParent.sizeDelta = new Vector2(300, 40);
+            Set(keys, "keysParent", keysParent);
+            Set(keys, "keyPrefab", Resources.Load<GameObject>("Prefabs/LocationKey").GetComponent(FindType("Zalnorel.Backgammon.UI.LocationKey")));
+            var lastKey = Object.Instantiate(Resources.Load<GameObject>("Prefabs/LocationKey"), keysParent);
+            lastKey.name = "LastKey";
+            Set(keys, "lastKey", lastKey.GetComponent(FindType("Zalnorel.Backgammon.UI.LocationKey")));
+            Set(keys, "animator", animator);
+            for (int i = 1; i <= 3; i++)
+            {
+                var chest = Obj("Chest" + i + "Key", keysGo.transform);
+                chest.SetActive(false);
+                Set(keys, "chest" + i + "Key", chest);
+            }
+            var box = Add(boxGo, "Zalnorel.Backgammon.UI.BoxLocationSlider");
+            Set(box, "totalTimeToComplete", 1.0f);
+            Set(box, "levelingDirector", director);
+            Set(box, "keys", keys);
+            Set(box, "mainMenuScreen", menu);
+            Set(box, "animator", animator);
+            Set(box, "delayAfterFinishingSlide", 0.5f);
+            Set(director, "LocationSlider", box);
+
             var xpItem = Common.Screen(canvas, "Panel XPItem", "AnimatorScreen");
             Set(director, "screenToShowXPItem", xpItem);
 
             var bonus = Add(Obj("DailyLoginBonusManager", canvas.transform), "DailyLoginBonusManager");
             Set(director, "dailyLoginBonusManager", bonus);
+            // Once the daily bonus check ends, the persistent daily goals load and check the day.
+            On(bonus, "OnSetupEnd", () => Call(FindObject("Zalnorel.Backgammon.DailyGoalsManager"), "Setup"));
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
             State(animator, "Anim_GameOver_Box", 0.5f, "ExecuteNextEventOnFlow");
             State(animator, "Anim_Menu_Off", 0.25f, null);
+            // A key reached on the goals bar, and the location's dice won once all are reached.
+            foreach (var set in new[] { "A", "B", "C" })
+            {
+                for (int i = 1; i <= 3; i++)
+                {
+                    State(animator, "Anim_GameOver_Unlock_" + set + i, 0.5f, null);
+                }
+            }
+            State(animator, "Anim_GameOver_Unlock_Dice", 0.5f, "ExecuteNextEventOnFlow");
 
             On(director, "OnGameOverScreenStart", () => xpText.text = "XP +" + Get(FindObject("Zalnorel.Backgammon.LevelingSystem.LevelingController"), "EarnedXP"));
 

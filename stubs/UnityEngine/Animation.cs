@@ -39,8 +39,6 @@ namespace UnityEngine
     {
         readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
-        public bool legacy { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         public AnimationEvent[] events { get => m_Events.ToArray(); set { m_Events.Clear(); if (value != null) m_Events.AddRange(value); } }
         public void AddEvent(AnimationEvent e) => m_Events.Add(e);
@@ -78,9 +76,7 @@ namespace UnityEngine
     }
 
     public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     public sealed class AnimationState
     {
@@ -90,7 +86,6 @@ namespace UnityEngine
         public float length => clip.length;
         public float speed { get; set; } = 1f;
         public float time { get; set; }
-        public float normalizedTime { get => length > 0 ? time / length : 1; set => time = value * length; }
         public bool enabled { get; set; }
         public WrapMode wrapMode { get; set; }
     }
@@ -120,7 +115,6 @@ namespace UnityEngine
             m_States.RemoveAll(s => s.name == clipName);
         }
         public AnimationClip GetClip(string clipName) { int i = m_Names.IndexOf(clipName); return i >= 0 ? m_Clips[i] : null; }
-        public int GetClipCount() => m_Clips.Count;
         public AnimationState this[string stateName]
         {
             get
@@ -139,8 +133,6 @@ namespace UnityEngine
         public bool IsPlaying(string stateName) => m_Playing != null && m_Playing.name == stateName;
 
         public bool Play() => clip != null && Play(StateFor(clip).name);
-        public bool Play(PlayMode mode) => Play();
-        public bool Play(string animation, PlayMode mode) => Play(animation);
         public bool Play(string animation)
         {
             var s = this[animation];
@@ -160,8 +152,6 @@ namespace UnityEngine
         }
         public void Stop() { m_Playing = null; m_Queue.Clear(); }
         public void Stop(string stateName) { if (IsPlaying(stateName)) m_Playing = null; }
-        public void Rewind() { if (m_Playing != null) m_Playing.time = 0; }
-        public void Sample() { }
 
         AnimationState StateFor(AnimationClip c)
         {
@@ -210,7 +200,6 @@ namespace UnityEngine
         internal readonly List<Transition> m_Transitions = new List<Transition>();
 
         public string defaultState { get; set; }
-        public AnimationClip[] animationClips => m_States.Where(s => s.clip != null).Select(s => s.clip).ToArray();
 
         public void AddState(string stateName, float length, params AnimationEvent[] events)
         {
@@ -238,32 +227,23 @@ namespace UnityEngine
         public float length { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float speed { get; internal set; }
-        public bool loop => false;
-        public int shortNameHash => Animator.StringToHash(m_Name ?? "");
-        public int fullPathHash => Animator.StringToHash("Base Layer." + (m_Name ?? ""));
         public bool IsName(string name) => name == m_Name || name == "Base Layer." + m_Name;
     }
 
     public struct AnimatorClipInfo
     {
         public AnimationClip clip { get; internal set; }
-        public float weight => 1f;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool applyRootMotion { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
         [NonSerialized] RuntimeAnimatorController.State m_State;
         [NonSerialized] float m_Time;
         [NonSerialized] HashSet<string> m_Triggers = new HashSet<string>();
@@ -271,7 +251,6 @@ namespace UnityEngine
 
         public static int StringToHash(string name) { unchecked { int h = 17; foreach (char c in name ?? "") h = h * 31 + c; return h; } }
 
-        public bool isInitialized => runtimeAnimatorController != null;
         /// <summary>Name of the current state (host and tests).</summary>
         public string CurrentStateName => m_State?.name;
 
@@ -292,14 +271,10 @@ namespace UnityEngine
             if (s == null) { Debug.LogWarning("Animator.Play: state '" + stateName + "' not found on " + name); return; }
             Enter(s, normalizedTime);
         }
-        public void CrossFade(string stateName, float duration) => Play(stateName);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info();
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
             m_State?.clip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = m_State.clip } };
-        public bool IsInTransition(int layerIndex) => false;
-        public void Rebind() { m_State = null; m_Triggers.Clear(); m_Values.Clear(); EnterDefault(); }
-        public void Update(float deltaTime) => Advance(deltaTime);
 
         AnimatorStateInfo Info()
         {
@@ -315,8 +290,6 @@ namespace UnityEngine
 
         void Enter(RuntimeAnimatorController.State s, float normalizedTime)
         {
-            var old = m_State;
-            if (old != null) foreach (var b in old.behaviours.ToArray()) SafeCall(() => b.OnStateExit(this, Info(), 0));
             m_State = s;
             m_Time = normalizedTime * (s.clip?.length ?? 0);
             s.clip?.ApplyActivations(gameObject);
@@ -347,14 +320,14 @@ namespace UnityEngine
 
         void OnEnable()
         {
-            if (m_State == null || !keepAnimatorControllerStateOnDisable) { m_State = null; EnterDefault(); }
+            m_State = null;
+            EnterDefault();
             Evaluate();
         }
 
         void Update()
         {
-            float dt = updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
-            Advance(dt);
+            Advance(Time.deltaTime);
         }
 
         void Advance(float dt)
@@ -366,7 +339,6 @@ namespace UnityEngine
             float len = s.clip?.length ?? 0;
             s.clip?.FireEvents(gameObject, from, Math.Min(m_Time, len));
             if (!ReferenceEquals(m_State, s)) return;
-            foreach (var b in s.behaviours.ToArray()) SafeCall(() => b.OnStateUpdate(this, Info(), 0));
             if (m_Time >= len)
             {
                 var t = runtimeAnimatorController.m_Transitions.FirstOrDefault(x => x.from == s.name && x.parameter == null);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug, Application, Screen, SystemInfo, SleepTimeout, Handheld,
+// Stand-in for UnityEngine.Debug, Application, Screen, SystemInfo, SleepTimeout,
 // GUIUtility and the Android bridge (AndroidJavaObject/AndroidJavaClass): plain device answers.
 // Debug writes to standard error and raises Application.logMessageReceived.
 // Application.persistentDataPath is the BACKGAMMON_DATA environment variable (read on every access;
@@ -98,26 +98,20 @@ namespace UnityEngine
         {
             get { var p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; }
         }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => true;
         public static bool isPlaying => true;
         public static bool isFocused { get; internal set; } = true;
         public static string version => "1.0.0";
         public static string identifier => "com.zalnorel.backgammon";
-        public static string productName => "Backgammon";
-        public static string companyName => "Zalnorel";
-        public static string unityVersion => "2019.4.0f1";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         /// <summary>URLs the game asked to open (the host may show them).</summary>
         public static readonly List<string> OpenedURLs = new List<string>();
+
         public static void OpenURL(string url)
         {
             OpenedURLs.Add(url);
@@ -130,10 +124,8 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi => 320f;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static bool fullScreen { get; set; } = true;
     }
 
     public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
@@ -169,12 +161,6 @@ namespace UnityEngine
         }
     }
 
-    public static class Handheld
-    {
-        public static int VibrateCount { get; private set; }
-        public static void Vibrate() { VibrateCount++; }
-    }
-
     public class GUIUtility
     {
         public static string systemCopyBuffer { get; set; } = "";
@@ -206,7 +192,6 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) => Reply<T>(methodName, args);
         public void CallStatic(string methodName, params object[] args) => Reply<object>(methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) => Reply<T>(methodName, args);
-        public T Get<T>(string fieldName) => Reply<T>(fieldName, null);
         public T GetStatic<T>(string fieldName) => Reply<T>(fieldName, null);
         public void Dispose() { }
     }

@@ -5,9 +5,12 @@
 //   Engine.FrameTime            seconds per frame (default 1/30)
 //   Engine.Post(Action)         run on the loop at the start of the next frame (callbacks of the
 //                               server and service stand-ins arrive this way)
-//   Engine.Step()               one frame: posted actions, scene loads, Start of new behaviours,
-//                               Update, coroutines, Invoke, LateUpdate, end of frame
-//                               (WaitForEndOfFrame, then Destroy takes effect)
+//   Engine.Step()               one frame: Start of waiting behaviours, posted actions, scene
+//                               loads, Start of behaviours new since, Update, coroutines, Invoke,
+//                               LateUpdate, end of frame (WaitForEndOfFrame, then Destroy takes
+//                               effect), then Start of behaviours made during the frame, so that
+//                               what the host does between frames (a press) finds them started,
+//                               as Unity input (handled in the Update phase) always does.
 //   Engine.Run(seconds)         steps frames for that much simulated time
 //   Engine.RunUntil(done, max)  steps until done() is true (checked before each frame) or max
 //                               seconds passed; returns whether done became true
@@ -15,7 +18,7 @@
 //                               builders run this way, so they can wire fields before Awake)
 //   Engine.Reset()              destroys every object, clears scenes, posts, coroutines, invokes,
 //                               time, input, loaded resources and PlayerPrefs cache (for tests)
-//   Engine.SendApplicationPause(bool) / SendApplicationFocus(bool): OnApplicationPause/Focus on all
+//   Engine.SendApplicationPause(bool)  OnApplicationPause(bool) to every active behaviour
 //   Engine.QuitRequested        true after Application.Quit (OnApplicationQuit was sent)
 //   Engine.ExceptionCount       exceptions logged from game callbacks (they are logged, as Unity does)
 using System;
@@ -53,6 +56,7 @@ namespace UnityEngine
             Input.NextFrame();
             s_EndOfFrame = false;
 
+            World.RunStarts();
             Action[] posts;
             lock (s_Lock) { posts = s_Posts.ToArray(); s_Posts.Clear(); }
             foreach (var a in posts) Guard(a);
@@ -73,6 +77,10 @@ namespace UnityEngine
                 Object.Destroy(d.obj);
             }
             FlushDestroys();
+            // Behaviours made during this frame get their Start now rather than at the top of the
+            // next one, so whatever the host does between frames (a press, a tap) finds them
+            // started, as Unity input always does.
+            World.RunStarts();
         }
 
         public static void Run(float seconds)
@@ -114,7 +122,6 @@ namespace UnityEngine
         public static void Compose(Action build) => World.Compose(build);
 
         public static void SendApplicationPause(bool paused) => SendToAll("OnApplicationPause", paused);
-        public static void SendApplicationFocus(bool focus) => SendToAll("OnApplicationFocus", focus);
 
         internal static void Quit()
         {
@@ -279,11 +286,8 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad => time - s_LevelLoadTime;
         public static int frameCount { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get => s_TimeScale; set => s_TimeScale = Math.Max(0, value); }
-        static float s_LevelLoadTime;
 
         internal static void Advance(float dt)
         {
@@ -294,11 +298,10 @@ namespace UnityEngine
             unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
         internal static void ResetAll()
         {
             time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0;
-            frameCount = 0; s_TimeScale = 1; s_LevelLoadTime = 0; fixedDeltaTime = 0.02f;
+            frameCount = 0; s_TimeScale = 1;
         }
     }
 }

@@ -57,7 +57,6 @@ namespace UnityEngine
                 return p == null || p.gameObject.activeInHierarchy;
             }
         }
-        public bool isStatic { get; set; }
         public int layer { get; set; }
         public string tag { get => m_Tag; set => m_Tag = value ?? "Untagged"; }
         public bool CompareTag(string t) => m_Tag == t;
@@ -195,13 +194,6 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool found = false;
-            for (var t = m_Transform; t != null; t = t.m_Parent) found |= t.gameObject.Deliver(methodName, value);
-            if (!found && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
-        }
 
         /// <summary>Calls the named method (any access) on every MonoBehaviour of this object.</summary>
         internal bool Deliver(string methodName, object value)
@@ -240,6 +232,5 @@ namespace UnityEngine
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => World.AllObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => World.AllObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
     }
 }

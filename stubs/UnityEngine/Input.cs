@@ -17,9 +17,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
@@ -28,7 +26,7 @@ namespace UnityEngine
     {
         static readonly List<Touch> s_Touches = new List<Touch>();
         static readonly List<List<Action>> s_Script = new List<List<Action>>();
-        static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>(), s_KeysHeld = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
         static bool s_MouseDown, s_MouseUp, s_MouseHeld;
         static Vector3 s_MousePosition;
 
@@ -37,18 +35,11 @@ namespace UnityEngine
         public static Touch[] touches => s_Touches.ToArray();
         public static Touch GetTouch(int index) => s_Touches[index];
         public static Vector3 mousePosition => s_MousePosition;
-        public static bool touchSupported => true;
 
-        public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
-        public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUp;
-        public static bool GetMouseButton(int button) => button == 0 && s_MouseHeld;
         /// <summary>"Fire1" is the primary mouse button/touch.</summary>
         public static bool GetButtonDown(string name) => name == "Fire1" && s_MouseDown;
         public static bool GetButtonUp(string name) => name == "Fire1" && s_MouseUp;
-        public static bool GetButton(string name) => name == "Fire1" && s_MouseHeld;
         public static bool GetKeyDown(KeyCode key) => s_KeysDown.Contains(key);
-        public static bool GetKey(KeyCode key) => s_KeysHeld.Contains(key) || s_KeysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => false;
 
         // ---- host --------------------------------------------------------------------------
 
@@ -74,7 +65,7 @@ namespace UnityEngine
         static void Begin(Vector2 p)
         {
             s_Touches.RemoveAll(t => t.fingerId == 0);
-            s_Touches.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began, tapCount = 1 });
+            s_Touches.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Began });
             s_MousePosition = p; s_MouseDown = true; s_MouseHeld = true;
         }
         static void Move(Vector2 p)
@@ -83,7 +74,7 @@ namespace UnityEngine
                 if (s_Touches[i].fingerId == 0)
                 {
                     var t = s_Touches[i];
-                    t.deltaPosition = p - t.position; t.position = p; t.phase = TouchPhase.Moved;
+                    t.position = p; t.phase = TouchPhase.Moved;
                     s_Touches[i] = t;
                 }
             s_MousePosition = p;
@@ -95,15 +86,12 @@ namespace UnityEngine
                 if (s_Touches[i].fingerId == 0)
                 {
                     var t = s_Touches[i];
-                    t.deltaPosition = p - t.position; t.position = p; t.phase = TouchPhase.Ended;
+                    t.position = p; t.phase = TouchPhase.Ended;
                     s_Touches[i] = t; had = true;
                 }
-            if (!had) s_Touches.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended, tapCount = 1 });
+            if (!had) s_Touches.Add(new Touch { fingerId = 0, position = p, phase = TouchPhase.Ended });
             s_MousePosition = p; s_MouseUp = true; s_MouseHeld = false;
         }
-
-        /// <summary>Pending scripted input frames (the host can wait for them to play out).</summary>
-        public static bool HasPendingInput => s_Script.Count > 0 || s_Touches.Count > 0;
 
         internal static void NextFrame()
         {
@@ -111,7 +99,7 @@ namespace UnityEngine
             for (int i = 0; i < s_Touches.Count; i++)
             {
                 var t = s_Touches[i];
-                t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero;
+                t.phase = TouchPhase.Stationary;
                 s_Touches[i] = t;
             }
             s_KeysDown.Clear();
@@ -126,7 +114,7 @@ namespace UnityEngine
 
         internal static void ResetAll()
         {
-            s_Touches.Clear(); s_Script.Clear(); s_KeysDown.Clear(); s_KeysHeld.Clear();
+            s_Touches.Clear(); s_Script.Clear(); s_KeysDown.Clear();
             s_MouseDown = s_MouseUp = s_MouseHeld = false;
         }
     }

@@ -165,7 +165,7 @@ namespace UnityEngine
         /// <summary>Vector2/3/4, Quaternion, Color, Rect also from arrays ([x,y,z]); Color also "#RRGGBB[AA]".</summary>
         class UnityStructConverter : JsonConverter
         {
-            static readonly Type[] s_Types = { typeof(Vector2), typeof(Vector3), typeof(Vector4), typeof(Quaternion), typeof(Color), typeof(Rect), typeof(Color32) };
+            static readonly Type[] s_Types = { typeof(Vector2), typeof(Vector3), typeof(Quaternion), typeof(Color), typeof(Rect), typeof(Color32) };
             public override bool CanConvert(Type t) => s_Types.Contains(t) || s_Types.Contains(Nullable.GetUnderlyingType(t));
             public override bool CanWrite => false;
             public override void WriteJson(JsonWriter w, object value, JsonSerializer s) { }
@@ -191,7 +191,6 @@ namespace UnityEngine
                 float At(int i, float d = 0) => i < v.Length ? v[i] : d;
                 if (t == typeof(Vector2)) return new Vector2(At(0), At(1));
                 if (t == typeof(Vector3)) return new Vector3(At(0), At(1), At(2));
-                if (t == typeof(Vector4)) return new Vector4(At(0), At(1), At(2), At(3));
                 if (t == typeof(Quaternion)) return v.Length == 3 ? Quaternion.Euler(At(0), At(1), At(2)) : new Quaternion(At(0), At(1), At(2), At(3, 1));
                 if (t == typeof(Rect)) return new Rect(At(0), At(1), At(2), At(3));
                 var col = new Color(At(0), At(1), At(2), At(3, 1));

@@ -1,68 +1,12 @@
-// Stand-in for UnityEngine.WWW and UnityEngine.Networking.UnityWebRequest: there is no network
-// here, so every request completes (on a later frame) with a connection error.
+// Stand-in for UnityEngine.WWW (URL escaping) and UnityEngine.Networking's UNET ConnectionConfig
+// (a value holder). No request is ever sent: there is no network here.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
         public static string EscapeURL(string s) => Uri.EscapeDataString(s ?? "");
-        public static string UnEscapeURL(string s) => Uri.UnescapeDataString(s ?? "");
-        public void Dispose() { }
-    }
-}
-
-namespace UnityEngine.Networking
-{
-    public class DownloadHandler : IDisposable
-    {
-        public string text => "";
-        public byte[] data => new byte[0];
-        public void Dispose() { }
-    }
-
-    public class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
-    public class UnityWebRequest : IDisposable
-    {
-        public enum Result { InProgress = 0, Success = 1, ConnectionError = 2, ProtocolError = 3, DataProcessingError = 4 }
-
-        readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
-        public string url { get; set; }
-        public string method { get; set; } = "GET";
-        public int timeout { get; set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
-        public string error { get; private set; }
-        public bool isDone { get; private set; }
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
-        public Result result { get; private set; }
-        public long responseCode => 0;
-
-        public UnityWebRequest(string url) { this.url = url; }
-        public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
-        public void SetRequestHeader(string name, string value) => m_Headers[name] = value;
-        public string GetResponseHeader(string name) => null;
-
-        public UnityWebRequestAsyncOperation SendWebRequest()
-        {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
-            Engine.Post(() =>
-            {
-                result = Result.ConnectionError;
-                error = "Cannot resolve destination host";
-                isDone = true;
-                op.Complete();
-            });
-            return op;
-        }
-        public void Abort() { }
-        public void Dispose() { }
     }
 }
 

@@ -7,9 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         static int s_NextId;
@@ -24,12 +21,10 @@ namespace UnityEngine
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) { m_Name = value ?? ""; }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID() => m_InstanceID;
 
         /// <summary>True while the object exists (not destroyed).</summary>
-        internal bool IsAlive => !m_Destroyed;
+
 
         public override string ToString() => m_Destroyed ? "null" : name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => m_InstanceID;

@@ -15,14 +15,11 @@ namespace UnityEngine
         public virtual int height { get; set; } = 2;
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     public class Texture2D : Texture
     {
         byte[] m_Data;
         internal Texture2D() : this(2, 2) { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         /// <summary>Keeps the encoded bytes; size stays as given (no decoder here).</summary>
         public bool LoadImage(byte[] data) { m_Data = data; return data != null && data.Length > 0; }
         public byte[] EncodeToPNG() => m_Data ?? new byte[0];
@@ -64,7 +61,6 @@ namespace UnityEngine
         public float GetFloat(string n) => m_Props.TryGetValue(n, out var v) && v is float f ? f : 0f;
         public void SetTexture(string n, Texture t) => m_Props[n] = t;
         public Texture GetTexture(string n) => m_Props.TryGetValue(n, out var v) ? v as Texture : null;
-        public bool HasProperty(string n) => m_Props.ContainsKey(n);
     }
 
     public class Font : Object { }
@@ -93,16 +89,12 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    /// <summary>No asset bundles exist here: loading one gives null.</summary>
+    /// <summary>No asset bundles ship here: none is ever loaded, so these only answer empty.</summary>
     public class AssetBundle : Object
     {
-        public static AssetBundle LoadFromFile(string path) => null;
         public string[] GetAllAssetNames() => new string[0];
         public string[] GetAllScenePaths() => new string[0];
-        public bool Contains(string name) => false;
         public T LoadAsset<T>(string name) where T : Object => null;
-        public Object LoadAsset(string name) => null;
-        public void Unload(bool unloadAllLoadedObjects) { }
     }
 
     public class Renderer : Component
@@ -110,10 +102,8 @@ namespace UnityEngine
         Material m_Shared;
         [NonSerialized] Material m_Instance;
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public Material sharedMaterial { get => m_Shared; set { m_Shared = value; m_Instance = null; } }
         /// <summary>Like Unity: the first read makes a copy of the shared material for this renderer.</summary>
         public Material material
@@ -126,7 +116,6 @@ namespace UnityEngine
             set { m_Shared = value; m_Instance = value; }
         }
         public Material[] materials { get => new[] { material }; set { material = value != null && value.Length > 0 ? value[0] : null; } }
-        public Material[] sharedMaterials { get => new[] { sharedMaterial }; set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; } }
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
 
@@ -136,8 +125,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     /// <summary>Keeps play state and module values; emits nothing.</summary>
@@ -150,10 +137,7 @@ namespace UnityEngine
         internal bool m_Loop = true, m_PlayOnAwake = true;
 
         public bool isPlaying => m_Playing;
-        public bool isStopped => !m_Playing;
         public bool isPaused { get; private set; }
-        public bool isEmitting => m_Playing;
-        public int particleCount => 0;
         public float time { get; set; }
 
         void Awake() { if (m_PlayOnAwake) m_Playing = true; }
@@ -162,14 +146,9 @@ namespace UnityEngine
         public void Play(bool withChildren) { m_Playing = true; isPaused = false; if (withChildren) ForChildren(p => p.Play(false)); }
         public void Stop() => Stop(true);
         public void Stop(bool withChildren) { m_Playing = false; if (withChildren) ForChildren(p => p.Stop(false)); }
-        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => Stop(withChildren);
         public void Pause() { isPaused = true; m_Playing = false; }
         public void Clear() { }
         public void Clear(bool withChildren) { }
-        public void Simulate(float t) { }
-        public void Emit(int count) { }
-        public bool IsAlive() => m_Playing;
-        public bool IsAlive(bool withChildren) => m_Playing;
 
         void ForChildren(Action<ParticleSystem> a)
         {
@@ -204,20 +183,12 @@ namespace UnityEngine
         }
     }
 
-    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
-
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public RenderMode renderMode { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public float planeDistance { get; set; } = 100f;
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
         public Canvas rootCanvas
         {
             get
@@ -227,15 +198,12 @@ namespace UnityEngine
                 return top;
             }
         }
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 
     public sealed class CanvasRenderer : Component
@@ -247,26 +215,20 @@ namespace UnityEngine
         public float GetAlpha() => color.a;
     }
 
-    /// <summary>Plays nothing; keeps clip, volume and playing state (a one-shot counts as played).</summary>
+    /// <summary>Plays nothing; keeps clip, volume and playing state.</summary>
     public sealed class AudioSource : Behaviour
     {
         float m_StartedAt = -1;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float time { get; set; }
         public bool isPlaying => m_StartedAt >= 0 && (loop || clip == null || Time.unscaledTime - m_StartedAt < clip.length);
-        public readonly List<AudioClip> PlayedClips = new List<AudioClip>();
-        public void Play() { m_StartedAt = Time.unscaledTime; if (clip != null) PlayedClips.Add(clip); }
+        public void Play() { m_StartedAt = Time.unscaledTime; }
         public void Play(ulong delay) => Play();
-        public void PlayOneShot(AudioClip c) { if (c != null) PlayedClips.Add(c); }
-        public void PlayOneShot(AudioClip c, float volumeScale) => PlayOneShot(c);
         public void Stop() { m_StartedAt = -1; }
         public void Pause() { m_StartedAt = -1; }
-        public void UnPause() { m_StartedAt = Time.unscaledTime; }
     }
 
     public class AudioListener : Behaviour

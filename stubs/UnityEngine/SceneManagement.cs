@@ -35,7 +35,6 @@ namespace UnityEngine
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
 
     public struct Scene : IEquatable<Scene>
     {
@@ -44,16 +43,8 @@ namespace UnityEngine.SceneManagement
         internal int handle => m_Handle;
         SceneManager.SceneData Data => SceneManager.Get(m_Handle);
         public string name => Data?.name;
-        public string path => Data == null ? null : "Assets/Scenes/" + Data.name + ".unity";
         public int buildIndex => Data?.buildIndex ?? -1;
         public bool isLoaded => Data != null && Data.loaded;
-        public bool IsValid() => Data != null;
-        public int rootCount => GetRootGameObjects().Length;
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = m_Handle;
-            return World.Roots().Where(g => g.m_SceneHandle == h).ToArray();
-        }
         public bool Equals(Scene o) => m_Handle == o.m_Handle;
         public override bool Equals(object o) => o is Scene s && Equals(s);
         public override int GetHashCode() => m_Handle;
@@ -73,7 +64,6 @@ namespace UnityEngine.SceneManagement
         static int s_NextHandle = 2, s_Active, s_Building;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
         public static event Action<Scene, Scene> activeSceneChanged;
 
         static SceneManager() { ResetAll(); }
@@ -104,24 +94,12 @@ namespace UnityEngine.SceneManagement
             return d;
         }
 
-        public static int sceneCount => s_Scenes.Values.Count(s => s.loaded && s.handle != DontDestroyOnLoadHandle);
-        public static int sceneCountInBuildSettings => s_Registered.Count;
         public static Scene GetActiveScene() => new Scene(s_Active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            var old = GetActiveScene();
-            s_Active = scene.handle;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
         public static Scene GetSceneByName(string name)
         {
             var d = s_Scenes.Values.FirstOrDefault(s => s.loaded && s.name == name && s.handle != DontDestroyOnLoadHandle);
             return new Scene(d?.handle ?? 0);
         }
-        public static Scene GetSceneAt(int index) =>
-            new Scene(s_Scenes.Values.Where(s => s.loaded && s.handle != DontDestroyOnLoadHandle).ElementAt(index).handle);
 
         static string NameOf(int buildIndex) => buildIndex >= 0 && buildIndex < s_Registered.Count ? s_Registered[buildIndex].name : null;
 
@@ -193,7 +171,6 @@ namespace UnityEngine.SceneManagement
             }
             d.loaded = false;
             s_Scenes.Remove(handle);
-            sceneUnloaded?.Invoke(new Scene(handle));
             if (s_Active == handle)
             {
                 var next = s_Scenes.Values.FirstOrDefault(s => s.loaded && s.handle != DontDestroyOnLoadHandle);
@@ -221,7 +198,6 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (var h in s_Scenes.Keys.Where(k => k != DontDestroyOnLoadHandle && k != d.handle).ToList()) Unload(h);
                 s_Active = d.handle;
-                Time.LevelLoaded();
                 activeSceneChanged?.Invoke(old, scene);
             }
             sceneLoaded?.Invoke(scene, mode);

@@ -25,6 +25,7 @@ namespace Backgammon.Tests
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("BACKGAMMON_DATA", DataFolder);
             Environment.SetEnvironmentVariable("BACKGAMMON_OFFLINE", null);
+            PlayFabManager.ResetLogin();
             Engine.Reset();
             UnityEngine.Random.InitState(seed);
             if (tutorialDone)
@@ -38,6 +39,14 @@ namespace Backgammon.Tests
         public void Start()
         {
             Program.Start();
+        }
+
+        /// <summary>Quits and starts the program again on the same data folder.</summary>
+        public void Relaunch()
+        {
+            Engine.Reset();
+            PlayFabManager.ResetLogin();
+            Start();
         }
 
         public static string Scene => SceneManager.GetActiveScene().name;

@@ -18,6 +18,7 @@ namespace Backgammon.Tests
                 session.Start();
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60),
                     "the menu with its locations after sign-in");
+                session.RunUntil(() => false, 1);
 
                 session.Commands.Show();
                 string shown = session.Output.ToString();
@@ -58,6 +59,7 @@ namespace Backgammon.Tests
                 {
                     session.Start();
                     Assert.True(session.RunUntil(() => Object.FindObjectOfType<GameAlert>() != null, 60), "the login alert");
+                    session.RunUntil(() => false, 0.5f);
                     session.Commands.Show();
                     Assert.Contains(LocalizationManager.GetLocalizedString("STRING_LOGIN_FAILED"), session.Output.ToString());
                     Assert.NotEqual("Menu", HostSession.Scene);

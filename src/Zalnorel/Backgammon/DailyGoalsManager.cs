@@ -134,7 +134,11 @@ namespace Zalnorel.Backgammon
 
         public void SaveDailyGoalsData()
         {
-            data.SaveData();
+            // Nothing is tracked before the goals load (the tutorial's match), so nothing is saved.
+            if (dataLoaded)
+            {
+                data.SaveData();
+            }
         }
 
         private void CheckFillNewGoals()

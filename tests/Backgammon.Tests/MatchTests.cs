@@ -1,0 +1,45 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+using Zalnorel.Backgammon.LevelingSystem;
+using Zalnorel.Backgammon.UI;
+
+namespace Backgammon.Tests
+{
+    /// <summary>A match against the AI, started from the menu and played by typed commands to its end.</summary>
+    public class MatchTests
+    {
+        [Fact]
+        public void MatchPlayedToItsEndPutsTheResultOnTheAccount()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                session.RunUntil(() => false, 1);
+                int gamesBefore = User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses();
+                int xpBefore = User.Instance.GetPlayerCurrentXp() + 0 * User.Instance.GetPlayerLevel();
+
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
+
+                // Played to the end: the game-over screen's button leads back to the menu.
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000), "the match ended and the menu came back");
+                bool won = LevelingController.Instance.win_Type != WinType.LOST;
+                Assert.True(session.RunUntil(() => User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses() == gamesBefore + 1, 30));
+                Assert.Equal(won ? 1 : 0, User.Instance.GetPlayerTotalWins());
+                Assert.True(session.RunUntil(() => User.Instance.GetPlayerCurrentXp() != xpBefore || User.Instance.GetPlayerLevel() > 1, 30), "XP added");
+                int xp = User.Instance.GetPlayerCurrentXp();
+                int level = User.Instance.GetPlayerLevel();
+
+                // The account keeps it: a new launch on the same data folder reads it back.
+                session.Relaunch();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.Equal(gamesBefore + 1, User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses());
+                Assert.Equal(level, User.Instance.GetPlayerLevel());
+                Assert.Equal(xp, User.Instance.GetPlayerCurrentXp());
+            }
+        }
+    }
+}
