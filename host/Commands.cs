@@ -280,6 +280,10 @@ namespace Backgammon.Host
                 var rolled = Get(current, "RolledDice") as IEnumerable;
                 if (rolled != null) line += "  dice: " + string.Join(" ", rolled.Cast<Component>().Select(d => Get(d, "Value")));
             }
+            var black = UnityEngine.Object.FindObjectsOfType(FindType("Zalnorel.Backgammon.Player")).Cast<Component>()
+                .FirstOrDefault(p => Get(p, "Color").ToString() == "BLACK");
+            var brain = black != null ? Call(black, "GetBrainConfiguration") as UnityEngine.Object : null;
+            if (brain != null) line += "  opponent: " + brain.name;
             var cube = UnityEngine.Object.FindObjectOfType(FindType("Zalnorel.Backgammon.DoublingCube")) as Component;
             if (cube != null) line += "  cube: " + Get(cube, "doublingCubeValue") + " (" + Get(cube, "lastPlayerBet") + ")";
             var input = UnityEngine.Object.FindObjectOfType(FindType("Zalnorel.Backgammon.InputHandler")) as Behaviour;

@@ -18,7 +18,9 @@ namespace Backgammon.Tests
             {
                 if (HostSession.ActiveButton(name) != null)
                 {
-                    return commands.Press(name);
+                    bool pressed = commands.Press(name);
+                    Engine.Run(0.2f);
+                    return pressed;
                 }
             }
             var input = UnityEngine.Object.FindObjectOfType<Zalnorel.Backgammon.InputHandler>();
@@ -28,18 +30,29 @@ namespace Backgammon.Tests
                 var moves = commands.Moves(false);
                 if (moves.Count > 0)
                 {
-                    commands.Tap(moves[0].from);
-                    commands.Tap(moves[0].to);
-                    Engine.Run(0.1f);
+                    // A checker picked already takes the first of its own moves.
+                    var picked = Zalnorel.Backgammon.BoardPosition.Selected;
+                    var own = picked == null ? moves : moves.Where(m => m.from == Name(picked)).ToList();
+                    if (picked == null || own.Count == 0) commands.Tap(moves[0].from);
+                    commands.Tap((own.Count > 0 ? own : moves)[0].to);
+                    Engine.Run(0.2f);
                     return true;
                 }
             }
             if (HostSession.ActiveButton("ButtonDone") != null)
             {
-                return commands.Press("ButtonDone");
+                bool pressed = commands.Press("ButtonDone");
+                Engine.Run(0.2f);
+                return pressed;
             }
             Engine.Run(0.25f);
             return false;
+        }
+
+        static string Name(Zalnorel.Backgammon.BoardPosition position)
+        {
+            string id = position.Id.ToString();
+            return id.StartsWith("Point") ? id.Substring(5) : id == "WhitePrison" ? "bar" : id == "WhiteHome" ? "off" : id;
         }
 
         /// <summary>Plays until done() holds or the game time runs out.</summary>

@@ -19,7 +19,7 @@ namespace Backgammon.Tests
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
                 session.RunUntil(() => false, 1);
                 int gamesBefore = User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses();
-                int xpBefore = User.Instance.GetPlayerCurrentXp() + 0 * User.Instance.GetPlayerLevel();
+                int xpBefore = User.Instance.GetPlayerCurrentXp();
 
                 Assert.True(session.Commands.Press("LocationButton(Clone)"));
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
@@ -33,9 +33,12 @@ namespace Backgammon.Tests
                 int xp = User.Instance.GetPlayerCurrentXp();
                 int level = User.Instance.GetPlayerLevel();
 
-                // The account keeps it: a new launch on the same data folder reads it back.
+                // The account keeps it: a new launch on the same data folder reads it back (once the
+                // menu has run a few seconds, as the end-of-match flow finishes).
+                session.RunUntil(() => false, 5);
                 session.Relaunch();
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                session.RunUntil(() => User.Instance.GetPlayerCurrentXp() == xp, 10);
                 Assert.Equal(gamesBefore + 1, User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses());
                 Assert.Equal(level, User.Instance.GetPlayerLevel());
                 Assert.Equal(xp, User.Instance.GetPlayerCurrentXp());
