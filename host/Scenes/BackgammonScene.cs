@@ -308,18 +308,16 @@ namespace Backgammon.Host.Scenes
                 }
             });
             Wire(cube, "OnRejectedDelayOver", screens, "Hide", "Panel DoubleWaiting");
-            On(white, "OnVictory", () =>
-            {
-                Call(match, "WinMatch");
-                Call(victoryTracker, "OnVictory");
-                GameOver(screens, gameOverText, "You won");
-            });
-            On(black, "OnVictory", () =>
-            {
-                Call(match, "LostMatch");
-                Call(victoryTracker, "OnDefeat");
-                GameOver(screens, gameOverText, "You lost");
-            });
+            // The result first, then the scoring of the match (XP, statistics, goals) and the
+            // record of the result against this AI.
+            Wire(white, "OnVictory", gameOverText, "text", "You won");
+            Wire(white, "OnVictory", screens, "Show", "Panel GameOver");
+            Wire(white, "OnVictory", match, "WinMatch");
+            Wire(white, "OnVictory", victoryTracker, "OnVictory");
+            Wire(black, "OnVictory", gameOverText, "text", "You lost");
+            Wire(black, "OnVictory", screens, "Show", "Panel GameOver");
+            Wire(black, "OnVictory", match, "LostMatch");
+            Wire(black, "OnVictory", victoryTracker, "OnDefeat");
             Wire(white, "OnStoppedInteracting", board, "HidePossiblePoints");
 
             // ---- Tray and startup ----
@@ -371,12 +369,6 @@ namespace Backgammon.Host.Scenes
 
             Last = p;
             root.SetActive(true);
-        }
-
-        static void GameOver(Component screens, Component text, string result)
-        {
-            Set(text, "text", result);
-            Call(screens, "Show", "Panel GameOver");
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Backgammon.Host.Scenes
             Set(leveling, "player", user);
             Set(leveling, "multiplierA", 1);
             Set(leveling, "multiplierB", 2);
-            Add(Manager("DailyGoalsManager"), "Zalnorel.Backgammon.DailyGoalsManager");
+            var dailyGoals = Add(Manager("DailyGoalsManager"), "Zalnorel.Backgammon.DailyGoalsManager");
             Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
             Add(Manager("AudioManager"), "Zalnorel.Backgammon.Audio.AudioManager");
             Add(Manager("LoginManager"), "Zalnorel.Backgammon.LoginManager");
@@ -77,6 +77,13 @@ namespace Backgammon.Host.Scenes
             foreach (var go in managers)
             {
                 go.SetActive(true);
+            }
+
+            // The daily goals load once the player is signed in (during the tutorial too, where
+            // sign-in runs behind the match); until then nothing is tracked.
+            if (user != null && dailyGoals != null)
+            {
+                Call(user, "OnLoggedIn", new System.EventHandler((s, e) => Call(dailyGoals, "Setup")));
             }
         }
     }

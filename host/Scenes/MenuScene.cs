@@ -98,8 +98,6 @@ namespace Backgammon.Host.Scenes
 
             var bonus = Add(Obj("DailyLoginBonusManager", canvas.transform), "DailyLoginBonusManager");
             Set(director, "dailyLoginBonusManager", bonus);
-            // Once the daily bonus check ends, the persistent daily goals load and check the day.
-            On(bonus, "OnSetupEnd", () => Call(FindObject("Zalnorel.Backgammon.DailyGoalsManager"), "Setup"));
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.

@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
+        public static bool isDebugBuild => false;
         /// <summary>Set false to keep Log/LogWarning off the console (errors still print).</summary>
         public static bool Verbose = Environment.GetEnvironmentVariable("BACKGAMMON_QUIET") == null;
 

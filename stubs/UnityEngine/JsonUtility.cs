@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.JsonUtility (and ISerializationCallbackReceiver), through Newtonsoft.Json
 // with Unity's field rules: public fields and [SerializeField] private fields of serializable types,
 // no properties, no [NonSerialized] or readonly fields, lists replaced (not appended to), enums as
-// numbers. References to UnityEngine objects are written {"instanceID":n}; on reading, a reference
-// is {"$ref":"Path/In/Resources"} (Resources.Load of the field's type) or null.
+// numbers, names matched exactly (letter case too). References to UnityEngine objects are written
+// {"instanceID":n}; on reading, a reference is {"$ref":"Path/In/Resources"} (Resources.Load of the
+// field's type) or null.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -34,13 +35,17 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return null;
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            return JsonConvert.DeserializeObject(json, type, UnityJson.Settings(null));
+            var tok = JToken.Parse(json);
+            UnityJson.KeepExactNames(tok, type);
+            return tok.ToObject(type, JsonSerializer.Create(UnityJson.Settings(null)));
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
         {
             if (string.IsNullOrEmpty(json) || objectToOverwrite == null) return;
-            JsonConvert.PopulateObject(json, objectToOverwrite, UnityJson.Settings(null));
+            var tok = JToken.Parse(json);
+            UnityJson.KeepExactNames(tok, objectToOverwrite.GetType());
+            using (var r = tok.CreateReader()) JsonSerializer.Create(UnityJson.Settings(null)).Populate(r, objectToOverwrite);
         }
     }
 
@@ -61,6 +66,26 @@ namespace UnityEngine
             Converters = new List<JsonConverter> { new ObjectRefConverter(refs), new UnityEventConverter(refs), new UnityStructConverter() },
             Error = (s, e) => { Debug.LogWarning("JSON: " + e.ErrorContext.Error.Message); e.ErrorContext.Handled = true; },
         };
+
+        /// <summary>Unity matches JSON names to fields exactly (Newtonsoft would also take another
+        /// letter case): drops the names that match no field, down through nested values.</summary>
+        internal static void KeepExactNames(JToken tok, Type type)
+        {
+            if (tok is JArray arr)
+            {
+                var et = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
+                if (et != null) foreach (var item in arr) KeepExactNames(item, et);
+                return;
+            }
+            if (!(tok is JObject jo) || type.IsPrimitive || type == typeof(string) || typeof(Object).IsAssignableFrom(type)
+                || typeof(Events.UnityEventBase).IsAssignableFrom(type) || type.Namespace == "UnityEngine") return;
+            var fields = Fields(type).GroupBy(f => f.Name).ToDictionary(g => g.Key, g => g.Last().FieldType);
+            foreach (var prop in jo.Properties().ToList())
+            {
+                if (!fields.TryGetValue(prop.Name, out var ft)) prop.Remove();
+                else KeepExactNames(prop.Value, ft);
+            }
+        }
 
         internal static IEnumerable<FieldInfo> Fields(Type type)
         {

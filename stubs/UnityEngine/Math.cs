@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's value types and maths (Vector2/3/4, Quaternion, Color, Color32, Rect,
+// Stand-in for UnityEngine's value types and maths (Vector2/3, Quaternion, Color, Color32, Rect,
 // Bounds, Mathf, Random, LayerMask, Ray): plain single-precision maths as Unity defines it.
 using System;
 

@@ -36,7 +36,6 @@ namespace Backgammon.Tests
 
                 foreach (var line in GuidedTurns)
                 {
-                    System.IO.File.AppendAllText("/tmp/tutdbg.txt", Time.time + " " + line + "\n");
                     session.Commands.Execute(line);
                 }
                 var animator = BackgammonScene.Last.TutorialManager.GetComponent<TutorialManager>().tutorialAnimator;
@@ -49,7 +48,7 @@ namespace Backgammon.Tests
                 Assert.Equal(Player.PlayerColor.WHITE, board.GetPoint(BoardPosition.PositionId.Point20).OccupyingPlayer);
 
                 // The rest of the match on white's own, to the game over's "Continue" and the menu.
-                Assert.True(MatchDriver.PlayUntil(session.Commands, () => { System.IO.File.AppendAllText("/tmp/tutdbg.txt", Time.time + " " + HostSession.Scene + " " + string.Join(",", Backgammon.Host.Commands.ActiveButtons().Select(b => b.name)) + "\n"); return HostSession.Scene == "Menu"; }, 1200), "the menu after the tutorial's match");
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 1200), "the menu after the tutorial's match");
                 Assert.True(LocalUserSettings.HasRunFTUE);
                 Assert.False(LocalUserSettings.isRunningFTUE);
 
