@@ -47,6 +47,8 @@ namespace Backgammon.Host
                     break;
                 }
             }
+            // The player quits the app: OnApplicationQuit runs, as on a device.
+            Application.Quit();
             return 0;
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Backgammon.Host.SceneKit;
@@ -98,6 +99,7 @@ namespace Backgammon.Host.Scenes
 
             var bonus = Add(Obj("DailyLoginBonusManager", canvas.transform), "DailyLoginBonusManager");
             Set(director, "dailyLoginBonusManager", bonus);
+            DailyBonus(canvas, screens, bonus, director);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -116,6 +118,91 @@ namespace Backgammon.Host.Scenes
             On(director, "OnGameOverScreenStart", () => xpText.text = "XP +" + Get(FindObject("Zalnorel.Backgammon.LevelingSystem.LevelingController"), "EarnedXP"));
 
             root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The daily login bonus: the week's calendar of prize boxes, today's box to collect, the
+        /// prize shown once granted, and the Facebook incentive on the day it is due.
+        /// </summary>
+        static void DailyBonus(GameObject canvas, Component screens, Component bonus, Component director)
+        {
+            var panel = Common.Screen(canvas, "Panel DailyBonus", "AnimatorScreen");
+            Common.Text(panel.gameObject, "Title", "Daily bonus: come back every day for a prize box");
+            var visual = Add(panel.gameObject, "DailyLoginBonusVisual");
+            var days = new List<Image>();
+            var animations = new List<Animation>();
+            var marks = new List<GameObject>();
+            for (int i = 1; i <= 7; i++)
+            {
+                var day = Obj("Day" + i, panel.transform);
+                days.Add(Add<Image>(day));
+                var animation = Add<Animation>(day);
+                foreach (var clip in new[] { "Day_Done", "Day_Active", "Day_Next", "Day_Transition" })
+                {
+                    Clip(animation, clip, 0.3f, false);
+                }
+                animations.Add(animation);
+                var mark = Obj("Next", day.transform);
+                mark.SetActive(false);
+                marks.Add(mark);
+            }
+            var week = Add<Animation>(Obj("Week", panel.transform));
+            Clip(week, "Week_In", 0.3f, false);
+            Clip(week, "Week_Out", 0.3f, false);
+            Set(visual, "prizeBoxImages", days);
+            Set(visual, "animationDays", animations);
+            Set(visual, "nextDayIdentifiers", marks);
+            Set(visual, "animationWeek", week);
+            foreach (var (field, sprite) in new[] { ("bronzeBox", "Bronze"), ("silverBox", "Silver"), ("goldBox", "Gold"),
+                ("bronzeBoxOpened", "BronzeOpened"), ("silverBoxOpened", "SilverOpened"), ("goldBoxOpened", "GoldOpened") })
+            {
+                Set(visual, field, Resources.Load<Sprite>("Sprites/DailyBonus/" + sprite));
+            }
+            foreach (var (field, clip) in new[] { ("dayDone", "Day_Done"), ("dayActive", "Day_Active"), ("dayNext", "Day_Next"),
+                ("dayTransition", "Day_Transition"), ("weekIn", "Week_In"), ("weekOut", "Week_Out") })
+            {
+                Set(visual, field, clip);
+            }
+
+            var collect = Common.Button(panel.gameObject, "ButtonCollect", "Collect", null);
+            Wire(collect, "onClick", bonus, "CollectPrizeBox");
+            Set(visual, "collectButton", collect.gameObject);
+            var ok = Common.Button(panel.gameObject, "ButtonDailyBonusOk", "OK", null);
+            ok.gameObject.SetActive(false);
+            Wire(ok, "onClick", screens, "Hide", "Panel DailyBonus");
+            Wire(ok, "onClick", bonus, "SetReadyToClose");
+            Wire(ok, "onClick", bonus, "CheckIfXPFillQueued");
+            Set(visual, "okButton", ok.gameObject);
+
+            // The prize popup: today's box and what it held, filled once the prize is granted.
+            var popup = Obj("PrizePopup", panel.transform);
+            var boxImage = Add<Image>(Obj("Box", popup.transform));
+            var items = Obj("Items", popup.transform);
+            var prizes = Add(popup, "GenericPrizePopup");
+            Set(prizes, "prizeBoxItemContainer", items);
+            Set(prizes, "prizeBoxItemPrefab", Resources.Load<GameObject>("Prefabs/PrizeBoxItem"));
+            Set(visual, "prizeBoxPopupImage", boxImage);
+            Set(visual, "genericPrizePopup", prizes);
+
+            Set(bonus, "visualManager", visual);
+            Set(bonus, "timeToHidePrizePopup", 3f);
+            Set(bonus, "initialLoadingHideDelay", 0.5f);
+            Wire(bonus, "OnPanelShow", screens, "Show", "Panel DailyBonus");
+            Wire(bonus, "OnShowXPFill", director, "AddExperienceToPlayerFromItem");
+            Wire(bonus, "OnFreeXPUnlocks", director, "BootstrapUnlocksPostXPItemGained", true);
+
+            // The day-two incentive to sign in with Facebook.
+            var incentivizer = Add(bonus.gameObject, "FacebookIncentivizer");
+            Set(bonus, "facebookIncentivizer", incentivizer);
+            var incentive = Common.Screen(canvas, "Panel FacebookIncentive", "AnimatorScreen");
+            Common.Text(incentive.gameObject, "Text", "Sign in with Facebook to get a free gift!");
+            Common.Button(incentive.gameObject, "ButtonIncentiveClose", "Close", null).onClick.AddPersistentListener(screens, "Hide", "Panel FacebookIncentive");
+            var doubleSix = Obj("DoubleSix", incentive.transform);
+            var view = Add(bonus.gameObject, "FacebookIncentivizerView");
+            Set(view, "screenManager", screens);
+            Set(view, "incentivizer", incentivizer);
+            Set(view, "screen", incentive);
+            Set(view, "doubleSixImage", doubleSix);
         }
 
         static object FindObject(string typeName)

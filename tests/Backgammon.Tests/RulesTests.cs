@@ -162,5 +162,32 @@ namespace Backgammon.Tests
                 Assert.Equal(scoreBefore + 3 * 2, User.Instance.GetTotalScore());
             }
         }
-    }
+    
+        [Fact]
+        public void DecliningTheOpponentsDoubleLosesTheMatch()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 4))
+            {
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                session.RunUntil(() => false, 1);
+                int losses = User.Instance.GetPlayerTotalLosses();
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+
+                // On black's turn the AI offers the double (as EnemyBrain does when it leads).
+                Turn turn = null;
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => (turn = Object.FindObjectOfType<Turn>()) != null
+                    && turn.CurrentPlayer() != null && turn.CurrentPlayer().Color == Color.BLACK, 600));
+                var cube = Object.FindObjectOfType<DoublingCube>();
+                cube.RequestDoubleCube(Color.BLACK);
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonDecline") != null, 10), "the offer to the player");
+                Assert.True(session.Commands.Press("ButtonDecline"));
+
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonContinue") != null, 20), "the game over");
+                Assert.Equal(WinType.LOST, LevelingController.Instance.win_Type);
+                Assert.Equal(1, cube.doublingCubeValue);
+                Assert.True(session.RunUntil(() => User.Instance.GetPlayerTotalLosses() == losses + 1, 10));
+            }
+        }
+}
 }
