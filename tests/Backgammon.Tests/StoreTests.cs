@@ -164,7 +164,7 @@ namespace Backgammon.Tests
             Assert.False(result.isSuccess);
             Assert.Equal(500, PlayFabManager.GetCurrencyBalance("CO"));
         }
-            [Fact]
+        [Fact]
         public void AStoreDisplayConfiguresOnePanelPerStoreItemCheapestFirst()
         {
             SignInAndOpenStore();
