@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Backgammon.Host;
 using Backgammon.Host.Scenes;
 using UnityEngine;
@@ -34,6 +35,18 @@ namespace Backgammon.Tests
                 PlayerPrefs.Save();
             }
             Commands = new Commands(Output);
+        }
+
+        /// <summary>
+        /// FacebookManager starts FB.Init once per process, in its static constructor, and a launch
+        /// waits for the answer. A test that used it first and reset the engine before the next
+        /// frame would drop that answer for good, so it is started and answered before any test.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void InitializeFacebookOnce()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(FacebookManager).TypeHandle);
+            Engine.Step();
         }
 
         public void Start()
