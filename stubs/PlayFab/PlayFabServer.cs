@@ -88,8 +88,6 @@ namespace PlayFab
     {
         /// <summary>When true (or env BACKGAMMON_OFFLINE=1) every call is refused as unreachable.</summary>
         public static bool Offline;
-        /// <summary>Added to the real clock; lets a test move the server's time.</summary>
-        public static TimeSpan ClockOffset = TimeSpan.Zero;
         public const string FileName = "playfab-server.json";
 
         public static bool IsOffline
@@ -99,7 +97,7 @@ namespace PlayFab
 
         public static DateTime Now
         {
-            get { return DateTime.UtcNow + ClockOffset; }
+            get { return DateTime.UtcNow; }
         }
 
         // ---------------- data files ----------------

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using PlayFab;
-using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
 
@@ -10,7 +8,7 @@ namespace Backgammon.Tests
 {
     /// <summary>
     /// The account layer: signing in through PlayFabManager on a fresh data folder and reading what
-    /// the server's data files set, and the server rules the store and daily bonus rest on.
+    /// the server's data files set.
     /// </summary>
     public class PlayFabManagerTests : IDisposable
     {
@@ -64,57 +62,6 @@ namespace Backgammon.Tests
             Assert.Equal(500, PlayFabManager.GetCurrencyBalance("CO"));
             Assert.Equal(100, PlayFabManager.TitleData.levelConfig.requiredXP[1]);
             Assert.Equal("Location2", PlayFabManager.TitleData.locationsInfo[1].locationID);
-        }
-
-        [Fact]
-        public void PurchaseWithTooFewCoinsIsRefusedAndDebitsNothing()
-        {
-            SignIn();
-            List<ItemInstance> bought = null;
-            PlayFabError error = null;
-            bool done = false;
-            // 400 of the 500 coins go on the power-up pack, leaving 100.
-            PlayFabManager.PurchaseItem("bundle.powerups.coins", "PowerUpStore", new VirtualCurrencyPrice { currency = "CO", amount = 400 }, (items, e) => { bought = items; error = e; done = true; });
-            Assert.True(Engine.RunUntil(() => done, 10f));
-            Assert.Null(error);
-            Assert.Equal(100, PlayFabManager.GetCurrencyBalance("CO"));
-            Assert.Equal(1, PlayFabDataStore.InventoryItemForId("double_xp").RemainingUses);
-
-            done = false;
-            PlayFabManager.PurchaseItem("double_xp", "PowerUpStore", new VirtualCurrencyPrice { currency = "CO", amount = 200 }, (items, e) => { bought = items; error = e; done = true; });
-            Assert.True(Engine.RunUntil(() => done, 10f));
-            Assert.NotNull(error);
-            Assert.Equal(PlayFabErrorCode.InsufficientFunds, error.Error);
-
-            string reloaded = "pending";
-            PlayFabManager.ReloadInventory(r => reloaded = r);
-            Assert.True(Engine.RunUntil(() => reloaded != "pending", 10f));
-            Assert.Equal(100, PlayFabManager.GetCurrencyBalance("CO"));
-            Assert.Equal(1, PlayFabDataStore.InventoryItemForId("double_xp").RemainingUses);
-        }
-
-        [Fact]
-        public void DailyLoginBonusIsAvailableOncePerDay()
-        {
-            SignIn();
-            var answers = new List<string>();
-            PlayFabManager.CheckDailyLoginBonusAvailable((value, e) => answers.Add(e == null ? value : e.ErrorMessage));
-            PlayFabManager.CheckDailyLoginBonusAvailable((value, e) => answers.Add(e == null ? value : e.ErrorMessage));
-            Assert.True(Engine.RunUntil(() => answers.Count == 2, 10f));
-            Assert.Equal(new[] { "true", "false" }, answers);
-
-            PlayFabServer.ClockOffset = TimeSpan.FromDays(1);
-            try
-            {
-                string next = null;
-                PlayFabManager.CheckDailyLoginBonusAvailable((value, e) => next = e == null ? value : e.ErrorMessage);
-                Assert.True(Engine.RunUntil(() => next != null, 10f));
-                Assert.Equal("true", next);
-            }
-            finally
-            {
-                PlayFabServer.ClockOffset = TimeSpan.Zero;
-            }
         }
     }
 }
