@@ -6,7 +6,5 @@ using Newtonsoft.Json;
 [JsonObject(MemberSerialization.OptIn)]
 public class FacebookUser : FacebookObject
 {
-    [JsonProperty] public string name;
     [JsonProperty] public string first_name;
-    [JsonProperty] public string last_name;
 }

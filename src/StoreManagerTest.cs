@@ -8,12 +8,10 @@ using PlayFab.ClientModels;
 
 /// <summary>
 /// Simulated store for debug builds and tests: products are priced from the catalog and a
-/// purchase answers after a short delay. No money is taken, so a purchase is declined unless
-/// approvePurchases has been set.
+/// purchase answers after a short delay. No money is taken, so every purchase is declined.
 /// </summary>
 public class StoreManagerTest : StoreManager {
 
-	public static bool approvePurchases = false;
 	public float responseDelay = 0.5f;
 
 	public override void requestProductData(CatalogItem[] iaps, Action<string, List<StoreProduct>> completionHandler)
@@ -52,7 +50,7 @@ public class StoreManagerTest : StoreManager {
 		{
 			result.ErrorMessage = "Unknown product";
 		}
-		else if (!approvePurchases)
+		else
 		{
 			result.ErrorMessage = "Payment declined by the test store";
 		}

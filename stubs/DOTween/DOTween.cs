@@ -1,6 +1,6 @@
 // Stand-in for DOTween (namespace DG.Tweening): tweens that run on the player loop's simulated
 // time (scaled Time.deltaTime), interpolate with their ease, land on the end value and call their
-// OnComplete/OnKill callbacks. A tween whose target object is destroyed is killed quietly (safe mode).
+// OnComplete callback. A tween whose target object is destroyed is killed quietly (safe mode).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,10 +13,7 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
+        Unset, Linear, OutQuad
     }
 
     /// <summary>A running tween. Created by DOTween.To and the shortcut extensions; it starts by itself.</summary>
@@ -25,25 +22,14 @@ namespace DG.Tweening
         public object id;
         public object target;
         public TweenCallback onComplete;
-        public TweenCallback onKill;
-        public TweenCallback onUpdate;
 
         internal Ease ease = Ease.OutQuad;
         internal float duration;
-        internal float delay;
         internal bool speedBased;
         internal float elapsed;
         internal bool started;
-        internal bool paused;
         internal bool killed;
         internal bool completed;
-
-        public bool IsActive() => !killed;
-        public bool IsPlaying() => !killed && !paused && !completed;
-        public bool IsComplete() => completed;
-
-        public void Pause() => paused = true;
-        public void Play() => paused = false;
 
         /// <summary>Stops the tween; with <paramref name="complete"/> it first jumps to the end and calls OnComplete.</summary>
         public void Kill(bool complete = false)
@@ -56,7 +42,6 @@ namespace DG.Tweening
                 return;
             }
             killed = true;
-            onKill?.Invoke();
         }
 
         /// <summary>Jumps to the end value, calls OnComplete, then kills the tween.</summary>
@@ -79,20 +64,12 @@ namespace DG.Tweening
         /// <summary>One player-loop step of <paramref name="dt"/> seconds.</summary>
         internal void Step(float dt)
         {
-            if (killed || paused || completed)
+            if (killed || completed)
                 return;
             if (target is UnityEngine.Object o && o == null)
             {
                 Kill();
                 return;
-            }
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f)
-                    return;
-                dt = -delay;
-                delay = 0f;
             }
             if (!started)
                 Startup();
@@ -103,7 +80,6 @@ namespace DG.Tweening
                 return;
             }
             Apply(EaseCurve.Evaluate(ease, elapsed / duration));
-            onUpdate?.Invoke();
         }
     }
 
@@ -220,19 +196,6 @@ namespace DG.Tweening
             }
             return n;
         }
-
-        public static int KillAll(bool complete = false)
-        {
-            int n = 0;
-            foreach (var t in tweens.ToArray())
-            {
-                if (t.killed)
-                    continue;
-                t.Kill(complete);
-                n++;
-            }
-            return n;
-        }
     }
 
     /// <summary>The hidden object that steps the tweens every frame.</summary>
@@ -246,14 +209,11 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
 
         /// <summary>The duration given at creation becomes a speed (units per second).</summary>
         public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { t.speedBased = isSpeedBased; return t; }
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
 
         /// <summary>Goes from the given end value to the current one: the target jumps to the end value now.</summary>
         public static T From<T>(this T t) where T : Tweener
@@ -271,9 +231,6 @@ namespace DG.Tweening
 
         public static TweenerCore<Vector3> DOScale(this Transform target, Vector3 endValue, float duration)
             => DOTween.To(() => target.localScale, x => target.localScale = x, endValue, duration).SetTarget(target);
-
-        public static TweenerCore<Vector3> DOScale(this Transform target, float endValue, float duration)
-            => target.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
         /// <summary>
         /// Punches the scale by <paramref name="punch"/> and springs back: <paramref name="vibrato"/>
@@ -293,59 +250,15 @@ namespace DG.Tweening
 
     static class EaseCurve
     {
-        const float Back = 1.70158f;
-
         internal static float Evaluate(Ease ease, float t)
         {
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2f);
-                case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return t * t;
                 case Ease.Unset:
                 case Ease.OutQuad: return 1f - (1f - t) * (1f - t);
-                case Ease.InOutQuad: return InOut(t, 2);
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f - Mathf.Pow(1f - t, 3f);
-                case Ease.InOutCubic: return InOut(t, 3);
-                case Ease.InQuart: return Mathf.Pow(t, 4f);
-                case Ease.OutQuart: return 1f - Mathf.Pow(1f - t, 4f);
-                case Ease.InOutQuart: return InOut(t, 4);
-                case Ease.InQuint: return Mathf.Pow(t, 5f);
-                case Ease.OutQuint: return 1f - Mathf.Pow(1f - t, 5f);
-                case Ease.InOutQuint: return InOut(t, 5);
-                case Ease.InExpo: return t <= 0f ? 0f : Mathf.Pow(2f, 10f * t - 10f);
-                case Ease.OutExpo: return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
-                case Ease.InOutExpo: return t < 0.5f ? Evaluate(Ease.InExpo, t * 2f) / 2f : 0.5f + Evaluate(Ease.OutExpo, t * 2f - 1f) / 2f;
-                case Ease.InCirc: return 1f - Mathf.Sqrt(1f - t * t);
-                case Ease.OutCirc: return Mathf.Sqrt(1f - (t - 1f) * (t - 1f));
-                case Ease.InOutCirc: return t < 0.5f ? Evaluate(Ease.InCirc, t * 2f) / 2f : 0.5f + Evaluate(Ease.OutCirc, t * 2f - 1f) / 2f;
-                case Ease.InBack: return t * t * ((Back + 1f) * t - Back);
-                case Ease.OutBack: return 1f - Evaluate(Ease.InBack, 1f - t);
-                case Ease.InOutBack: return t < 0.5f ? Evaluate(Ease.InBack, t * 2f) / 2f : 0.5f + Evaluate(Ease.OutBack, t * 2f - 1f) / 2f;
-                case Ease.OutBounce: return Bounce(t);
-                case Ease.InBounce: return 1f - Bounce(1f - t);
-                case Ease.InOutBounce: return t < 0.5f ? (1f - Bounce(1f - 2f * t)) / 2f : (1f + Bounce(2f * t - 1f)) / 2f;
-                case Ease.OutElastic: return t <= 0f || t >= 1f ? t : Mathf.Pow(2f, -10f * t) * Mathf.Sin((t * 10f - 0.75f) * 2f * Mathf.PI / 3f) + 1f;
-                case Ease.InElastic: return 1f - Evaluate(Ease.OutElastic, 1f - t);
-                case Ease.InOutElastic: return t < 0.5f ? Evaluate(Ease.InElastic, t * 2f) / 2f : 0.5f + Evaluate(Ease.OutElastic, t * 2f - 1f) / 2f;
                 default: return t;
             }
-        }
-
-        static float InOut(float t, int power)
-            => t < 0.5f ? Mathf.Pow(2f * t, power) / 2f : 1f - Mathf.Pow(2f - 2f * t, power) / 2f;
-
-        static float Bounce(float t)
-        {
-            const float n = 7.5625f, d = 2.75f;
-            if (t < 1f / d) return n * t * t;
-            if (t < 2f / d) { t -= 1.5f / d; return n * t * t + 0.75f; }
-            if (t < 2.5f / d) { t -= 2.25f / d; return n * t * t + 0.9375f; }
-            t -= 2.625f / d;
-            return n * t * t + 0.984375f;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): Init completes, nobody is ever
 // signed in, the login dialog answers cancelled, and Graph, request and payment calls answer an
-// error, since there is no network here. App events and purchases are recorded in LoggedEvents.
+// error, since there is no network here. App events and purchases are accepted and go nowhere.
 // Every callback is delivered on the next frame through UnityEngine.Engine.Post.
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,9 +9,6 @@ namespace Facebook.Unity
 {
 	public static class FB
 	{
-		/// <summary>Every app event and purchase logged, as "name" or "purchase:price currency".</summary>
-		public static readonly List<string> LoggedEvents = new List<string>();
-
 		public static bool IsInitialized { get; private set; }
 
 		public static bool IsLoggedIn
@@ -52,12 +49,10 @@ namespace Facebook.Unity
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add(logEvent);
 		}
 
 		public static void LogPurchase(float logPurchase, string currency = null, Dictionary<string, object> parameters = null)
 		{
-			LoggedEvents.Add("purchase:" + logPurchase.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + currency);
 		}
 
 		static void Answer<T>(FacebookDelegate<T> callback, T result) where T : IResult

@@ -1,6 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): the result types, delegates and access
 // token of its calls. Nobody is ever signed in here, so no access token exists.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,9 +13,7 @@ namespace Facebook.Unity
 
 	public enum HttpMethod
 	{
-		GET,
-		POST,
-		DELETE
+		GET
 	}
 
 	public interface IResult
@@ -30,12 +27,10 @@ namespace Facebook.Unity
 
 	public interface ILoginResult : IResult
 	{
-		AccessToken AccessToken { get; }
 	}
 
 	public interface IGraphResult : IResult
 	{
-		IList<object> ResultList { get; }
 		Texture2D Texture { get; }
 	}
 
@@ -46,8 +41,6 @@ namespace Facebook.Unity
 
 	public interface IAppRequestResult : IResult
 	{
-		string RequestID { get; }
-		IEnumerable<string> To { get; }
 	}
 
 	public class AccessToken
@@ -56,9 +49,6 @@ namespace Facebook.Unity
 		public static AccessToken CurrentAccessToken { get; internal set; }
 
 		public string TokenString { get; private set; }
-		public string UserId { get; private set; }
-		public DateTime ExpirationTime { get; private set; }
-		public IEnumerable<string> Permissions { get; private set; }
 	}
 
 	/// <summary>One result object for every call; the SDK's results carry these same fields.</summary>
@@ -68,12 +58,8 @@ namespace Facebook.Unity
 		public IDictionary<string, object> ResultDictionary { get; private set; }
 		public string RawResult { get; private set; }
 		public bool Cancelled { get; private set; }
-		public AccessToken AccessToken { get { return null; } }
-		public IList<object> ResultList { get { return null; } }
 		public Texture2D Texture { get { return null; } }
 		public long? ErrorCode { get; private set; }
-		public string RequestID { get { return null; } }
-		public IEnumerable<string> To { get { return null; } }
 
 		public static Result WithCancel()
 		{

@@ -27,11 +27,6 @@ namespace MiniJSON
 			}
 		}
 
-		public static string Serialize(object obj)
-		{
-			return JsonConvert.SerializeObject(obj);
-		}
-
 		static object ToPlain(JToken token)
 		{
 			switch (token.Type)

@@ -39,19 +39,11 @@ public class MoPubBase
 public class MoPubAndroid : MoPubBase
 {
 	/// <summary>The amount a rewarded ad grants.</summary>
-	public static float RewardAmount = 1f;
-
-	/// <summary>Every call made, as "name(ad unit)", in order.</summary>
-	public static readonly List<string> Calls = new List<string>();
+	const float RewardAmount = 1f;
 
 	static bool sdkInitialized;
 	static readonly HashSet<string> interstitialsLoaded = new HashSet<string>();
 	static readonly HashSet<string> rewardedLoaded = new HashSet<string>();
-
-	public static bool IsSdkInitialized
-	{
-		get { return sdkInitialized; }
-	}
 
 	/// <summary>Null until the SDK has started; then false (GDPR does not apply here).</summary>
 	public static bool? IsGdprApplicable
@@ -66,7 +58,6 @@ public class MoPubAndroid : MoPubBase
 
 	public static void InitializeSdk(SdkConfiguration configuration)
 	{
-		Calls.Add("InitializeSdk(" + configuration.AdUnitId + ")");
 		Engine.Post(() => {
 			sdkInitialized = true;
 			MoPubManager.SdkInitialized(configuration.AdUnitId);
@@ -75,28 +66,23 @@ public class MoPubAndroid : MoPubBase
 
 	public static void LoadInterstitialPluginsForAdUnits(string[] adUnitIds)
 	{
-		Calls.Add("LoadInterstitialPluginsForAdUnits(" + string.Join(",", adUnitIds) + ")");
 	}
 
 	public static void LoadRewardedVideoPluginsForAdUnits(string[] adUnitIds)
 	{
-		Calls.Add("LoadRewardedVideoPluginsForAdUnits(" + string.Join(",", adUnitIds) + ")");
 	}
 
 	public static void LoadConsentDialog()
 	{
-		Calls.Add("LoadConsentDialog()");
 		Engine.Post(MoPubManager.ConsentDialogLoaded);
 	}
 
 	public static void ShowConsentDialog()
 	{
-		Calls.Add("ShowConsentDialog()");
 	}
 
 	public static void RequestInterstitialAd(string adUnitId, string keywords = "", string userDataKeywords = "")
 	{
-		Calls.Add("RequestInterstitialAd(" + adUnitId + ")");
 		Engine.Post(() => {
 			interstitialsLoaded.Add(adUnitId);
 			MoPubManager.InterstitialLoaded(adUnitId);
@@ -105,7 +91,6 @@ public class MoPubAndroid : MoPubBase
 
 	public static void ShowInterstitialAd(string adUnitId)
 	{
-		Calls.Add("ShowInterstitialAd(" + adUnitId + ")");
 		if (!interstitialsLoaded.Remove(adUnitId))
 		{
 			Engine.Post(() => MoPubManager.InterstitialFailed(adUnitId, "No ad loaded for this ad unit"));
@@ -119,7 +104,6 @@ public class MoPubAndroid : MoPubBase
 
 	public static void RequestRewardedVideo(string adUnitId, List<MediationSetting> mediationSettings = null, string keywords = null, string userDataKeywords = null)
 	{
-		Calls.Add("RequestRewardedVideo(" + adUnitId + ")");
 		Engine.Post(() => {
 			rewardedLoaded.Add(adUnitId);
 			MoPubManager.RewardedVideoLoaded(adUnitId);
@@ -133,7 +117,6 @@ public class MoPubAndroid : MoPubBase
 
 	public static void ShowRewardedVideo(string adUnitId, string customData = null)
 	{
-		Calls.Add("ShowRewardedVideo(" + adUnitId + ")");
 		if (!rewardedLoaded.Remove(adUnitId))
 		{
 			Engine.Post(() => MoPubManager.RewardedVideoFailedToPlay(adUnitId, "No ad loaded for this ad unit"));

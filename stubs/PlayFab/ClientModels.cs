@@ -12,21 +12,17 @@ namespace PlayFab.ClientModels
     {
         public uint? UsageCount;
         public uint? UsagePeriod;
-        public string UsagePeriodGroup;
     }
 
     public class CatalogItemContainerInfo
     {
-        public string KeyItemId;
         public List<string> ItemContents;
-        public List<string> ResultTableContents;
         public Dictionary<string, uint> VirtualCurrencyContents;
     }
 
     public class CatalogItemBundleInfo
     {
         public List<string> BundledItems;
-        public List<string> BundledResultTables;
         public Dictionary<string, uint> BundledVirtualCurrencies;
     }
 
@@ -37,7 +33,6 @@ namespace PlayFab.ClientModels
         public string CatalogVersion;
         public string DisplayName;
         public string Description;
-        public string ItemImageUrl;
         public Dictionary<string, uint> VirtualCurrencyPrices;
         public Dictionary<string, uint> RealCurrencyPrices;
         public List<string> Tags;
@@ -46,7 +41,6 @@ namespace PlayFab.ClientModels
         public CatalogItemContainerInfo Container;
         public CatalogItemBundleInfo Bundle;
         public bool IsStackable;
-        public bool IsTradable;
     }
 
     public class StoreItem
@@ -66,15 +60,11 @@ namespace PlayFab.ClientModels
         public string ItemClass;
         public string CatalogVersion;
         public string DisplayName;
-        public string Annotation;
-        public string BundleParent;
         public List<string> BundleContents;
         public DateTime? PurchaseDate;
         public DateTime? Expiration;
         public int? RemainingUses;
-        public int? UsesIncrementedBy;
         public string UnitCurrency;
-        public uint UnitPrice;
         public Dictionary<string, string> CustomData;
     }
 
@@ -103,7 +93,6 @@ namespace PlayFab.ClientModels
         public string VirtualCurrency;
         public string CatalogVersion;
         public string StoreId;
-        public string CharacterId;
     }
     public class PurchaseItemResult : PlayFabResultCommon { public List<ItemInstance> Items; }
 
@@ -111,7 +100,6 @@ namespace PlayFab.ClientModels
     {
         public string ItemInstanceId;
         public int ConsumeCount;
-        public string CharacterId;
     }
     public class ConsumeItemResult : PlayFabResultCommon { public string ItemInstanceId; public int RemainingUses; }
 
@@ -119,13 +107,10 @@ namespace PlayFab.ClientModels
     {
         public string ContainerItemId;
         public string CatalogVersion;
-        public string CharacterId;
     }
     public class UnlockContainerItemResult : PlayFabResultCommon
     {
         public List<ItemInstance> GrantedItems;
-        public string UnlockedItemInstanceId;
-        public string UnlockedWithItemInstanceId;
         public Dictionary<string, uint> VirtualCurrency;
     }
 
@@ -148,23 +133,15 @@ namespace PlayFab.ClientModels
     public class LoginResult : PlayFabResultCommon
     {
         public string PlayFabId;
-        public string SessionTicket;
-        public bool NewlyCreated;
-        public DateTime? LastLoginTime;
     }
 
-    public class LinkFacebookAccountRequest : PlayFabRequestCommon { public string AccessToken; public bool? ForceLink; }
+    public class LinkFacebookAccountRequest : PlayFabRequestCommon { public string AccessToken; }
     public class LinkFacebookAccountResult : PlayFabResultCommon { }
 
     public class TagModel { public string TagValue; }
 
     public class PlayerProfileModel
     {
-        public string PlayerId;
-        public string DisplayName;
-        public string AvatarUrl;
-        public DateTime? Created;
-        public DateTime? LastLogin;
         public uint? TotalValueToDateInUSD;
         public List<TagModel> Tags;
     }
@@ -173,7 +150,6 @@ namespace PlayFab.ClientModels
     {
         public bool ShowAvatarUrl;
         public bool ShowTags;
-        public bool ShowTotalValueToDateInUsd;
     }
 
     public class GetPlayerProfileRequest : PlayFabRequestCommon
@@ -192,34 +168,27 @@ namespace PlayFab.ClientModels
     public class GetTitleDataRequest : PlayFabRequestCommon { public List<string> Keys; }
     public class GetTitleDataResult : PlayFabResultCommon { public Dictionary<string, string> Data; }
 
-    public enum UserDataPermission { Private, Public }
-
     public class UserDataRecord
     {
         public string Value;
-        public DateTime LastUpdated;
-        public UserDataPermission? Permission;
     }
 
     public class GetUserDataRequest : PlayFabRequestCommon { public List<string> Keys; public string PlayFabId; }
     public class GetUserDataResult : PlayFabResultCommon
     {
         public Dictionary<string, UserDataRecord> Data;
-        public uint DataVersion;
     }
 
     public class UpdateUserDataRequest : PlayFabRequestCommon
     {
         public Dictionary<string, string> Data;
-        public List<string> KeysToRemove;
-        public UserDataPermission? Permission;
     }
-    public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
+    public class UpdateUserDataResult : PlayFabResultCommon { }
 
-    public class StatisticValue { public string StatisticName; public int Value; public uint Version; }
-    public class StatisticUpdate { public string StatisticName; public int Value; public uint? Version; }
+    public class StatisticValue { public string StatisticName; public int Value; }
+    public class StatisticUpdate { public string StatisticName; public int Value; }
 
-    public class GetPlayerStatisticsRequest : PlayFabRequestCommon { public List<string> StatisticNames; }
+    public class GetPlayerStatisticsRequest : PlayFabRequestCommon { }
     public class GetPlayerStatisticsResult : PlayFabResultCommon { public List<StatisticValue> Statistics; }
 
     public class UpdatePlayerStatisticsRequest : PlayFabRequestCommon { public List<StatisticUpdate> Statistics; }
@@ -229,9 +198,8 @@ namespace PlayFab.ClientModels
     {
         public string EventName;
         public Dictionary<string, object> Body;
-        public DateTime? Timestamp;
     }
-    public class WriteEventResponse : PlayFabResultCommon { public string EventId; }
+    public class WriteEventResponse : PlayFabResultCommon { }
 
     public class GetTimeRequest : PlayFabRequestCommon { }
     public class GetTimeResult : PlayFabResultCommon { public DateTime Time; }
@@ -249,7 +217,6 @@ namespace PlayFab.ClientModels
     {
         public string Error;
         public string Message;
-        public string StackTrace;
     }
 
     public class ExecuteCloudScriptResult : PlayFabResultCommon

@@ -72,7 +72,7 @@ namespace PlayFab
                 { "cohort", body.ContainsKey("Cohort") ? Convert.ToString(body["Cohort"]) : null },
                 { "value", body.ContainsKey("Value") && body["Value"] != null ? Convert.ToString(body["Value"], CultureInfo.InvariantCulture) : null }
             };
-            account.UserData["joinedABTests"] = new UserDataRecord { Value = joined.ToString(Newtonsoft.Json.Formatting.None), LastUpdated = Now, Permission = UserDataPermission.Private };
+            account.UserData["joinedABTests"] = new UserDataRecord { Value = joined.ToString(Newtonsoft.Json.Formatting.None) };
         }
 
         static DateTime? GetTime(PlayFabAccount account, string key)

@@ -56,17 +56,14 @@ namespace PlayFab
                         var error = new PlayFabError
                         {
                             HttpCode = e.HttpCode,
-                            HttpStatus = e.Code.ToString(),
                             Error = e.Code,
-                            ErrorMessage = e.Message,
-                            CustomData = customData
+                            ErrorMessage = e.Message
                         };
                         error.ErrorDetails[e.Code.ToString()] = new List<string> { e.Message };
                         onError(error);
                     }
                     return;
                 }
-                result.Request = request;
                 result.CustomData = customData;
                 if (onSuccess != null)
                     onSuccess(result);
@@ -108,7 +105,7 @@ namespace PlayFab
                 if (string.IsNullOrEmpty(request.AccessToken))
                     throw new PlayFabServerException(PlayFabErrorCode.InvalidFacebookToken, "Facebook access token is missing");
                 string other;
-                if (state.FacebookIds.TryGetValue(request.AccessToken, out other) && other != id && request.ForceLink != true)
+                if (state.FacebookIds.TryGetValue(request.AccessToken, out other) && other != id)
                     throw new PlayFabServerException(PlayFabErrorCode.InvalidParams, "This Facebook account is linked to another player");
                 state.FacebookIds[request.AccessToken] = id;
                 return new LinkFacebookAccountResult();
@@ -184,7 +181,7 @@ namespace PlayFab
         {
             Call(request, resultCallback, errorCallback, customData, true, (state, id) =>
             {
-                Me(state, id).AvatarUrl = request.ImageUrl;
+                Me(state, id);
                 return new EmptyResponse();
             });
         }

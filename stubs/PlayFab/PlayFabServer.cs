@@ -28,20 +28,14 @@ namespace PlayFab
     public class PlayFabAccount
     {
         public string PlayFabId;
-        public DateTime Created;
-        public DateTime? LastLogin;
-        public string AvatarUrl;
-        public string DisplayName;
         public uint TotalValueToDateInUSD;
         public List<string> Tags = new List<string>();
         public List<ItemInstance> Inventory = new List<ItemInstance>();
         public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
         public Dictionary<string, UserDataRecord> UserData = new Dictionary<string, UserDataRecord>();
-        public uint DataVersion;
         public Dictionary<string, int> Statistics = new Dictionary<string, int>();
         /// <summary>Server-only values that cloud functions keep (times of the last grants and so on).</summary>
         public Dictionary<string, string> InternalData = new Dictionary<string, string>();
-        public List<WriteClientPlayerEventRequest> Events = new List<WriteClientPlayerEventRequest>();
     }
 
     /// <summary>The whole stored state (the file's content).</summary>
@@ -88,7 +82,7 @@ namespace PlayFab
     {
         /// <summary>When true (or env BACKGAMMON_OFFLINE=1) every call is refused as unreachable.</summary>
         public static bool Offline;
-        public const string FileName = "playfab-server.json";
+        const string FileName = "playfab-server.json";
 
         public static bool IsOffline
         {
@@ -228,7 +222,7 @@ namespace PlayFab
         static PlayFabAccount CreateAccount(PlayFabServerState state)
         {
             LoadData();
-            var account = new PlayFabAccount { PlayFabId = NewId(), Created = Now };
+            var account = new PlayFabAccount { PlayFabId = NewId() };
             foreach (var pair in settings.InitialCurrencies)
                 account.VirtualCurrency[pair.Key] = pair.Value;
             state.Accounts[account.PlayFabId] = account;
@@ -250,27 +244,17 @@ namespace PlayFab
         public static LoginResult Login(PlayFabServerState state, Dictionary<string, string> ids, string key, bool create)
         {
             string playFabId;
-            bool created = false;
             if (!ids.TryGetValue(key, out playFabId) || !state.Accounts.ContainsKey(playFabId))
             {
                 if (!create)
                     throw new PlayFabServerException(PlayFabErrorCode.AccountNotFound, "User not found");
                 playFabId = CreateAccount(state).PlayFabId;
                 ids[key] = playFabId;
-                created = true;
             }
             var account = state.Accounts[playFabId];
             if (account.Tags.Contains("Banned"))
                 throw new PlayFabServerException(PlayFabErrorCode.AccountBanned, "The account making this request is currently banned", 403);
-            var result = new LoginResult
-            {
-                PlayFabId = playFabId,
-                SessionTicket = playFabId + "-" + NewId(),
-                NewlyCreated = created,
-                LastLoginTime = account.LastLogin
-            };
-            account.LastLogin = Now;
-            return result;
+            return new LoginResult { PlayFabId = playFabId };
         }
 
         public static GetUserInventoryResult GetInventory(PlayFabAccount account)
@@ -300,7 +284,7 @@ namespace PlayFab
         /// item already held gains the new uses instead of a second instance. Granted instances
         /// are added to <paramref name="granted"/>.
         /// </summary>
-        public static void GrantItem(PlayFabAccount account, CatalogItem item, List<ItemInstance> granted, string annotation = null)
+        public static void GrantItem(PlayFabAccount account, CatalogItem item, List<ItemInstance> granted)
         {
             if (item.Bundle != null)
             {
@@ -309,10 +293,7 @@ namespace PlayFab
                         AddCurrency(account, pair.Key, (int)pair.Value);
                 if (item.Bundle.BundledItems != null)
                     foreach (string id in item.Bundle.BundledItems)
-                        GrantItem(account, FindItem(item.CatalogVersion, id), granted, annotation);
-                if (item.Bundle.BundledResultTables != null)
-                    foreach (string table in item.Bundle.BundledResultTables)
-                        GrantItem(account, FindItem(item.CatalogVersion, EvaluateTable(table)), granted, annotation);
+                        GrantItem(account, FindItem(item.CatalogVersion, id), granted);
             }
 
             int? uses = item.Consumable != null && item.Consumable.UsageCount.HasValue ? (int?)item.Consumable.UsageCount.Value : null;
@@ -323,7 +304,6 @@ namespace PlayFab
                 {
                     if (uses.HasValue)
                         held.RemainingUses = (held.RemainingUses ?? 0) + uses.Value;
-                    held.UsesIncrementedBy = uses;
                     granted.Add(Copy(held));
                     return;
                 }
@@ -337,10 +317,8 @@ namespace PlayFab
                 ItemClass = item.ItemClass,
                 CatalogVersion = item.CatalogVersion,
                 DisplayName = item.DisplayName,
-                Annotation = annotation,
                 PurchaseDate = now,
                 RemainingUses = uses,
-                UsesIncrementedBy = uses,
                 BundleContents = item.Bundle == null ? null : new List<string>(item.Bundle.BundledItems ?? new List<string>()),
                 Expiration = item.Consumable != null && item.Consumable.UsagePeriod.HasValue ? (DateTime?)now.AddSeconds(item.Consumable.UsagePeriod.Value) : null
             };
@@ -392,7 +370,6 @@ namespace PlayFab
             foreach (var instance in granted)
             {
                 instance.UnitCurrency = request.VirtualCurrency;
-                instance.UnitPrice = price;
             }
             return new PurchaseItemResult { Items = granted };
         }
@@ -420,18 +397,7 @@ namespace PlayFab
             if (item.Container == null)
                 throw new PlayFabServerException(PlayFabErrorCode.InvalidParams, request.ContainerItemId + " is not a container");
 
-            var result = new UnlockContainerItemResult { UnlockedItemInstanceId = instance.ItemInstanceId, GrantedItems = new List<ItemInstance>(), VirtualCurrency = new Dictionary<string, uint>() };
-            if (!string.IsNullOrEmpty(item.Container.KeyItemId))
-            {
-                var key = account.Inventory.FirstOrDefault(i => i.ItemId == item.Container.KeyItemId);
-                if (key == null)
-                    throw new PlayFabServerException(PlayFabErrorCode.ItemNotOwned, "Key not owned: " + item.Container.KeyItemId);
-                result.UnlockedWithItemInstanceId = key.ItemInstanceId;
-                if (key.RemainingUses.HasValue && key.RemainingUses.Value > 1)
-                    key.RemainingUses--;
-                else
-                    account.Inventory.Remove(key);
-            }
+            var result = new UnlockContainerItemResult { GrantedItems = new List<ItemInstance>(), VirtualCurrency = new Dictionary<string, uint>() };
             if (instance.RemainingUses.HasValue && instance.RemainingUses.Value > 1)
                 instance.RemainingUses--;
             else
@@ -440,9 +406,6 @@ namespace PlayFab
             if (item.Container.ItemContents != null)
                 foreach (string id in item.Container.ItemContents)
                     GrantItem(account, FindItem(item.CatalogVersion, id), result.GrantedItems);
-            if (item.Container.ResultTableContents != null)
-                foreach (string table in item.Container.ResultTableContents)
-                    GrantItem(account, FindItem(item.CatalogVersion, EvaluateTable(table)), result.GrantedItems);
             if (item.Container.VirtualCurrencyContents != null)
                 foreach (var pair in item.Container.VirtualCurrencyContents)
                 {
@@ -458,33 +421,27 @@ namespace PlayFab
             foreach (var pair in account.UserData)
                 if (request.Keys == null || request.Keys.Count == 0 || request.Keys.Contains(pair.Key))
                     data[pair.Key] = Copy(pair.Value);
-            return new GetUserDataResult { Data = data, DataVersion = account.DataVersion };
+            return new GetUserDataResult { Data = data };
         }
 
         public static UpdateUserDataResult UpdateUserData(PlayFabAccount account, UpdateUserDataRequest request)
         {
-            DateTime now = Now;
             if (request.Data != null)
                 foreach (var pair in request.Data)
                 {
                     if (pair.Value == null)
                         account.UserData.Remove(pair.Key);
                     else
-                        account.UserData[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = now, Permission = request.Permission ?? UserDataPermission.Private };
+                        account.UserData[pair.Key] = new UserDataRecord { Value = pair.Value };
                 }
-            if (request.KeysToRemove != null)
-                foreach (string key in request.KeysToRemove)
-                    account.UserData.Remove(key);
-            account.DataVersion++;
-            return new UpdateUserDataResult { DataVersion = account.DataVersion };
+            return new UpdateUserDataResult();
         }
 
         public static GetPlayerStatisticsResult GetStatistics(PlayFabAccount account, GetPlayerStatisticsRequest request)
         {
             var list = new List<StatisticValue>();
             foreach (var pair in account.Statistics)
-                if (request.StatisticNames == null || request.StatisticNames.Count == 0 || request.StatisticNames.Contains(pair.Key))
-                    list.Add(new StatisticValue { StatisticName = pair.Key, Value = pair.Value });
+                list.Add(new StatisticValue { StatisticName = pair.Key, Value = pair.Value });
             return new GetPlayerStatisticsResult { Statistics = list };
         }
 
@@ -503,11 +460,7 @@ namespace PlayFab
                 throw new PlayFabServerException(PlayFabErrorCode.InvalidParams, "EventName is required");
             if (request.EventName == "PlayerJoinedABTest" && request.Body != null)
                 JoinedABTest(account, request.Body);
-            account.Events.Add(new WriteClientPlayerEventRequest { EventName = request.EventName, Body = request.Body, Timestamp = request.Timestamp ?? Now });
-            // Only the latest events are kept, so the file stays small over long sessions.
-            if (account.Events.Count > 200)
-                account.Events.RemoveRange(0, account.Events.Count - 200);
-            return new WriteEventResponse { EventId = NewId() };
+            return new WriteEventResponse();
         }
 
         public static GetPlayerProfileResult GetProfile(PlayFabServerState state, GetPlayerProfileRequest request, string caller)
@@ -517,11 +470,6 @@ namespace PlayFab
             {
                 PlayerProfile = new PlayerProfileModel
                 {
-                    PlayerId = account.PlayFabId,
-                    DisplayName = account.DisplayName,
-                    AvatarUrl = account.AvatarUrl,
-                    Created = account.Created,
-                    LastLogin = account.LastLogin,
                     TotalValueToDateInUSD = account.TotalValueToDateInUSD,
                     Tags = account.Tags.Select(t => new TagModel { TagValue = "title.BGSTUB." + t }).ToList()
                 }

@@ -10,10 +10,9 @@ namespace PlayFab.SharedModels
     {
     }
 
-    /// <summary>Base of every result model; Request and CustomData are those of the call.</summary>
+    /// <summary>Base of every result model; CustomData is that of the call.</summary>
     public class PlayFabResultCommon
     {
-        public PlayFabRequestCommon Request;
         public object CustomData;
     }
 }
@@ -24,9 +23,6 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         Unknown = 1,
-        ConnectionError = 2,
-        JsonParseError = 3,
-        Success = 0,
         InvalidParams = 1000,
         AccountNotFound = 1001,
         AccountBanned = 1002,
@@ -40,8 +36,6 @@ namespace PlayFab
         NotAuthenticated = 1074,
         InvalidReceipt = 1106,
         ServiceUnavailable = 1123,
-        CloudScriptNotFound = 1253,
-        CloudScriptAPIRequestError = 1338,
         CatalogNotFound = 1042,
         ItemNotOwned = 1093
     }
@@ -49,15 +43,13 @@ namespace PlayFab
     /// <summary>Where the requests go; only set by the game, read by nobody here.</summary>
     public enum WebRequestType
     {
-        UnityWww,
-        HttpWebRequest,
-        UnityWebRequest
+        UnityWww
     }
 
     public static class PlayFabSettings
     {
         public static string TitleId = "BGSTUB";
-        public static WebRequestType RequestType = WebRequestType.UnityWebRequest;
+        public static WebRequestType RequestType;
         public static bool CompressApiData = true;
     }
 
@@ -65,11 +57,9 @@ namespace PlayFab
     public class PlayFabError
     {
         public int HttpCode;
-        public string HttpStatus;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails = new Dictionary<string, List<string>>();
-        public object CustomData;
 
         public override string ToString()
         {

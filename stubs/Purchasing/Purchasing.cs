@@ -1,5 +1,5 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the store opens with the products the builder
-// added, priced from StandardPurchasingModule.Prices (DefaultPrice otherwise), and every purchase
+// added, each priced at StandardPurchasingModule.DefaultPrice, and every purchase
 // fails as unpaid (PurchaseFailureReason.PaymentDeclined). Only a test's own call may make one
 // purchase pay: StandardPurchasingModule.TestPaysNextPurchase = true makes the next purchase
 // succeed through ProcessPurchase with a Google Play style receipt. Callbacks are delivered on the
@@ -13,9 +13,7 @@ namespace UnityEngine.Purchasing
 {
 	public enum ProductType
 	{
-		Consumable,
-		NonConsumable,
-		Subscription
+		Consumable
 	}
 
 	public enum PurchaseProcessingResult
@@ -26,21 +24,14 @@ namespace UnityEngine.Purchasing
 
 	public enum InitializationFailureReason
 	{
-		PurchasingUnavailable,
-		NoProductsAvailable,
-		AppNotKnown
+		NoProductsAvailable
 	}
 
 	public enum PurchaseFailureReason
 	{
-		PurchasingUnavailable,
 		ExistingPurchasePending,
 		ProductUnavailable,
-		SignatureInvalid,
-		UserCancelled,
-		PaymentDeclined,
-		DuplicateTransaction,
-		Unknown
+		PaymentDeclined
 	}
 
 	public interface IStoreListener
@@ -76,32 +67,24 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; private set; }
-		public string storeSpecificId { get; private set; }
-		public ProductType type { get; private set; }
 
-		public ProductDefinition(string id, ProductType type)
+		public ProductDefinition(string id)
 		{
 			this.id = id;
-			this.storeSpecificId = id;
-			this.type = type;
 		}
 	}
 
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; private set; }
-		public string localizedTitle { get; private set; }
-		public string localizedDescription { get; private set; }
 		public string isoCurrencyCode { get; private set; }
 		public decimal localizedPrice { get; private set; }
 
-		public ProductMetadata(decimal price, string currencyCode, string title)
+		public ProductMetadata(decimal price, string currencyCode)
 		{
 			localizedPrice = price;
 			isoCurrencyCode = currencyCode;
 			localizedPriceString = (currencyCode == "USD" ? "$" : currencyCode + " ") + price.ToString("0.00", CultureInfo.InvariantCulture);
-			localizedTitle = title;
-			localizedDescription = title;
 		}
 	}
 
@@ -109,10 +92,8 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; private set; }
-		public bool availableToPurchase { get { return true; } }
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
 		internal Product(ProductDefinition definition, ProductMetadata metadata)
 		{
@@ -129,8 +110,6 @@ namespace UnityEngine.Purchasing
 		{
 			this.list = list;
 		}
-
-		public Product[] all { get { return list.ToArray(); } }
 
 		/// <summary>The product with this id, or null.</summary>
 		public Product WithID(string id)
@@ -160,8 +139,7 @@ namespace UnityEngine.Purchasing
 		/// <summary>Test only: when set, the next purchase pays (then it resets itself).</summary>
 		public static bool TestPaysNextPurchase;
 
-		/// <summary>The plain price of each product id, in CurrencyCode; others cost DefaultPrice.</summary>
-		public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
+		/// <summary>The plain price of every product, in CurrencyCode.</summary>
 		public static decimal DefaultPrice = 0.99m;
 		public static string CurrencyCode = "USD";
 
@@ -183,7 +161,7 @@ namespace UnityEngine.Purchasing
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
 			products.RemoveAll(p => p.id == id);
-			products.Add(new ProductDefinition(id, type));
+			products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -195,12 +173,7 @@ namespace UnityEngine.Purchasing
 			var products = new List<Product>();
 			foreach (var definition in builder.products)
 			{
-				decimal price;
-				if (!StandardPurchasingModule.Prices.TryGetValue(definition.id, out price))
-				{
-					price = StandardPurchasingModule.DefaultPrice;
-				}
-				products.Add(new Product(definition, new ProductMetadata(price, StandardPurchasingModule.CurrencyCode, definition.id)));
+				products.Add(new Product(definition, new ProductMetadata(StandardPurchasingModule.DefaultPrice, StandardPurchasingModule.CurrencyCode)));
 			}
 			var store = new Store(listener, new ProductCollection(products));
 			Engine.Post(() => {

@@ -38,16 +38,6 @@ namespace Zalnorel.Backgammon.UI
             }
         }
 
-        /// <summary>Every screen known to the manager, by name.</summary>
-        public IDictionary<string, BaseScreen> Screens
-        {
-            get
-            {
-                Initialize();
-                return screens;
-            }
-        }
-
         void Start()
         {
             Initialize();
@@ -148,13 +138,6 @@ namespace Zalnorel.Backgammon.UI
             screen.Transition = true;
             screen.OnHide();
             screen.OnAnimationOut();
-        }
-
-        /// <summary>Hides every shown screen.</summary>
-        public void HideAll()
-        {
-            for (var current = Current; current != null; current = Current)
-                Hide(current);
         }
     }
 

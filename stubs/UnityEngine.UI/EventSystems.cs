@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.EventSystems (com.unity.ugui): the UI behaviour base, the event
-// system and the pointer/drag event data and handler interfaces that src/ uses.
+// system and the pointer event data that src/ uses.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -38,10 +38,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        GameObject selected;
-
-        public GameObject currentSelectedGameObject => selected;
-
         protected override void OnEnable()
         {
             base.OnEnable();
@@ -55,43 +51,11 @@ namespace UnityEngine.EventSystems
             base.OnDisable();
         }
 
-        public void SetSelectedGameObject(GameObject selected) => this.selected = selected;
-
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-
         public bool IsPointerOverGameObject(int pointerId) => false;
     }
 
-    public class BaseEventData
+    /// <summary>The drag data ScrollRect's drag methods take; nothing creates one here.</summary>
+    public class PointerEventData
     {
-        public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
-        public EventSystem eventSystem { get; }
-        public bool used { get; private set; }
-        public void Use() => used = true;
     }
-
-    public class PointerEventData : BaseEventData
-    {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-
-        public int pointerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; }
-        public bool dragging { get; set; }
-        public InputButton button { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-    }
-
-    public interface IEventSystemHandler { }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 }
