@@ -41,7 +41,7 @@ namespace Backgammon.Host.Scenes
             Set(coins, "coinsDisplay", Common.Text(coins.gameObject, "Amount", ""));
             var levelGo = Obj("Level", menu.transform);
             Add<TMPro.TextMeshProUGUI>(levelGo);
-            Add(levelGo, "LevelText");
+            var levelText = Add(levelGo, "LevelText");
 
             var fade = Common.Screen(canvas, "Panel FadeOut", "AnimatorScreen");
             Common.Text(fade.gameObject, "Text", "Loading the match");
@@ -115,6 +115,7 @@ namespace Backgammon.Host.Scenes
             }
             State(animator, "Anim_GameOver_Unlock_Dice", 0.5f, "ExecuteNextEventOnFlow");
 
+            Wire(director, "OnGameOverScreenEnd", levelText, "UpdateText");
             On(director, "OnGameOverScreenStart", () => xpText.text = "XP +" + Get(FindObject("Zalnorel.Backgammon.LevelingSystem.LevelingController"), "EarnedXP"));
 
             root.SetActive(true);
