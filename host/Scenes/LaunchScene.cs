@@ -45,6 +45,11 @@ namespace Backgammon.Host.Scenes
             Set(localization, "locales", new object[] { Resources.Load<ScriptableObject>("Localization/English") });
 
             var user = Add(Manager("User"), "Zalnorel.Backgammon.User");
+            var unlock = Add(user.gameObject, "PowerUpUnlock");
+            foreach (var (field, asset) in new[] { ("wildDice", "WildDice"), ("doubleSix", "DoubleSix"), ("reroll", "Reroll"), ("doubleXP", "DoubleXP") })
+            {
+                Set(unlock, field, Resources.Load<ScriptableObject>("Data/PowerUps/" + asset));
+            }
             var locations = Add(Manager("LocationGoalManager"), "Zalnorel.Backgammon.LocationGoalManager");
             Set(locations, "allLocations", Resources.LoadAll<ScriptableObject>("Data/Locations"));
             var leveling = Add(Manager("LevelingController"), "Zalnorel.Backgammon.LevelingSystem.LevelingController");
