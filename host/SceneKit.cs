@@ -61,12 +61,10 @@ namespace Backgammon.Host
             return null;
         }
 
-        /// <summary>Adds a component, giving its serialized fields the values Unity's serializer gives.</summary>
+        /// <summary>Adds a component (the engine gives its serialized fields their default values).</summary>
         public static T Add<T>(GameObject go) where T : Component
         {
-            var c = go.AddComponent<T>();
-            Defaults(c);
-            return c;
+            return go.AddComponent<T>();
         }
 
         /// <summary>Adds a component by type name; null (with a note on stderr) when the type is not in the build.</summary>
@@ -78,38 +76,7 @@ namespace Backgammon.Host
                 Console.Error.WriteLine("[host] no component type in the build: " + typeName);
                 return null;
             }
-            var c = go.AddComponent(t);
-            Defaults(c);
-            return c;
-        }
-
-        /// <summary>
-        /// Unity's serializer never leaves a serialized field null: events, lists, arrays, strings and
-        /// serializable classes get empty values. Only null fields are touched.
-        /// </summary>
-        public static void Defaults(object target)
-        {
-            if (target == null) return;
-            for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(object); t = t.BaseType)
-            {
-                foreach (var f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
-                {
-                    if (!IsSerialized(f) || f.GetValue(target) != null) continue;
-                    var ft = f.FieldType;
-                    object v = null;
-                    if (typeof(UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract) v = Activator.CreateInstance(ft);
-                    else if (ft == typeof(string)) v = "";
-                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
-                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
-                    if (v != null) f.SetValue(target, v);
-                }
-            }
-        }
-
-        static bool IsSerialized(FieldInfo f)
-        {
-            if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
-            return f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), true).Length > 0;
+            return go.AddComponent(t);
         }
 
         static FieldInfo Field(Type t, string name)
