@@ -34,9 +34,7 @@ namespace Backgammon.Host.Scenes
             root.SetActive(false);
 
             // Camera looking at the board; screen x,y map onto the world x,y of the colliders.
-            var camGo = Obj("Main Camera", root.transform);
-            camGo.tag = "MainCamera";
-            p.Camera = Add<Camera>(camGo);
+            p.Camera = Common.MainCamera(root.transform);
 
             Common.EventSystem(root.transform);
 

@@ -7,9 +7,17 @@ using static Backgammon.Host.SceneKit;
 
 namespace Backgammon.Host.Scenes
 {
-    /// <summary>The UI pieces every scene composes: event system, canvases, screens, texts, buttons.</summary>
+    /// <summary>The pieces every scene composes: camera, event system, canvases, screens, texts, buttons.</summary>
     public static class Common
     {
+        /// <summary>The scene's main camera (Camera.main finds it by its tag).</summary>
+        public static Camera MainCamera(Transform parent)
+        {
+            var go = Obj("Main Camera", parent);
+            go.tag = "MainCamera";
+            return Add<Camera>(go);
+        }
+
         public static void EventSystem(Transform parent)
         {
             Add<EventSystem>(Obj("EventSystem", parent));

@@ -25,9 +25,7 @@ namespace Backgammon.Host.Scenes
         {
             var root = Obj("Launch");
             root.SetActive(false);
-            var camGo = Obj("Main Camera", root.transform);
-            camGo.tag = "MainCamera";
-            Add<Camera>(camGo);
+            Common.MainCamera(root.transform);
             Common.EventSystem(root.transform);
 
             // Each manager is a root object, as DontDestroyOnLoad keeps only root objects; they
@@ -100,9 +98,7 @@ namespace Backgammon.Host.Scenes
         {
             var root = Obj("Loading");
             root.SetActive(false);
-            var camGo = Obj("Main Camera", root.transform);
-            camGo.tag = "MainCamera";
-            Add<Camera>(camGo);
+            Common.MainCamera(root.transform);
             var canvas = Obj("Canvas", root.transform);
             Common.Canvas(canvas);
             var percentage = Add(canvas, "PercentageController");

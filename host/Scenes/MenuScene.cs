@@ -16,9 +16,7 @@ namespace Backgammon.Host.Scenes
         {
             var root = Obj("Menu");
             root.SetActive(false);
-            var camGo = Obj("Main Camera", root.transform);
-            camGo.tag = "MainCamera";
-            Add<Camera>(camGo);
+            Common.MainCamera(root.transform);
             Common.EventSystem(root.transform);
             Add(Obj("GameLoaderReset", root.transform), "GameLoaderReset");
             // Black's AI is picked here already: a location's button names it when the match is made.
