@@ -216,12 +216,12 @@ namespace Backgammon.Host
             }
 
             // Alerts and dialogs live outside the screen managers.
-            var alertType = FindType("GameAlert");
+            var alertType = FindType("PresentableCanvas");
             if (alertType != null)
             {
                 foreach (Component alert in UnityEngine.Object.FindObjectsOfType(alertType))
                 {
-                    output.WriteLine("alert:");
+                    output.WriteLine("dialog: " + alert.gameObject.name);
                     PrintContents(alert.gameObject, "  ");
                 }
             }
