@@ -433,6 +433,11 @@ public class AdManager : MonoBehaviour
 		return true;
 	}
 
+	// the interstitial after SDK init: Invoke calls a method without parameters
+	void PrepareInterstitial() {
+		PrepareInterstitial(false);
+	}
+
 	// prepare all rewarded ads
 	void PrepareRewardedVideos() {
 		LoadRewardedVideo(RewardedAdLocation.CurrencyDrip);
