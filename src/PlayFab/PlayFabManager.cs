@@ -267,10 +267,16 @@ public static class PlayFabManager
     }
 
     /// <summary>
-    /// Reloads the inventory and balances; the handler gets null or the error message.
+    /// Reloads the inventory and balances; the handler gets null or the error message. Without a
+    /// handler the player's inventory reloads (coins and items), and it comes back here with one.
     /// </summary>
     public static void ReloadInventory(Action<string> handler = null)
     {
+        if (handler == null && Zalnorel.Backgammon.User.Instance != null)
+        {
+            Zalnorel.Backgammon.User.Instance.Inventory.Reload();
+            return;
+        }
         LoadInventory(error =>
         {
             if (error != null)
