@@ -98,6 +98,7 @@ namespace Backgammon.Host.Scenes
             var bonus = Add(Obj("DailyLoginBonusManager", canvas.transform), "DailyLoginBonusManager");
             Set(director, "dailyLoginBonusManager", bonus);
             DailyBonus(canvas, screens, bonus, director);
+            FreeCoins(menu.gameObject);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -202,6 +203,27 @@ namespace Backgammon.Host.Scenes
             Set(view, "incentivizer", incentivizer);
             Set(view, "screen", incentive);
             Set(view, "doubleSixImage", doubleSix);
+        }
+
+        /// <summary>
+        /// The free coins on the main menu: the currency drip's collect button with its amount, the
+        /// video that skips the drip's wait, and the rewarded video button (shown while a video is
+        /// loaded) whose completed ad has the coin giver grant its coins.
+        /// </summary>
+        static void FreeCoins(GameObject menu)
+        {
+            // Both drip calls are static and take a rewards handler; the coins reach the display
+            // through the inventory reload that follows a collection.
+            var collect = Common.Button(menu, "ButtonFreeCoins", "", () => CurrencyDripManager.Collect(rewards => { }));
+            Add(collect.transform.Find("Label").gameObject, "CurrencyDripAmountLabel");
+            Common.Button(menu, "ButtonSkipWait", "Watch a video to collect now", () => CurrencyDripManager.ShowCVA(rewards => { }));
+
+            var video = Common.Button(menu, "ButtonWatchVideo", "", null);
+            var ad = Add(video.gameObject, "Zalnorel.Backgammon.UI.PlayRewardedAdButton");
+            Set(ad, "coinsText", video.transform.Find("Label").GetComponent<TMPro.TextMeshProUGUI>());
+            Wire(video, "onClick", ad, "ShowVideo");
+            var giver = Add(Obj("CoinGiver", menu.transform), "Zalnorel.Backgammon.CoinGiver");
+            Wire(ad, "OnAdCompletion", giver, "GiveCoins");
         }
 
         static object FindObject(string typeName)
