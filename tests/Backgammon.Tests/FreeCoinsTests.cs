@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Linq;
+using PlayFab;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+using Zalnorel.Backgammon.UI;
+
+namespace Backgammon.Tests
+{
+    /// <summary>
+    /// Free coins on the menu: the currency drip and its timer, the rewarded video's coins, and
+    /// the interstitial between scenes once the first session is over.
+    /// </summary>
+    public class FreeCoinsTests
+    {
+        static void RunToMenu(HostSession session)
+        {
+            Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && User.Instance.Inventory.loaded
+                && HostSession.ActiveButton("ButtonFreeCoins") != null && HostSession.ActiveButton("ButtonWatchVideo") != null, 60), "the menu's free coins");
+            session.RunUntil(() => false, 1);
+        }
+
+        static PlayFabAccount Account()
+        {
+            return PlayFabServer.LoadState().Accounts.Values.Single();
+        }
+
+        static string CoinsShown()
+        {
+            return Object.FindObjectOfType<CashDisplay>().GetComponentInChildren<TMP_Text>().text;
+        }
+
+        [Fact]
+        public void DripCollectsFromItsButtonOnceUntilItsTimerRunsOut()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                session.Start();
+                RunToMenu(session);
+                Assert.Equal("Collect $100", HostSession.ActiveButton("ButtonFreeCoins").GetComponentInChildren<TMP_Text>().text);
+                int before = Account().VirtualCurrency["CO"];
+
+                Assert.True(session.Commands.Press("ButtonFreeCoins"));
+                Assert.True(session.RunUntil(() => CoinsShown() == (before + 100).ToString(), 10), "the coins shown after a collect");
+                Assert.Equal(before + 100, Account().VirtualCurrency["CO"]);
+                Assert.Equal(CurrencyDripManager.State.AvailableCVA, CurrencyDripManager.CurrentState);
+
+                // A second press while the timer runs is refused.
+                Assert.True(session.Commands.Press("ButtonFreeCoins"));
+                session.RunUntil(() => false, 2);
+                Assert.Equal(before + 100, Account().VirtualCurrency["CO"]);
+                Assert.Equal((before + 100).ToString(), CoinsShown());
+
+                // The timer runs out (the account's drip comes due): the next press collects again.
+                var state = PlayFabServer.LoadState();
+                var drip = state.Accounts.Values.Single().Inventory.Single(i => i.ItemId == "currency.drip");
+                drip.CustomData["availableDate"] = System.DateTime.UtcNow.AddMinutes(-1).ToString("o");
+                PlayFabServer.SaveState(state);
+                Assert.True(session.Commands.Press("ButtonFreeCoins"));
+                Assert.True(session.RunUntil(() => CoinsShown() == (before + 200).ToString(), 10), "the coins shown after the timer ran out");
+                Assert.Equal(before + 200, Account().VirtualCurrency["CO"]);
+            }
+        }
+
+        [Fact]
+        public void RewardedVideoGivesItsCoins()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                session.Start();
+                RunToMenu(session);
+                var button = HostSession.ActiveButton("ButtonWatchVideo");
+                Assert.Equal("Watch a video to earn 25 coins", button.GetComponent<PlayRewardedAdButton>().coinsText.text);
+                int before = Account().VirtualCurrency["CO"];
+
+                Assert.True(session.Commands.Press("ButtonWatchVideo"));
+                Assert.True(session.RunUntil(() => CoinsShown() == (before + 25).ToString(), 10), "the coins shown after the video");
+                Assert.Equal(before + 25, Account().VirtualCurrency["CO"]);
+                Assert.Null(Object.FindObjectOfType<ErrorDialog>());
+            }
+        }
+
+        [Fact]
+        public void InterstitialShowsBetweenScenesInALaterSession()
+        {
+            var errors = new List<string>();
+            int shown = 0;
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Error) errors.Add(message); };
+            System.Action<string> onShown = unit => shown++;
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                Application.logMessageReceived += log;
+                MoPubManager.OnInterstitialShownEvent += onShown;
+                try
+                {
+                    // The first session (onboarding) prepares no interstitial; the next one does.
+                    session.Start();
+                    RunToMenu(session);
+                    Assert.False(AdManager.HasInterstitial());
+                    session.Relaunch();
+                    RunToMenu(session);
+                    Assert.True(AdManager.HasInterstitial());
+
+                    var open = Object.FindObjectsOfType<LocationMenu>().First(m => m.locationButton.interactable);
+                    Assert.True(open.locationButton.Press());
+                    Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 60), "the match after the ad");
+                    Assert.Equal(1, shown);
+                    Assert.DoesNotContain(errors, e => e.Contains("PrepareInterstitial"));
+                }
+                finally
+                {
+                    Application.logMessageReceived -= log;
+                    MoPubManager.OnInterstitialShownEvent -= onShown;
+                }
+            }
+        }
+    }
+}
