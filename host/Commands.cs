@@ -247,6 +247,10 @@ namespace Backgammon.Host
             {
                 if (!string.IsNullOrEmpty(text.text)) output.WriteLine(indent + text.gameObject.name + ": " + text.text);
             }
+            foreach (var image in root.GetComponentsInChildren<Image>())
+            {
+                if (image.sprite != null && image.GetComponentInParent<Button>() == null) output.WriteLine(indent + image.gameObject.name + ": picture " + image.sprite.name);
+            }
             var buttons = root.GetComponentsInChildren<Button>();
             if (buttons.Length > 0)
             {

@@ -6,5 +6,5 @@ public enum WinType {
     GAMMON,
     BACKGAMMON,
     LOST,
-    VICTORY
+    VICTORY = NORMAL
 }

@@ -54,6 +54,7 @@ namespace Backgammon.Host.Scenes
             var resultImage = Obj("Result", gameOver.transform);
             Add<Image>(resultImage);
             Add(resultImage, "Zalnorel.Backgammon.UI.GameOverImageController");
+            ResultPicture(resultImage);
             var xpText = Common.Text(gameOver.gameObject, "EarnedXP", "");
             Common.Button(gameOver.gameObject, "ButtonGameOverContinue", "Continue", () => Call(director, "ExecuteNextEventOnFlow"));
 
@@ -224,6 +225,19 @@ namespace Backgammon.Host.Scenes
             Wire(video, "onClick", ad, "ShowVideo");
             var giver = Add(Obj("CoinGiver", menu.transform), "Zalnorel.Backgammon.CoinGiver");
             Wire(ad, "OnAdCompletion", giver, "GiveCoins");
+        }
+
+        /// <summary>
+        /// The game-over screen's result picture: one sprite for each way a match ends, picked by
+        /// GameOverImageController (blank placeholders named after the result).
+        /// </summary>
+        static void ResultPicture(GameObject result)
+        {
+            var controller = result.GetComponent(FindType("Zalnorel.Backgammon.UI.GameOverImageController"));
+            foreach (var (field, sprite) in new[] { ("lost", "Lost"), ("victory", "Victory"), ("gammon", "Gammon"), ("backgammon", "Backgammon") })
+            {
+                Set(controller, field, Resources.Load<Sprite>("Sprites/GameOver/" + sprite));
+            }
         }
 
         static object FindObject(string typeName)
