@@ -100,6 +100,7 @@ namespace Backgammon.Host.Scenes
             Set(director, "dailyLoginBonusManager", bonus);
             DailyBonus(canvas, screens, bonus, director);
             FreeCoins(menu.gameObject);
+            PlayTutorial(canvas, screens, director);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -225,6 +226,24 @@ namespace Backgammon.Host.Scenes
             Wire(video, "onClick", ad, "ShowVideo");
             var giver = Add(Obj("CoinGiver", menu.transform), "Zalnorel.Backgammon.CoinGiver");
             Wire(ad, "OnAdCompletion", giver, "GiveCoins");
+        }
+
+        /// <summary>
+        /// The tutorial screen that follows the tutorial's match: a dialog with its title and
+        /// message, the skip button that closes the dialog and the tap button that closes the screen.
+        /// </summary>
+        static void PlayTutorial(GameObject canvas, Component screens, Component director)
+        {
+            var screen = Common.Screen(canvas, "Panel Tutorial", "Zalnorel.Backgammon.UI.TutorialScreen");
+            var dialog = Obj("Dialog", screen.transform);
+            Set(screen, "dialogPanel", dialog);
+            Set(screen, "windowTitleText", Common.Text(dialog, "Title", "Tutorial complete"));
+            Set(screen, "messageText", Common.Text(dialog, "Message", "You know the moves now. Pick a location to play your first match."));
+            Set(screen, "skipButton", Common.Button(dialog, "ButtonTutorialSkip", "Skip", null));
+            var tap = Common.Button(screen.gameObject, "ButtonTutorialTap", "Tap to continue", null);
+            Wire(tap, "onClick", screens, "Hide", "Panel Tutorial");
+            Set(screen, "tapButton", tap);
+            Wire(director, "OnPlayTutorialShow", screens, "Show", "Panel Tutorial");
         }
 
         /// <summary>
