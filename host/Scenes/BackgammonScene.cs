@@ -237,10 +237,12 @@ namespace Backgammon.Host.Scenes
             Common.Button(autoplayScreen.gameObject, "ButtonAutoplay", "Autoplay", () =>
             {
                 Call(screens, "Hide", "Panel Autoplay");
+                Call(screens, "Hide", "Panel Dice");
                 Call(autoplay, "ActivateAutoplay");
             });
             Common.Button(autoplayScreen.gameObject, "ButtonAutoplayNo", "No", () => Call(screens, "Hide", "Panel Autoplay"));
             Wire(autoplay, "OnAutoplayAvailable", screens, "Show", "Panel Autoplay");
+            AutoplayStop(canvas, screens, autoplay, white);
 
             var gameOver = Common.Screen(canvas, "Panel GameOver", "QuitScreen");
             var gameOverText = Common.Text(gameOver.gameObject, "Text", "Game over");
@@ -273,7 +275,6 @@ namespace Backgammon.Host.Scenes
             Wire(white, "OnRollInitiative", screens, "Show", "Panel Initiative");
             On(white, "OnStartTurn", () =>
             {
-                Call(autoplay, "CheckStopRequest");
                 Call(autoplay, "CheckAutoplayAvailable");
             });
             On(white, "OnCanInteract", () =>
@@ -404,6 +405,22 @@ namespace Backgammon.Host.Scenes
             duplicate.gameObject.SetActive(false);
             Set(die, "duplicate", duplicate);
             return die;
+        }
+
+        /// <summary>
+        /// The banner that the Autoplay button shows while autoplay plays white's turns, with the
+        /// button that asks it to stop. The request is checked before white's next turn starts, so
+        /// that turn is white's own again, from the roll on.
+        /// </summary>
+        static void AutoplayStop(GameObject canvas, Component screens, Component autoplay, Component white)
+        {
+            var panel = Common.Screen(canvas, "Panel AutoplayOn", "AnimatorScreen");
+            Common.Text(panel.gameObject, "Text", "Autoplay is playing your turns");
+            var stop = Common.Button(panel.gameObject, "ButtonStopAutoplay", "Stop", null);
+            Wire(stop, "onClick", autoplay, "RequestStopAutoplay");
+            Wire(stop, "onClick", screens, "Hide", "Panel AutoplayOn");
+            Wire(canvas.transform.Find("Panel Autoplay/ButtonAutoplay").GetComponent<Button>(), "onClick", screens, "Show", "Panel AutoplayOn");
+            Wire(white, "OnPreStartTurn", autoplay, "CheckStopRequest");
         }
 
         static Component DieObject(GameObject parent, string name)
