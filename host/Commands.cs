@@ -283,6 +283,8 @@ namespace Backgammon.Host
             {
                 var rolled = Get(current, "RolledDice") as IEnumerable;
                 if (rolled != null) line += "  dice: " + string.Join(" ", rolled.Cast<Component>().Select(d => Get(d, "Value")));
+                var used = Get(current, "UsedDice") as IEnumerable;
+                if (used != null && used.Cast<object>().Any()) line += "  used: " + string.Join(" ", used.Cast<Component>().Select(d => Get(d, "Value")));
             }
             var black = UnityEngine.Object.FindObjectsOfType(FindType("Zalnorel.Backgammon.Player")).Cast<Component>()
                 .FirstOrDefault(p => Get(p, "Color").ToString() == "BLACK");

@@ -110,6 +110,7 @@ namespace Backgammon.Host.Scenes
             var turnGo = Obj("TurnManager", root.transform);
             var turn = p.Turn = Add(turnGo, "Turn");
             Set(turn, "intervalBeforeTurnChange", 1.0f);
+            DieVisuals(new[] { dieA, dieB }, turn);
 
             // ---- Players ----
             var whiteGo = Obj("WhitePlayer", root.transform);
@@ -405,6 +406,36 @@ namespace Backgammon.Host.Scenes
             duplicate.gameObject.SetActive(false);
             Set(die, "duplicate", duplicate);
             return die;
+        }
+
+        /// <summary>
+        /// The look of each die and of its duplicate (DieVisual): the body and the dots of its faces,
+        /// the used-die material, the wild dice trail, the dust, the parent of the mastered effect,
+        /// and the turn it reads (placeholder materials named after their use).
+        /// </summary>
+        static void DieVisuals(Component[] dice, Component turn)
+        {
+            foreach (var main in dice)
+            {
+                foreach (var die in new[] { main, (Component)Get(main, "duplicate") })
+                {
+                    var visual = Add(die.gameObject, "Zalnorel.Backgammon.Locations.DieVisual");
+                    var body = Add<MeshRenderer>(Obj("Body", die.transform));
+                    body.sharedMaterial = Resources.Load<Material>("Materials/Die");
+                    Set(visual, "body", body);
+                    Set(visual, "usedDieMaterial", Resources.Load<Material>("Materials/DieUsed"));
+                    var dots = new List<MeshRenderer>();
+                    foreach (var face in (GameObject[])Get(die, "faces"))
+                    {
+                        dots.Add(Add<MeshRenderer>(face));
+                    }
+                    Set(visual, "dots", dots.ToArray());
+                    Set(visual, "wildEffects", new[] { Add<ParticleSystem>(Obj("WildTrail", die.transform)) });
+                    Set(visual, "dustFX", Add<ParticleSystem>(Obj("Dust", die.transform)));
+                    Set(visual, "dieVFXParent", Obj("VFX", die.transform));
+                    Set(visual, "turnManager", turn);
+                }
+            }
         }
 
         /// <summary>

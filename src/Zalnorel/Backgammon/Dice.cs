@@ -206,8 +206,8 @@ namespace Zalnorel.Backgammon
 					// Indices past the two real dice reuse their duplicates, so four saved values
 					// map onto dice 0, 1 and their copies.
 					var die = i < 2 ? dice[i] : dice[i - 2].Duplicate;
-					die.Roll(values[i], true);
 					die.gameObject.SetActive(true);
+					die.Roll(values[i], true);
 					if (used[i]) {
 						die.GetComponent<DieVisual>().SetAsUsed();
 						usedDice.Add(die);

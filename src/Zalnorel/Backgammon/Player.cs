@@ -135,6 +135,7 @@ namespace Zalnorel.Backgammon
             if (UsedDice == null)
             {
                 UsedDice = new List<Die>();
+                RolledDice = new List<Die>();
             }
 
             status = new PlayerMatchStatus();
