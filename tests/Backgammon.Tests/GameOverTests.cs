@@ -1,0 +1,40 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+
+namespace Backgammon.Tests
+{
+    /// <summary>The end of a match: the menu's game-over screen shows the result's picture.</summary>
+    public class GameOverTests
+    {
+        [Fact]
+        public void APlainWinShowsTheVictoryPicture()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                // A saved match: white's last four checkers on 19 with a 6-6 in hand; black has borne
+                // off 13, so bearing these off is a plain win.
+                var colors = new int[28];
+                var amounts = new int[28];
+                (colors[18], amounts[18]) = (1, 4);
+                (colors[5], amounts[5]) = (2, 2);
+                (colors[24], amounts[24]) = (1, 11);
+                (colors[25], amounts[25]) = (2, 13);
+                File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":1,\"dice\":[6,6,6,6],\"usedDice\":[],"
+                    + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
+                    + "\"locationId\":\"Location1\",\"lastAI\":1,\"doubleDice\":1,\"lastPlayerBet\":0}");
+
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon"
+                    && Object.FindObjectsOfType<Player>().Any(p => p.Color == Player.PlayerColor.WHITE && p.RolledDice.Count == 4), 60), "the double resumed as four dice");
+
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 120), "won, and back to the menu");
+                Assert.True(session.RunUntil(() => GameObject.Find("Result")?.GetComponent<UnityEngine.UI.Image>().sprite != null, 10), "a result picture");
+                session.Commands.Show();
+                Assert.Contains("Result: picture Victory", session.Output.ToString());
+            }
+        }
+    }
+}

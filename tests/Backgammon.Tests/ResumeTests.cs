@@ -1,0 +1,65 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+
+namespace Backgammon.Tests
+{
+    /// <summary>A match saved when the app quits and resumed on the next launch.</summary>
+    public class ResumeTests
+    {
+        [Fact]
+        public void QuitMidMatchAndRelaunchResumesTheSameBoardDiceAndCube()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 3))
+            {
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<Zalnorel.Backgammon.UI.LocationMenu>().Any(), 60));
+                session.RunUntil(() => false, 1);
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+
+                // Quit at white's first roll prompt: the match is saved and comes back at that prompt.
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.ActiveButton("ButtonRoll") != null, 120));
+                QuitAndRelaunch(session, () => HostSession.ActiveButton("ButtonRoll") != null);
+
+                // Double (black accepts), roll and play one die, then quit: the cube stays doubled, the
+                // other die is in hand again and the used one is marked used.
+                Assert.True(session.Commands.Press("ButtonDouble"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonRoll") != null, 10));
+                Assert.True(session.Commands.Press("ButtonRoll"));
+                Assert.True(session.RunUntil(() => White.RolledDice.Count == 2 && !Object.FindObjectOfType<Board>().Locked, 10));
+                MatchDriver.Act(session.Commands);
+                Assert.True(session.RunUntil(() => !Object.FindObjectOfType<Board>().Locked, 10));
+                Assert.Single(White.UsedDice);
+                Assert.Single(White.RolledDice);
+                QuitAndRelaunch(session, () => White.RolledDice.Count == 1);
+
+                Assert.Equal(2, Object.FindObjectOfType<DoublingCube>().doublingCubeValue);
+                var used = Assert.Single(White.UsedDice);
+                Assert.StartsWith("DieUsed", used.transform.Find("Body").GetComponent<MeshRenderer>().material.name);
+            }
+        }
+
+        /// <summary>Quits, relaunches on the same data folder, and finds the same turn, dice, cube and board.</summary>
+        static void QuitAndRelaunch(HostSession session, System.Func<bool> resumed)
+        {
+            string before = MatchLines(session);
+            Application.Quit();
+            Assert.True(File.Exists(Path.Combine(session.DataFolder, "Current.json")), "the match is saved");
+            session.Relaunch();
+            Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon" && resumed(), 60), "the match resumed");
+            session.RunUntil(() => false, 1);
+            Assert.Equal(before, MatchLines(session));
+        }
+
+        static Player White => Object.FindObjectsOfType<Player>().First(p => p.Color == Player.PlayerColor.WHITE);
+
+        static string MatchLines(HostSession session)
+        {
+            session.Output.GetStringBuilder().Clear();
+            session.Commands.Show();
+            return string.Join("\n", session.Output.ToString().Split('\n').Where(l => l.StartsWith("turn:") || l.StartsWith("board:")));
+        }
+    }
+}
