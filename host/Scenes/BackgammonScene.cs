@@ -360,6 +360,8 @@ namespace Backgammon.Host.Scenes
                 Clip(cubeAnimation, clip, 0.5f, false);
             }
 
+            PowerUps(root, screens, initiativeScreen, diceScreen, doUndo, board, dice, white, match);
+
             TutorialPart.Build(p, root);
 
             foreach (var player in new[] { white, black })
@@ -369,6 +371,94 @@ namespace Backgammon.Host.Scenes
 
             Last = p;
             root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The power-ups, each PowerUpListener wired to its effect when its power-up is used: wild
+        /// dice and double six on the dice screen, a roll of their own in place of the player's; the
+        /// reroll on the do/undo screen in place of undo, from the turn's first roll (not after a
+        /// power-up die) until a checker moves; double XP on the initiative screen, before the match
+        /// is played, beside the count of rerolls for it (GameStartPowerUpSupport hides the locked).
+        /// </summary>
+        static void PowerUps(GameObject root, Component screens, Component initiativeScreen, Component diceScreen, Component doUndo,
+            Component board, Component dice, Component white, Component match)
+        {
+            ScriptableObject Asset(string name) => Resources.Load<ScriptableObject>("Data/PowerUps/" + name);
+            var (wildDice, doubleSix, reroll, doubleXP) = (Asset("WildDice"), Asset("DoubleSix"), Asset("Reroll"), Asset("DoubleXP"));
+            var powerUps = Obj("PowerUps", root.transform);
+            Component Listener(ScriptableObject powerUp)
+            {
+                var listener = Add(Obj(powerUp.name + "Listener", powerUps.transform), "Zalnorel.Backgammon.PowerUps.PowerUpListener");
+                Set(listener, "powerUp", powerUp);
+                return listener;
+            }
+
+            var wildButton = PowerUpButton(Obj("ButtonWildDice", ((GameObject)Get(diceScreen, "powerUpA")).transform), wildDice);
+            var sixButton = PowerUpButton(Obj("ButtonDoubleSix", ((GameObject)Get(diceScreen, "powerUpB")).transform), doubleSix);
+            Wire(wildButton, "OnPowerUpAvailable", screens, "Hide", "Panel Dice");
+            Wire(sixButton, "OnPowerUpAvailable", screens, "Hide", "Panel Dice");
+            var wild = Listener(wildDice);
+            Wire(wild, "onPowerUpUsed", dice, "RollWildDice");
+            Wire(wild, "onPowerUpUsed", white, "WildDiceUsed");
+            Wire(wild, "onPowerUpUsed", white, "PowerUpDieUsed");
+            Wire(wild, "onPowerUpUsed", board, "usedWildDice", true);
+            var six = Listener(doubleSix);
+            Wire(six, "onPowerUpUsed", dice, "RollDoubleSix");
+            Wire(six, "onPowerUpUsed", white, "Double6Used");
+            Wire(six, "onPowerUpUsed", white, "PowerUpDieUsed");
+
+            var rerollGo = (GameObject)Get(doUndo, "reRollButton");
+            var undo = (GameObject)Get(doUndo, "undoButton");
+            var rerollButton = PowerUpButton(rerollGo, reroll);
+            Wire(rerollButton, "OnPowerUpAvailable", rerollGo, "SetActive", false);
+            var again = Listener(reroll);
+            Wire(again, "onPowerUpUsed", dice, "RerollDice");
+            Wire(again, "onPowerUpUsed", white, "PowerUpDieUsed");
+            // The turn's first roll offers the reroll in undo's place; a checker's move takes it
+            // away, and a roll without moves closes the screen before the turn passes.
+            Wire(white, "OnTurnFirstDiceRoll", doUndo.transform.Find("ButtonDone").gameObject, "SetActive", false);
+            Wire(white, "OnTurnFirstDiceRoll", undo, "SetActive", false);
+            Wire(white, "OnTurnFirstDiceRoll", rerollGo, "SetActive", true);
+            Wire(white, "OnTurnFirstDiceRoll", screens, "Show", "Panel DoUndo");
+            Wire(white, "OnFirstMoveExecutedInTurn", undo, "SetActive", true);
+            Wire(board, "OnLocked", rerollGo, "SetActive", false);
+            Wire(white, "OnOutOfMoves", screens, "Hide", "Panel DoUndo");
+
+            var start = Obj("GameStartPowerUps", initiativeScreen.transform);
+            var support = Add(start, "GameStartPowerUpSupport");
+            var title = Common.Text(start, "Title", "Power-ups for this match");
+            var xpButton = PowerUpButton(Obj("ButtonDoubleXP", start.transform), doubleXP);
+            Wire(xpButton, "OnPowerUpAvailable", xpButton.gameObject, "SetActive", false);
+            Wire(Listener(doubleXP), "onPowerUpUsed", match, "ActivateDoubleXP");
+            var rerolls = Common.Text(start, "Rerolls", "");
+            var rerollCount = Add(rerolls.gameObject, "Zalnorel.Backgammon.PowerUps.PowerUpCountDisplay");
+            Set(rerollCount, "powerUp", reroll);
+            Set(rerollCount, "countTextField", rerolls);
+            Wire(support, "OnDoubleXPLocked", xpButton.gameObject, "SetActive", false);
+            Wire(support, "OnReRollLocked", rerolls.gameObject, "SetActive", false);
+            Wire(support, "OnBothPowerUpsLocked", title.gameObject, "SetActive", false);
+
+            var manager = Add(powerUps, "Zalnorel.Backgammon.PowerUps.PowerUpManager");
+            Set(manager, "buttons", new[] { wildButton, sixButton, rerollButton, xpButton });
+        }
+
+        /// <summary>
+        /// A power-up's button: its icon, and the name and count that PowerUpButton fills in; a tap
+        /// uses the power-up.
+        /// </summary>
+        static Component PowerUpButton(GameObject go, ScriptableObject powerUp)
+        {
+            Add<Image>(go).sprite = (Sprite)Get(powerUp, "image");
+            var button = Add<Button>(go);
+            var name = Common.Text(go, "Name", "");
+            var countGo = Obj("Count", go.transform);
+            Add<RectTransform>(countGo);
+            var powerUpButton = Add(go, "Zalnorel.Backgammon.PowerUps.PowerUpButton");
+            Set(powerUpButton, "powerUp", powerUp);
+            Set(powerUpButton, "nameTextField", name);
+            Set(powerUpButton, "countTextField", Add<TMPro.TextMeshProUGUI>(countGo));
+            Wire(button, "onClick", powerUpButton, "OnClick");
+            return powerUpButton;
         }
 
         /// <summary>
