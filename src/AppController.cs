@@ -87,6 +87,12 @@ public class AppController : MonoBehaviour {
 		sharedController = this;
 		DontDestroyOnLoad(this);
 
+		// The title that the debug console switched to (SwitchToTitle stores it and quits) is the
+		// title of every start after that; debug mode below depends on it.
+		if (LocalUserSettings.lastPlayFabTitleId != null)
+		{
+			PlayFabSettings.TitleId = LocalUserSettings.lastPlayFabTitleId;
+		}
 		DebugListener.Start();
         GameAnalytics.Initialize();
         StoreManager.Load();

@@ -20,7 +20,7 @@ public static class PlayFabManager
     private const string DefaultCatalog = "Main";
     private const string RealMoneyCurrency = "RM";
     private const string OfferItemClass = "Offer";
-    private const string DevTitleId = "BGDEV";
+    private const string DevTitleId = "YOUR_DEV_TITLE_ID";
     private const string JoinedABTestsKey = "joinedABTests";
     private const string SessionCountKey = "pfm:sessionCount";
     private const string LastSessionKey = "pfm:lastSession";
