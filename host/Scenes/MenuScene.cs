@@ -101,6 +101,7 @@ namespace Backgammon.Host.Scenes
             DailyBonus(canvas, screens, bonus, director);
             FreeCoins(menu.gameObject);
             PlayTutorial(canvas, screens, director);
+            DebugConsoleButton(canvas);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -257,6 +258,18 @@ namespace Backgammon.Host.Scenes
             {
                 Set(controller, field, Resources.Load<Sprite>("Sprites/GameOver/" + sprite));
             }
+        }
+
+        /// <summary>
+        /// The button that opens the debug console (Prefabs/Dialogs/DebugConsole); DebugController
+        /// shows it only on the dev title.
+        /// </summary>
+        static void DebugConsoleButton(GameObject canvas)
+        {
+            var button = Common.Button(canvas, "ButtonDebugConsole", "Debug", null);
+            Wire(button, "onClick", Add(button.gameObject, "DebugConsoleButton"), "OpenConsole");
+            var controller = Add(Obj("DebugController", canvas.transform), "DebugController");
+            Set(controller, "debugButton", button.gameObject);
         }
 
         static object FindObject(string typeName)
