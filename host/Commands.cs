@@ -50,6 +50,9 @@ namespace Backgammon.Host
                     case "tap":
                         Tap(arg);
                         break;
+                    case "type":
+                        TypeInto(arg);
+                        break;
                     case "wait":
                         Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
                         return !Engine.QuitRequested;
@@ -60,7 +63,7 @@ namespace Backgammon.Host
                         Moves();
                         return true;
                     case "help":
-                        output.WriteLine("commands: press NAME | tap POINT (1-24, bar, off) | wait SECONDS | show | moves | quit");
+                        output.WriteLine("commands: press NAME | tap POINT (1-24, bar, off) | type FIELD TEXT | wait SECONDS | show | moves | quit");
                         return true;
                     default:
                         output.WriteLine("unknown command: " + verb + " (try help)");
@@ -138,6 +141,26 @@ namespace Backgammon.Host
         {
             var label = b.GetComponentInChildren<TMP_Text>();
             return label != null ? label.text : null;
+        }
+
+        /// <summary>
+        /// "NAME TEXT": types into the active input field of that name, as the keyboard would fill
+        /// its "Text" label.
+        /// </summary>
+        public bool TypeInto(string arg)
+        {
+            int space = arg.IndexOf(' ');
+            string name = space < 0 ? arg : arg.Substring(0, space);
+            var field = UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.gameObject.name == "Text"
+                && t.transform.parent != null && t.transform.parent.name == name && t.gameObject.activeInHierarchy);
+            if (field == null)
+            {
+                output.WriteLine("no input field '" + name + "'");
+                return false;
+            }
+            field.text = space < 0 ? "" : arg.Substring(space + 1);
+            output.WriteLine("typed into " + name);
+            return true;
         }
 
         // ---------------------------------------------------------------- tap
