@@ -325,6 +325,7 @@ namespace Backgammon.Host.Scenes
             var startupGo = Obj("StartupManager", root.transform);
             var startup = p.StartupManager = Add(startupGo, "StartupManager");
             var trayAnimation = Add<Animation>(trayGo);
+            trayAnimation.playAutomatically = false; // StartupManager.Start plays it
             Clip(trayAnimation, "Anim_Tray_Open", 1.0f, true, (0f, "StartOpenAnimation"), (1.0f, "OnOpeningAnimationFinished"));
             var tray = Add(trayGo, "Tray");
             Set(tray, "startupManager", startup);
