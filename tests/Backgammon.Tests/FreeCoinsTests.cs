@@ -39,19 +39,22 @@ namespace Backgammon.Tests
             {
                 session.Start();
                 RunToMenu(session);
-                Assert.Equal("Collect $100", HostSession.ActiveButton("ButtonFreeCoins").GetComponentInChildren<TMP_Text>().text);
+                // The drip's amount comes from the player's A/B cohort's catalog item.
+                int amount = (int)CurrencyDripManager.SoftCurrencyAmount;
+                Assert.True(amount > 0);
+                Assert.Equal("Collect $" + amount, HostSession.ActiveButton("ButtonFreeCoins").GetComponentInChildren<TMP_Text>().text);
                 int before = Account().VirtualCurrency["CO"];
 
                 Assert.True(session.Commands.Press("ButtonFreeCoins"));
-                Assert.True(session.RunUntil(() => CoinsShown() == (before + 100).ToString(), 10), "the coins shown after a collect");
-                Assert.Equal(before + 100, Account().VirtualCurrency["CO"]);
+                Assert.True(session.RunUntil(() => CoinsShown() == (before + amount).ToString(), 10), "the coins shown after a collect");
+                Assert.Equal(before + amount, Account().VirtualCurrency["CO"]);
                 Assert.Equal(CurrencyDripManager.State.AvailableCVA, CurrencyDripManager.CurrentState);
 
                 // A second press while the timer runs is refused.
                 Assert.True(session.Commands.Press("ButtonFreeCoins"));
                 session.RunUntil(() => false, 2);
-                Assert.Equal(before + 100, Account().VirtualCurrency["CO"]);
-                Assert.Equal((before + 100).ToString(), CoinsShown());
+                Assert.Equal(before + amount, Account().VirtualCurrency["CO"]);
+                Assert.Equal((before + amount).ToString(), CoinsShown());
 
                 // The timer runs out (the account's drip comes due): the next press collects again.
                 var state = PlayFabServer.LoadState();
@@ -59,8 +62,8 @@ namespace Backgammon.Tests
                 drip.CustomData["availableDate"] = System.DateTime.UtcNow.AddMinutes(-1).ToString("o");
                 PlayFabServer.SaveState(state);
                 Assert.True(session.Commands.Press("ButtonFreeCoins"));
-                Assert.True(session.RunUntil(() => CoinsShown() == (before + 200).ToString(), 10), "the coins shown after the timer ran out");
-                Assert.Equal(before + 200, Account().VirtualCurrency["CO"]);
+                Assert.True(session.RunUntil(() => CoinsShown() == (before + 2 * amount).ToString(), 10), "the coins shown after the timer ran out");
+                Assert.Equal(before + 2 * amount, Account().VirtualCurrency["CO"]);
             }
         }
 
