@@ -94,6 +94,8 @@ namespace UnityEngine
                 return p;
             }
         }
+        /// <summary>The build's StreamingAssets folder (src/StreamingAssets, copied to the output): asset bundles.</summary>
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string temporaryCachePath
         {
             get { var p = Path.Combine(persistentDataPath, "cache"); Directory.CreateDirectory(p); return p; }

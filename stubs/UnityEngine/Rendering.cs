@@ -1,9 +1,11 @@
 // Stand-in for UnityEngine's assets and renderers: Sprite, Texture/Texture2D, Material, Shader,
-// Font, AudioClip, TextAsset, AssetBundle (none ship here), Renderer/MeshRenderer/SpriteRenderer,
+// Font, AudioClip, TextAsset, AssetBundle (a folder of prefab views), Renderer/MeshRenderer/SpriteRenderer,
 // ParticleSystem, Canvas, CanvasGroup, AudioSource. No art ships and nothing is drawn: these keep
 // their state (colours, sprites, order, playing flags) so the game's code and the host can read it.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -89,12 +91,37 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    /// <summary>No asset bundles ship here: none is ever loaded, so these only answer empty.</summary>
+    /// <summary>
+    /// A bundle is a folder of prefab views in the Resources format (see Resources.cs). Its asset
+    /// names are the files' paths inside the folder, in lower case and without ".json"
+    /// ("specialofferdialog.prefab"); LoadAsset takes such a name and loads the file as Resources does.
+    /// </summary>
     public class AssetBundle : Object
     {
-        public string[] GetAllAssetNames() => new string[0];
+        string m_Folder;
+
+        /// <summary>The bundle in the folder at this path; null (with an error) when there is none.</summary>
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!Directory.Exists(path))
+            {
+                Debug.LogError("AssetBundle: no bundle at " + path);
+                return null;
+            }
+            return new AssetBundle { m_Folder = path, name = Path.GetFileName(path) };
+        }
+
+        string[] Files() => Directory.GetFiles(m_Folder, "*.json", SearchOption.AllDirectories);
+        string AssetName(string file) => Path.ChangeExtension(Path.GetRelativePath(m_Folder, file), null).Replace('\\', '/').ToLowerInvariant();
+
+        public string[] GetAllAssetNames() => Files().Select(AssetName).ToArray();
         public string[] GetAllScenePaths() => new string[0];
-        public T LoadAsset<T>(string name) where T : Object => null;
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            string file = Files().FirstOrDefault(f => AssetName(f) == name.ToLowerInvariant());
+            return file == null ? null : Resources.LoadPrefabFile(file) as T;
+        }
     }
 
     public class Renderer : Component
