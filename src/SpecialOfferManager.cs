@@ -325,6 +325,12 @@ public class SpecialOfferManager : MonoBehaviour {
     {
         AssetBundle assetBundle = null;
 
+        if (!cachedAssetBundles.TryGetValue(assetBundleKey, out assetBundle))
+        {
+            assetBundle = AssetBundle.LoadFromFile(System.IO.Path.Combine(Application.streamingAssetsPath, assetBundleKey));
+            cachedAssetBundles[assetBundleKey] = assetBundle;
+        }
+
         return assetBundle;
     }
 
