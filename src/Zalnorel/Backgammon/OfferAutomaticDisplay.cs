@@ -46,9 +46,7 @@ namespace Zalnorel.Backgammon
             {
                 if (CanDisplay())
                 {
-                    // Showing here does not add the id to the set; only the path through ShowStore
-                    // does.
-                    onShow.Invoke();
+                    ShowStore();
                 }
                 else
                 {
@@ -76,9 +74,9 @@ namespace Zalnorel.Backgammon
             if (showingEndGame)
                 return false;
 
-            // Returns false when the store is already initialized, so display waits for the
-            // purchaser event.
-            if (store.IsInitialized)
+            // Returns false until the store is initialized, so display waits for the purchaser
+            // event.
+            if (!store.IsInitialized)
                 return false;
 
             return true;
