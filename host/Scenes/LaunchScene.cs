@@ -56,7 +56,8 @@ namespace Backgammon.Host.Scenes
             Set(leveling, "multiplierA", 1);
             Set(leveling, "multiplierB", 2);
             var dailyGoals = Add(Manager("DailyGoalsManager"), "Zalnorel.Backgammon.DailyGoalsManager");
-            Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
+            var catalog = Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
+            Set(catalog, "storeConfigData", Resources.Load<ScriptableObject>("Data/StoreConfig"));
             Add(Manager("AudioManager"), "Zalnorel.Backgammon.Audio.AudioManager");
             Add(Manager("LoginManager"), "Zalnorel.Backgammon.LoginManager");
             Add(Manager("SceneOverlord"), "SceneOverlord");
