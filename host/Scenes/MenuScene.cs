@@ -102,6 +102,8 @@ namespace Backgammon.Host.Scenes
             FreeCoins(menu.gameObject);
             PlayTutorial(canvas, screens, director);
             DebugConsoleButton(canvas);
+            var checkout = Store(canvas, screens, menu);
+            Offers(menu, checkout);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -270,6 +272,105 @@ namespace Backgammon.Host.Scenes
             Wire(button, "onClick", Add(button.gameObject, "DebugConsoleButton"), "OpenConsole");
             var controller = Add(Obj("DebugController", canvas.transform), "DebugController");
             Set(controller, "debugButton", button.gameObject);
+        }
+
+        /// <summary>
+        /// The in-app store and the menu's button to it: the power-ups and, expanded, the coin packs,
+        /// whose displays make a panel from their template per product; the bundles laid out in the
+        /// screen; the checkout with its loading mark and the popups it opens when a purchase
+        /// succeeds, is the first one paid, or fails (short of coins, the coin packs show).
+        /// </summary>
+        static Component Store(GameObject canvas, Component screens, Component menu)
+        {
+            Wire(Common.Button(menu.gameObject, "ButtonStore", "Store", null), "onClick", screens, "Show", "Panel Store");
+            var store = Common.Screen(canvas, "Panel Store", "Zalnorel.Backgammon.UI.InAppScreen");
+            Common.Text(store.gameObject, "Title", "Store");
+            var checkout = Add(store.gameObject, "StoreCheckout");
+            var loading = Common.Text(store.gameObject, "Loading", "Please wait...").gameObject;
+            loading.SetActive(false);
+            Set(checkout, "buyLoading", loading);
+            Set(checkout, "buyLoading_PowerUp", loading);
+
+            Component Display(string name, string type, string storeType, string panel)
+            {
+                var display = Add(Obj(name, store.transform), "Zalnorel.Backgammon.Store." + type);
+                Set(display, "storeType", storeType);
+                Set(display, "conteiner", Obj("Content", display.transform).transform);
+                Set(display, "checkout", checkout);
+                Set(display, "panelToDisplay", Resources.Load<GameObject>("Prefabs/Store/" + panel));
+                return display;
+            }
+            var expandable = Add(store.gameObject, "ExpandableStoreController");
+            var powerUps = Display("PowerUps", "StoreDisplay", "PowerUps", "PowerUpPanel");
+            var coins = Display("Coins", "StoreDisplay", "Coins", "CoinsPanel");
+            coins.gameObject.SetActive(false);
+            Set(expandable, "normalStore", powerUps);
+            Set(expandable, "normalStoreObject", powerUps.gameObject);
+            Set(expandable, "expandedStore", coins);
+            Set(expandable, "expandedStoreObject", coins.gameObject);
+            Wire(Common.Button(powerUps.gameObject, "ButtonStoreCoins", "Coins", null), "onClick", expandable, "ExpandStore");
+            Wire(Common.Button(coins.gameObject, "ButtonStorePowerUps", "Power-ups", null), "onClick", expandable, "RetractStore");
+            Wire(checkout, "onNotEnoughCoins", expandable, "ExpandStore");
+            var bundles = Display("Bundles", "StaticStoreDisplay", "Bundles", "BundlePanel");
+            for (int i = 0; i < 2; i++)
+            {
+                Object.Instantiate((GameObject)Get(bundles, "panelToDisplay"), (Transform)Get(bundles, "conteiner"));
+            }
+            Wire(Common.Button(store.gameObject, "ButtonStoreClose", "Close", null), "onClick", screens, "Hide", "Panel Store");
+
+            var success = Common.Screen(canvas, "Panel PurchaseSuccess", "AnimatorScreen");
+            Common.Text(success.gameObject, "Text", "Thank you for your purchase!");
+            var popup = Add(success.gameObject, "SuccessPopupSupport");
+            Set(popup, "imageRef", Add<Image>(Obj("Item", success.transform)));
+            Set(popup, "screenManager", screens);
+            var ok = Common.Button(success.gameObject, "ButtonPurchaseSuccessOk", "OK", null);
+            Wire(ok, "onClick", popup, "Collect");
+            Wire(ok, "onClick", popup, "CheckIfHide");
+            Set(checkout, "successPopupSupport", popup);
+            Wire(checkout, "onPurchaseComplete", screens, "Show", "Panel PurchaseSuccess");
+
+            var first = Common.Screen(canvas, "Panel FirstPurchase", "AnimatorScreen");
+            Common.Text(first.gameObject, "Text", "Thank you for your first purchase!");
+            Set(checkout, "firstPurchasePopup", Add(first.gameObject, "FirstPurchaseGift"));
+            Wire(Common.Button(first.gameObject, "ButtonFirstPurchaseOk", "OK", null), "onClick", screens, "Hide", "Panel FirstPurchase");
+            Wire(checkout, "onFirstPurchaseComplete", screens, "Show", "Panel FirstPurchase");
+
+            var failed = Common.Screen(canvas, "Panel PurchaseFailed", "AnimatorScreen");
+            Common.Text(failed.gameObject, "Text", "The purchase did not go through.");
+            Wire(Common.Button(failed.gameObject, "ButtonPurchaseFailedOk", "OK", null), "onClick", screens, "Hide", "Panel PurchaseFailed");
+            Wire(checkout, "onFailToPurchase", screens, "Show", "Panel PurchaseFailed");
+            return checkout;
+        }
+
+        /// <summary>
+        /// The special offers: the side panel's offer button, which OfferBanner shows while the
+        /// player holds the new-player offer, with its time left. A tap opens the offer's dialog
+        /// (SpecialOfferManager, from the side banner), which OfferAutomaticDisplay also opens once a
+        /// session when the menu shows and the store is ready.
+        /// </summary>
+        static void Offers(Component menu, Component checkout)
+        {
+            var offers = FindType("SpecialOfferManager");
+            var trigger = FindType("SpecialOfferTrigger");
+            UnityEngine.Events.UnityAction Show(string name) => () =>
+                offers.GetMethod("Show", new[] { trigger, typeof(System.Action) }).Invoke(null, new[] { System.Enum.Parse(trigger, name), null });
+
+            var banner = Add(Obj("OfferBanner", menu.transform), "Zalnorel.Backgammon.OfferBanner");
+            var side = Obj("SidePanel", banner.transform);
+            var button = Common.Button(side, "ButtonOffer", "Special offer", Show("Skyscraper"));
+            button.gameObject.SetActive(false);
+            var timer = Obj("TimeLeft", button.transform);
+            Add<TMPro.TextMeshProUGUI>(timer);
+            Add(timer, "Zalnorel.Backgammon.UI.DailyPromotionsTimer");
+            var crossPromotion = Obj("CrossPromotionBanners", side.transform);
+            crossPromotion.SetActive(false);
+            Set(banner, "offerButton", button.gameObject);
+            Set(banner, "crossPromotionBanners", crossPromotion);
+            Set(banner, "SidePanel", side);
+
+            var automatic = Add(Obj("OfferAutomaticDisplay", menu.transform), "Zalnorel.Backgammon.OfferAutomaticDisplay");
+            Set(automatic, "store", checkout);
+            On(automatic, "onShow", Show("FirstGrant"));
         }
 
         static object FindObject(string typeName)
