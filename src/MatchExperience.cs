@@ -121,7 +121,7 @@ public class MatchExperience : MonoBehaviour
     void CheckAdditionalDailyGoals(PlayerMatchStatus whitePlayerStatus)
     {
         DailyGoalsManager.Instance.CompleteDailyGoalTask(GoalType.hit, whitePlayerStatus.blotHit);
-        DailyGoalsManager.Instance.CompleteDailyGoalTask(GoalType.block, whitePlayerStatus.movesBlocked);
+        DailyGoalsManager.Instance.CompleteDailyGoalTask(GoalType.block, blackPlayer.MatchStatus().movesBlocked);
     }
 
     void CalcTotalXP(float initialValue)

@@ -285,10 +285,13 @@ namespace Zalnorel.Backgammon
             }
 
             // Only white earns the 'lucky' daily goal, and only when four dice were rolled.
+            // The roll goals count the two dice thrown, not the duplicates that doubles add.
             if (this.color == PlayerColor.WHITE)
             {
                 if (RolledDice.Count == 4)
                     DailyGoalsManager.Instance.CompleteDailyGoalTask(GoalType.lucky, 1);
+                for (int i = 0; i < 2 && i < RolledDice.Count; i++)
+                    DailyGoalsManager.Instance.CheckRollDailyGoal(RolledDice[i].Value);
             }
 
             brain.DiceRolled();

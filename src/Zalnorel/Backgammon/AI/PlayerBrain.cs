@@ -41,27 +41,14 @@ namespace Zalnorel.Backgammon.AI {
 
         public virtual void RollDice() {
             dice.RollDice();
-
-            // Daily roll goals only count rolls by the white player.
-            if (player.Color == Player.PlayerColor.WHITE) {
-                foreach (var rolledDie in dice.RolledDice) {
-                    DailyGoalsManager.Instance.CheckRollDailyGoal(rolledDie.Value);
-                }
-            }
         }
 
         /// <summary>
-        /// Forced values pass straight to the dice, and daily goals still check the result.
+        /// Forced values pass straight to the dice.
         /// </summary>
         public virtual void RollDice(int[] forcedValues, bool allowDoubles)
         {
             dice.RollDice(forcedValues, allowDoubles);
-            
-            if (player.Color == Player.PlayerColor.WHITE) {
-                foreach (var rolledDie in dice.RolledDice) {
-                    DailyGoalsManager.Instance.CheckRollDailyGoal(rolledDie.Value);
-                }
-            }
         }
 
         public virtual void DiceRolled() {
