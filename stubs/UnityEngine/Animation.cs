@@ -7,6 +7,7 @@
 //   var clip = new AnimationClip { name = "Anim_In", length = 0.5f };
 //   clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "OnShown" });
 //   animation.AddClip(clip, clip.name);  animation.clip = clip;      // legacy Animation
+// A prefab view lists an Animation's clips as "clips": [{"$ref":"Animations/..."}] (see Resources.cs).
 //
 //   var ctrl = new RuntimeAnimatorController { name = "Tutorial" };   // an asset, shared by copies
 //   ctrl.AddState("Idle", 0f);                       // first state added is the default one
@@ -113,6 +114,13 @@ namespace UnityEngine
             int i = m_Names.IndexOf(clipName);
             if (i >= 0) { m_Names.RemoveAt(i); m_Clips.RemoveAt(i); }
             m_States.RemoveAll(s => s.name == clipName);
+        }
+        /// <summary>The clips it holds, each under its name (Unity's serialized clip list, as prefab
+        /// views set it); the default clip stays as it is.</summary>
+        public AnimationClip[] clips
+        {
+            get => m_Clips.ToArray();
+            set { var keep = clip; foreach (var c in value ?? new AnimationClip[0]) AddClip(c, c.name); clip = keep; }
         }
         public AnimationClip GetClip(string clipName) { int i = m_Names.IndexOf(clipName); return i >= 0 ? m_Clips[i] : null; }
         public AnimationState this[string stateName]
