@@ -249,6 +249,16 @@ namespace Backgammon.Host
                 }
             }
 
+            // The in-match "goal completed" popup lives outside the screen managers too.
+            var goalFeedback = FindType("DailyGoalCompletedFeedback");
+            foreach (Component feedback in goalFeedback == null ? new UnityEngine.Object[0] : UnityEngine.Object.FindObjectsOfType(goalFeedback))
+            {
+                var panel = Get(feedback, "panel") as GameObject;
+                if (panel == null || !panel.activeInHierarchy) continue;
+                output.WriteLine("popup: " + panel.name);
+                PrintContents(panel, "  ");
+            }
+
             var loose = ActiveButtons().Where(b => !shownScreens.Any(s => b.transform.IsChildOf(s.transform))
                 && (alertType == null || b.GetComponentInParent(alertType) == null)).ToList();
             if (loose.Count > 0)

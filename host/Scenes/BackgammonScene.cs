@@ -363,6 +363,7 @@ namespace Backgammon.Host.Scenes
 
             PowerUps(root, screens, initiativeScreen, diceScreen, doUndo, board, dice, white, match);
 
+            GoalCompleted(canvas);
             TutorialPart.Build(p, root);
 
             foreach (var player in new[] { white, black })
@@ -372,6 +373,17 @@ namespace Backgammon.Host.Scenes
 
             Last = p;
             root.SetActive(true);
+        }
+
+        /// <summary>The popup that tells of each daily goal completed during the match.</summary>
+        static void GoalCompleted(GameObject canvas)
+        {
+            var feedback = Add(Obj("DailyGoalCompletedFeedback", canvas.transform), "DailyGoalCompletedFeedback");
+            var panel = Obj("Panel GoalCompleted", feedback.transform);
+            panel.SetActive(false);
+            Common.Text(panel, "Title", "Daily goal completed!");
+            Set(feedback, "description", Common.Text(panel, "Description", ""));
+            Set(feedback, "panel", panel);
         }
 
         /// <summary>

@@ -58,6 +58,8 @@ namespace Backgammon.Host.Scenes
             var dailyGoals = Add(Manager("DailyGoalsManager"), "Zalnorel.Backgammon.DailyGoalsManager");
             var catalog = Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
             Set(catalog, "storeConfigData", Resources.Load<ScriptableObject>("Data/StoreConfig"));
+            Set(dailyGoals, "timeToHidePrizePopup", 3f);
+            Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
             Add(Manager("AudioManager"), "Zalnorel.Backgammon.Audio.AudioManager");
             Add(Manager("LoginManager"), "Zalnorel.Backgammon.LoginManager");
             Add(Manager("SceneOverlord"), "SceneOverlord");

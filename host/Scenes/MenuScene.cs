@@ -104,6 +104,9 @@ namespace Backgammon.Host.Scenes
             DebugConsoleButton(canvas);
             var checkout = Store(canvas, screens, menu);
             Offers(menu, checkout);
+            DailyGoals(canvas, screens, menu, director);
+            PrizeBox(canvas, screens, director);
+            LocationScroll(menu, director);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -371,6 +374,134 @@ namespace Backgammon.Host.Scenes
             var automatic = Add(Obj("OfferAutomaticDisplay", menu.transform), "Zalnorel.Backgammon.OfferAutomaticDisplay");
             Set(automatic, "store", checkout);
             On(automatic, "onShow", Show("FirstGrant"));
+        }
+
+        /// <summary>
+        /// The daily goals: the menu's button to their screen, the three goals with their progress
+        /// and share of the prize bar, the bar's prize box to open once it is full, the prize shown
+        /// once granted, and the time left until the next goals.
+        /// </summary>
+        static void DailyGoals(GameObject canvas, Component screens, Component menu, Component director)
+        {
+            var open = Common.Button(menu.gameObject, "ButtonDailyGoals", "Daily goals", null);
+            Wire(open, "onClick", screens, "Show", "Panel DailyGoals");
+
+            var panel = Common.Screen(canvas, "Panel DailyGoals", "AnimatorScreen");
+            Common.Text(panel.gameObject, "Title", "Daily goals");
+            var group = Add<CanvasGroup>(panel.gameObject);
+            var visual = Add(panel.gameObject, "DailyGoalsVisual");
+            var sliders = new List<Slider>();
+            var descriptions = new List<TMPro.TextMeshProUGUI>();
+            var percentages = new List<TMPro.TextMeshProUGUI>();
+            var amounts = new List<TMPro.TextMeshProUGUI>();
+            var gathered = new List<GameObject>();
+            var completed = new List<GameObject>();
+            var animations = new List<Animation>();
+            for (int i = 1; i <= 3; i++)
+            {
+                var goal = Obj("Goal" + i, panel.transform);
+                descriptions.Add(Common.Text(goal, "Description", ""));
+                amounts.Add(Common.Text(goal, "Amount", ""));
+                percentages.Add(Common.Text(goal, "Share", ""));
+                sliders.Add(Add<Slider>(Obj("Slider", goal.transform)));
+                completed.Add(Common.Text(goal, "Completed", "Completed!").gameObject);
+                gathered.Add(Common.Text(goal, "Gathered", "Added to the prize bar").gameObject);
+                var animation = Add<Animation>(goal);
+                Clip(animation, "Anim_Goal_Refill", 0.5f, false);
+                animations.Add(animation);
+            }
+            Set(visual, "goalSliders", sliders);
+            Set(visual, "goalDescriptions", descriptions);
+            Set(visual, "goalPercentages", percentages);
+            Set(visual, "goalAmounts", amounts);
+            Set(visual, "goalGatheredFeedbacks", gathered);
+            Set(visual, "goalCompletedFeedbacks", completed);
+            Set(visual, "goalAnimations", animations);
+            Set(visual, "refillGoalAnimName", "Anim_Goal_Refill");
+
+            var bar = Obj("PrizeBar", panel.transform);
+            Set(visual, "prizeBoxSlider", Add<Slider>(bar));
+            Set(visual, "prizeBoxPercentage", Common.Text(bar, "Percentage", ""));
+            var box = Common.Button(panel.gameObject, "ButtonPrizeBox", "Open the prize box", null);
+            Wire(box, "onClick", box.gameObject, "SetActive", false);
+            Wire(box, "onClick", visual, "RequestOpenPrizeBox");
+            Set(visual, "prizeBoxButton", box.gameObject);
+
+            // The prize popup: what the box held, filled once the prize is granted.
+            var popup = Obj("PrizePopup", panel.transform);
+            popup.SetActive(false);
+            var prizes = Add(panel.gameObject, "GenericPrizePopup");
+            Set(prizes, "prizeBoxItemContainer", Obj("Items", popup.transform));
+            Set(prizes, "prizeBoxItemPrefab", Resources.Load<GameObject>("Prefabs/PrizeBoxItem"));
+            Set(visual, "prizePopup", prizes);
+            Wire(visual, "OnPrizePopupStart", popup, "SetActive", true);
+            Wire(visual, "OnPrizePopupEnd", popup, "SetActive", false);
+
+            var loading = Common.Text(panel.gameObject, "Loading", "Loading...").gameObject;
+            loading.SetActive(false);
+            Wire(visual, "OnLoadingActivated", loading, "SetActive", true);
+            Wire(visual, "OnLoadingDeactivated", loading, "SetActive", false);
+            Wire(visual, "OnInteractionBlocked", group, "interactable", false);
+            Wire(visual, "OnInteractionUnblocked", group, "interactable", true);
+            Wire(visual, "OnShowXPFill", director, "AddExperienceToPlayerFromItem");
+            Wire(visual, "OnFreeXPUnlocks", director, "BootstrapUnlocksPostXPItemGained", false);
+
+            // The time left until new goals, or why none come yet.
+            var timerGo = Obj("Timer", panel.transform);
+            Add<TMPro.TextMeshProUGUI>(timerGo);
+            var timer = Add(timerGo, "Zalnorel.Backgammon.UI.DailyGoalsTimer");
+            Set(timer, "normalPrefixTextObj", Common.Text(panel.gameObject, "NextGoals", "New goals in").gameObject);
+            Set(timer, "timerStateAlternateText", Common.Text(panel.gameObject, "TimerState", ""));
+
+            var close = Common.Button(panel.gameObject, "ButtonDailyGoalsClose", "Close", null);
+            Wire(close, "onClick", screens, "Hide", "Panel DailyGoals");
+            Wire(close, "onClick", visual, "CheckXPFillUnlocks");
+        }
+
+        /// <summary>
+        /// The level-up prize box of the end-of-match flow: filled when the server grants a level's
+        /// prize, shown at its step of the flow, and closed by its button, which hands the flow on.
+        /// </summary>
+        static void PrizeBox(GameObject canvas, Component screens, Component director)
+        {
+            var panel = Common.Screen(canvas, "Panel PrizeBox", "AnimatorScreen");
+            Common.Text(panel.gameObject, "Title", "Level up! Your prize:");
+            var box = Add(panel.gameObject, "PrizeBoxScreen");
+            Set(box, "levelingScreenDirector", director);
+            foreach (var (field, asset) in new[] { ("wildDice", "WildDice"), ("doubleSix", "DoubleSix"), ("reroll", "Reroll"), ("doubleXP", "DoubleXP") })
+            {
+                var powerUp = Resources.Load<ScriptableObject>("Data/PowerUps/" + asset);
+                Set(box, field, powerUp);
+                var unlocked = Common.Text(panel.gameObject, "Unlocked" + asset, Get(powerUp, "description") + " unlocked!").gameObject;
+                unlocked.SetActive(false);
+                Set(box, field + "UnlockPanel", unlocked);
+            }
+            var prizeName = Common.Text(panel.gameObject, "PowerUp", "");
+            var localized = Add(prizeName.gameObject, "LocalizedText");
+            Set(localized, "textMesh", prizeName);
+            Set(box, "prize1Name", localized);
+            Set(box, "prize1Amount", Common.Text(panel.gameObject, "PowerUpAmount", ""));
+            Set(box, "prize1Image", Add<Image>(Obj("PowerUpImage", panel.transform)));
+            Set(box, "prize2Name", Common.Text(panel.gameObject, "Coins", ""));
+
+            Set(director, "prizeBoxScreen", box);
+            Set(director, "prizeBoxAnimatorScreen", panel);
+            Set(director, "openNormalAnim", "Anim_PrizeBox_Open");
+            Set(director, "openUnlockAnim", "Anim_PrizeBox_Open_Unlock");
+            Wire(director, "OnPrizeBoxShow", screens, "Show", "Panel PrizeBox");
+            var collect = Common.Button(panel.gameObject, "ButtonPrizeBoxCollect", "Collect", null);
+            Wire(collect, "onClick", screens, "Hide", "Panel PrizeBox");
+            Wire(collect, "onClick", box, "FinishPrizeBoxScreen");
+        }
+
+        /// <summary>The location list scrolls; the director glides it to a location it unlocks.</summary>
+        static void LocationScroll(Component menu, Component director)
+        {
+            var scrollRect = Add<ScrollRect>(menu.gameObject);
+            scrollRect.content = Add<RectTransform>(menu.transform.Find("LocationGrid").gameObject);
+            var scrolling = Add(menu.gameObject, "Zalnorel.Backgammon.UI.SnapScrolling");
+            Set(scrolling, "scrollRect", scrollRect);
+            Set(director, "scrolling", scrolling);
         }
 
         static object FindObject(string typeName)
