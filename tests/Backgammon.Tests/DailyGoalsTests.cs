@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+using Zalnorel.Backgammon.Persistence;
+using Zalnorel.Backgammon.UI;
+
+namespace Backgammon.Tests
+{
+    /// <summary>
+    /// The daily goals: progress made in a match, the in-match popup, the goals screen that gathers
+    /// them onto the prize bar, and the prize box it opens.
+    /// </summary>
+    public class DailyGoalsTests
+    {
+        static bool GoalsLoaded(HostSession session)
+        {
+            return session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0
+                && DailyGoalsManager.Instance.GetCurrentGoals().All(g => g != null && g.state == GoalState.Active), 60);
+        }
+
+        [Fact]
+        public void AGoalCompletedInAMatchIsGatheredOnTheGoalsScreenAndItsPrizeBoxOpens()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                session.Start();
+                Assert.True(GoalsLoaded(session));
+                // The first goal is the fixed "play a match"; the saved bar is moved near full.
+                DailyGoal play = DailyGoalsManager.Instance.GetCurrentGoals()[0];
+                Assert.Equal(GoalType.play, play.typeId);
+                DailyGoalsManager.Instance.GetDailyGoalsData().GetData().prizeBarPercentage = 90;
+
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
+                bool popup = false;
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () =>
+                {
+                    popup |= GameObject.Find("Panel GoalCompleted") != null;
+                    return HostSession.Scene == "Menu";
+                }, 3000));
+                Assert.True(popup, "the goal-completed popup showed in the match");
+                Assert.Equal(GoalState.Completed, play.state);
+
+                // The goals screen gathers the goal onto the bar, which fills: the box can be opened.
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonDailyGoals") != null, 10));
+                Assert.True(session.Commands.Press("ButtonDailyGoals"));
+                var panel = GameObject.Find("Panel DailyGoals").GetComponent<CanvasGroup>();
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonPrizeBox") != null && panel.interactable, 20));
+                Assert.Equal(GoalState.Gathered, play.state);
+                int coins = User.Instance.GetCoins();
+                int items = User.Instance.Inventory.ConsumableItems.Values.Sum(i => i.Count ?? 0);
+
+                Assert.True(session.Commands.Press("ButtonPrizeBox"));
+                Assert.True(session.RunUntil(() => User.Instance.GetCoins() > coins
+                    || User.Instance.Inventory.ConsumableItems.Values.Sum(i => i.Count ?? 0) > items, 20), "the prize arrived");
+                Assert.False(DailyGoalsManager.Instance.GetDailyGoalsData().GetPrizeReadyToCollect());
+            }
+        }
+
+        [Fact]
+        public void ARollGoalCountsEachDieWhiteThrows()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                session.Start();
+                Assert.True(GoalsLoaded(session));
+                DailyGoal[] goals = DailyGoalsManager.Instance.GetCurrentGoals();
+                for (int i = 0; i < 3; i++)
+                {
+                    goals[i] = new DailyGoal { state = GoalState.Active, difficulty = "easy", type = "roll" + (i + 1), typeId = GoalType.roll1 + i, targetAmount = 99 };
+                }
+
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon" && Object.FindObjectOfType<Turn>() != null, 30));
+                // What white throws, read once each roll has landed (the opening turn's too): the
+                // first two dice, as doubles add two duplicates after them.
+                var white = Object.FindObjectsOfType<Player>().Single(p => p.Color == Player.PlayerColor.WHITE);
+                var turn = Object.FindObjectOfType<Turn>();
+                int[] thrown = new int[8];
+                int rolls = 0;
+                List<Die> seen = null;
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () =>
+                {
+                    if (turn.CurrentPlayer() == white && white.RolledDice != null && white.RolledDice != seen && white.RolledDice.Count >= 2)
+                    {
+                        seen = white.RolledDice;
+                        rolls++;
+                        thrown[seen[0].Value]++;
+                        thrown[seen[1].Value]++;
+                    }
+                    return rolls >= 4;
+                }, 600));
+                Assert.True(thrown[1] + thrown[2] + thrown[3] > 0, "white threw a 1, 2 or 3");
+                for (int i = 0; i < 3; i++)
+                {
+                    Assert.Equal(thrown[i + 1], goals[i].currentAmount);
+                }
+            }
+        }
+    }
+}

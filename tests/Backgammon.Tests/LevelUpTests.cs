@@ -1,0 +1,56 @@
+using System.Linq;
+using PlayFab;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+using Zalnorel.Backgammon.UI;
+
+namespace Backgammon.Tests
+{
+    /// <summary>The end-of-match flow when the match's XP raises the level.</summary>
+    public class LevelUpTests
+    {
+        [Fact]
+        public void LevellingUpThroughAMatchShowsThePrizeBoxAndOpensTheNextLocation()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                // The account saved one XP short of level 3, where the second location opens.
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Engine.Reset();
+                var state = PlayFabServer.LoadState();
+                var account = state.Accounts.Values.Single();
+                account.Statistics["Level"] = 2;
+                account.Statistics["XP"] = PlayFabManager.TitleData.levelConfig.requiredXP[2] - 1;
+                PlayFabServer.SaveState(state);
+                session.Relaunch();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.Equal(2, User.Instance.GetPlayerLevel());
+                Assert.True(LocationGoalManager.Instance.GetLocation("Location2").Locked);
+                int coins = User.Instance.GetCoins();
+
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000));
+
+                // One press, once the panel is up, starts the flow; the prize box comes at its step,
+                // with the level's prize.
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonGameOverContinue") != null, 10));
+                session.RunUntil(() => false, 1);
+                Assert.True(session.Commands.Press("ButtonGameOverContinue"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonPrizeBoxCollect") != null, 30), "the prize box showed");
+                Assert.Equal(3, User.Instance.GetPlayerLevel());
+                Assert.True(User.Instance.GetCoins() > coins);
+                Assert.True(session.Commands.Press("ButtonPrizeBoxCollect"));
+
+                // Then the location opens, and once its animation ends the game-over panel closes.
+                var harbour = Object.FindObjectsOfType<LocationMenu>().Single(l => l.LocationId == "Location2");
+                Assert.True(session.RunUntil(() => GameObject.Find("Panel GameOver") == null, 30), "the flow ended");
+                Assert.False(LocationGoalManager.Instance.GetLocation("Location2").Locked);
+                Assert.True(harbour.locationButton.interactable);
+                Assert.Equal("3", GameObject.Find("Level").GetComponent<TMPro.TextMeshProUGUI>().text);
+            }
+        }
+    }
+}
