@@ -370,10 +370,27 @@ namespace Backgammon.Host.Scenes
             Set(banner, "offerButton", button.gameObject);
             Set(banner, "crossPromotionBanners", crossPromotion);
             Set(banner, "SidePanel", side);
+            CrossPromotion(banner, crossPromotion);
 
             var automatic = Add(Obj("OfferAutomaticDisplay", menu.transform), "Zalnorel.Backgammon.OfferAutomaticDisplay");
             Set(automatic, "store", checkout);
             On(automatic, "onShow", Show("FirstGrant"));
+        }
+
+        /// <summary>
+        /// The cross promotion that OfferBanner shows in the offer's place from its level on: the
+        /// promoted game's picture, whose tap opens its store page.
+        /// </summary>
+        static void CrossPromotion(Component banner, GameObject banners)
+        {
+            var button = Common.Button(banners, "ButtonCrossPromotion", "", null);
+            button.gameObject.SetActive(false);
+            var opener = Add(button.gameObject, "StoreOpener");
+            var container = Add(button.gameObject, "CrossPromotionContainer");
+            Set(container, "imageRef", button.GetComponent<Image>());
+            Set(container, "defaultImage", Resources.Load<Sprite>("CrossPromotion/Default"));
+            Wire(button, "onClick", opener, "OpenLink");
+            Set(banner, "crossPromotionContainer", container);
         }
 
         /// <summary>
