@@ -107,6 +107,8 @@ namespace Backgammon.Host.Scenes
             DailyGoals(canvas, screens, menu, director);
             PrizeBox(canvas, screens, director);
             LocationScroll(menu, director);
+            Options(canvas, screens, menu);
+            Profile(canvas, screens, menu);
 
             // The director's animator: the location box and the menu's closing animation hand the
             // flow on when their clips end.
@@ -211,6 +213,91 @@ namespace Backgammon.Host.Scenes
             Set(view, "incentivizer", incentivizer);
             Set(view, "screen", incentive);
             Set(view, "doubleSixImage", doubleSix);
+            FacebookConnect(screens, incentive, incentivizer);
+        }
+
+        /// <summary>
+        /// The options screen and the menu button that opens it: the music and sound buttons, each
+        /// showing its level's icon, the version, and contact us, which opens the support page.
+        /// </summary>
+        static void Options(GameObject canvas, Component screens, Component menu)
+        {
+            var options = Common.Screen(canvas, "Panel Options", "Zalnorel.Backgammon.UI.OptionsScreen");
+            Wire(Common.Button(menu.gameObject, "ButtonOptions", "Options", null), "onClick", screens, "Show", "Panel Options");
+            var music = Common.Button(options.gameObject, "ButtonMusic", "Music", null);
+            var sound = Common.Button(options.gameObject, "ButtonSound", "Sound", null);
+            Set(options, "musicButton", music);
+            Set(options, "soundButton", sound);
+            Set(options, "musicIcon", music.GetComponent<Image>());
+            Set(options, "sfxIcon", sound.GetComponent<Image>());
+            var musicIcons = new Sprite[4];
+            var soundIcons = new Sprite[4];
+            for (int level = 0; level < 4; level++)
+            {
+                musicIcons[level] = Resources.Load<Sprite>("Sprites/Options/Music" + level);
+                soundIcons[level] = Resources.Load<Sprite>("Sprites/Options/Sound" + level);
+            }
+            Set(options, "musicIcons", musicIcons);
+            Set(options, "soundIcons", soundIcons);
+            Set(options, "versionText", Common.Text(options.gameObject, "Version", ""));
+            var contact = Common.Button(options.gameObject, "ButtonContactUs", "Contact us", null);
+            Wire(contact, "onClick", Add(contact.gameObject, "ContactUsBtn"), "ShowWebView");
+            Set(options, "contactUsButton", contact);
+            Wire(Common.Button(options.gameObject, "ButtonOptionsClose", "Close", null), "onClick", screens, "Hide", "Panel Options");
+        }
+
+        /// <summary>
+        /// The profile screen and the menu button that opens it: the Facebook name and picture, the
+        /// level, the account's statistics, the last location played and the collection of the
+        /// locations' dice, one entry each.
+        /// </summary>
+        static void Profile(GameObject canvas, Component screens, Component menu)
+        {
+            var profile = Common.Screen(canvas, "Panel Profile", "Zalnorel.Backgammon.UI.ProfileScreen");
+            Wire(Common.Button(menu.gameObject, "ButtonProfile", "Profile", null), "onClick", screens, "Show", "Panel Profile");
+            var name = Obj("Name", profile.transform);
+            Add<TMPro.TextMeshProUGUI>(name);
+            Add(name, "Zalnorel.Backgammon.UI.ProfileName");
+            var picture = Add(Obj("Picture", profile.transform), "Zalnorel.Backgammon.UI.ProfileImage");
+            Set(picture, "imageToChange", Add<Image>(picture.gameObject));
+            var level = Obj("Level", profile.transform);
+            Add<TMPro.TextMeshProUGUI>(level);
+            Add(level, "LevelText");
+            foreach (var (field, label) in new[] { ("totalScore", "TotalScore"), ("winsText", "Wins"), ("defeatText", "Losses"),
+                ("coinsText", "Coins"), ("timePlayedText", "TimePlayed"), ("pointsForfeitedText", "PointsForfeited") })
+            {
+                Set(profile, field, Common.Text(profile.gameObject, label, ""));
+            }
+            foreach (var (field, image) in new[] { ("backgroundLastLocation", "LastLocationBack"), ("textLastLocation", "LastLocationText"),
+                ("prefferedLocationImage", "PreferredLocation") })
+            {
+                Set(profile, field, Add<Image>(Obj(image, profile.transform)));
+            }
+
+            var dice = Add(Obj("DiceCollection", profile.transform), "DiceCollectionOrganizer");
+            var content = Add<RectTransform>(Obj("Content", dice.transform));
+            Set(dice, "dieCollectionPrefab", Resources.Load<GameObject>("Prefabs/ProfileDieCollection"));
+            Set(dice, "listParent", content.gameObject);
+            Set(dice, "container", content);
+            Wire(Common.Button(profile.gameObject, "ButtonProfileClose", "Close", null), "onClick", screens, "Hide", "Panel Profile");
+        }
+
+        /// <summary>
+        /// The incentive panel's Connect button: FacebookFacade signs in with Facebook, with a
+        /// "Connecting" note (hidden at start) while it runs; a sign-in grants the incentive's
+        /// prizes and closes the panel, a failure hides the note again.
+        /// </summary>
+        static void FacebookConnect(Component screens, Component incentive, Component incentivizer)
+        {
+            var facade = Add(incentive.gameObject, "FacebookFacade");
+            var connecting = Obj("Connecting", incentive.transform);
+            Common.Text(connecting, "Text", "Connecting to Facebook");
+            Add(connecting, "FacebookButtonSupport");
+            Wire(Common.Button(incentive.gameObject, "ButtonIncentiveConnect", "Connect", null), "onClick", facade, "IncentivizedLoggin");
+            Wire(facade, "onLoginProcessStarted", connecting, "SetActive", true);
+            Wire(facade, "onLoadingFacebookFailed", connecting, "SetActive", false);
+            Wire(facade, "onIncentivizedLoggedIn", incentivizer, "GrantPrizes");
+            Wire(facade, "onIncentivizedLoggedIn", screens, "Hide", "Panel FacebookIncentive");
         }
 
         /// <summary>

@@ -42,6 +42,18 @@ namespace Zalnorel.Backgammon
         }
 
         /// <summary>
+        /// Takes the account's total time played, in seconds, and splits it for GetPlayedTime.
+        /// </summary>
+        public void SetPlayTime(int totalSeconds)
+        {
+            playtime = totalSeconds;
+            seconds = playtime % 60;
+            minutes = playtime / 60 % 60;
+            hours = playtime / 3600 % 24;
+            days = playtime / 86400;
+        }
+
+        /// <summary>
         /// Reads Instance directly, so an instance must exist. D2 pads to two digits, giving
         /// 05:03:09, or 01:05:03:09 once days is nonzero.
         /// </summary>

@@ -238,7 +238,8 @@ namespace Zalnorel.Backgammon
         }
 
         /// <summary>
-        /// Reads level, experience and the game totals again from the account's statistics.
+        /// Reads level, experience and the game totals again from the account's statistics, and
+        /// hands the time played to PlayTimer.
         /// </summary>
         public void RefreshStats()
         {
@@ -263,6 +264,8 @@ namespace Zalnorel.Backgammon
             }
             playerLevel.SetLevel(level);
             playerLevel.SetExperience(experience);
+            if (PlayTimer.Instance != null)
+                PlayTimer.Instance.SetPlayTime(totalTime);
         }
 
         public void IncrementWins()
