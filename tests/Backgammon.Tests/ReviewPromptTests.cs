@@ -1,0 +1,55 @@
+using PlayFab;
+using UnityEngine;
+using Xunit;
+using Zalnorel.Backgammon;
+using Zalnorel.Backgammon.UI;
+
+namespace Backgammon.Tests
+{
+    /// <summary>The review prompt, queued by the end-of-match flow at the levels of ReviewSettings.</summary>
+    public class ReviewPromptTests
+    {
+        [Fact]
+        public void ReachingAReviewLevelPromptsAndTheUnhappyAnswerGivesTheCoins()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                session.RunUntil(() => false, 1);
+
+                // The saved account one experience point short of level 4, the first review level.
+                var state = PlayFabServer.LoadState();
+                foreach (var account in state.Accounts.Values)
+                {
+                    account.Statistics["Level"] = 3;
+                    account.Statistics["XP"] = PlayFabManager.TitleData.levelConfig.requiredXP[3] - 1;
+                }
+                PlayFabServer.SaveState(state);
+                session.Relaunch();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.Equal(3, User.Instance.GetPlayerLevel());
+
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000), "the match ended and the menu came back");
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonGameOverContinue") != null, 10));
+                session.RunUntil(() => false, 1);
+                Assert.True(session.Commands.Press("ButtonGameOverContinue"));
+                Assert.True(session.RunUntil(() => Object.FindObjectOfType<ReviewMeCanvas>() != null, 10), "the review prompt");
+                Assert.Equal(4, User.Instance.GetPlayerLevel());
+                session.RunUntil(() => false, 0.5f);
+
+                int coins = User.Instance.GetCoins();
+                Assert.True(session.Commands.Press(LocalizationManager.GetLocalizedString("STRING_REVIEW_NO")));
+                session.RunUntil(() => false, 0.5f);
+                session.Commands.Show();
+                Assert.Contains(LocalizationManager.GetLocalizedString("STRING_REVIEW_CONSOLATION"), session.Output.ToString());
+                Assert.True(session.Commands.Press(LocalizationManager.GetLocalizedString("STRING_REVIEW_COLLECT")));
+                Assert.True(session.RunUntil(() => User.Instance.GetCoins() == coins + 40, 10), "the 40 coins of the review prize");
+                // The prompt hands the flow on, which ends and closes the game-over screen.
+                Assert.True(session.RunUntil(() => Object.FindObjectOfType<ReviewMeCanvas>() == null && HostSession.ActiveButton("ButtonGameOverContinue") == null, 10));
+            }
+        }
+    }
+}
