@@ -1,7 +1,6 @@
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
@@ -13,9 +12,6 @@ namespace Backgammon.Tests
         {
             using (var session = new HostSession(tutorialDone: true))
             {
-                // A new process has no match end to show; an earlier test's match may have left one,
-                // and the menu would show it instead of the daily bonus.
-                LevelingScreenDirector.NeedToShow = false;
                 session.Start();
                 Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonCollect") != null, 60), "the daily bonus");
                 Assert.True(session.Commands.Press("ButtonCollect"));

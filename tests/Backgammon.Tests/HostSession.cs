@@ -27,6 +27,8 @@ namespace Backgammon.Tests
             Environment.SetEnvironmentVariable("BACKGAMMON_DATA", DataFolder);
             Environment.SetEnvironmentVariable("BACKGAMMON_OFFLINE", null);
             PlayFabManager.ResetLogin();
+            // A new process has no match end to show, though an earlier test's match may have left one.
+            Zalnorel.Backgammon.UI.LevelingScreenDirector.NeedToShow = false;
             Engine.Reset();
             UnityEngine.Random.InitState(seed);
             if (tutorialDone)

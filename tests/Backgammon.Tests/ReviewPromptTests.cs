@@ -36,6 +36,9 @@ namespace Backgammon.Tests
                 Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonGameOverContinue") != null, 10));
                 session.RunUntil(() => false, 1);
                 Assert.True(session.Commands.Press("ButtonGameOverContinue"));
+                // The level's prize box comes first in the flow, then the prompt.
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonPrizeBoxCollect") != null, 30), "the prize box");
+                Assert.True(session.Commands.Press("ButtonPrizeBoxCollect"));
                 Assert.True(session.RunUntil(() => Object.FindObjectOfType<ReviewMeCanvas>() != null, 10), "the review prompt");
                 Assert.Equal(4, User.Instance.GetPlayerLevel());
                 session.RunUntil(() => false, 0.5f);
