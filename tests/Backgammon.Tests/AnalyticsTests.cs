@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
@@ -19,7 +18,7 @@ namespace Backgammon.Tests
                 try
                 {
                     session.Start();
-                    Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                    Assert.True(session.RunToMenu());
                     Assert.True(session.Commands.Press("LocationButton(Clone)"));
                     Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
                     session.RunUntil(() => false, 3);

@@ -1,8 +1,6 @@
-using System.Linq;
 using PlayFab;
 using UnityEngine;
 using Xunit;
-using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
@@ -16,18 +14,16 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 Assert.Null(HostSession.ActiveButton("ButtonCrossPromotion"));
 
                 // The account at the banner's level, its new-player offer spent.
-                Engine.Reset();
-                var state = PlayFabServer.LoadState();
-                var account = state.Accounts.Values.Single();
-                account.Statistics["Level"] = 3;
-                account.Inventory.RemoveAll(i => i.ItemId == "Backgammon.Cupom.bundle_Npo");
-                PlayFabServer.SaveState(state);
-                session.Relaunch();
-                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonCrossPromotion") != null, 60), "the cross promotion in the offer's place");
+                Assert.True(session.RelaunchWith(account =>
+                {
+                    account.Statistics["Level"] = 3;
+                    account.Inventory.RemoveAll(i => i.ItemId == "Backgammon.Cupom.bundle_Npo");
+                }));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonCrossPromotion") != null, 5), "the cross promotion in the offer's place");
                 Assert.Null(HostSession.ActiveButton("ButtonOffer"));
 
                 var promotion = PlayFabManager.TitleData.crossPromotionInfo.info[0];

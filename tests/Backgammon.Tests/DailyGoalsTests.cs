@@ -4,7 +4,6 @@ using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.Persistence;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
@@ -16,8 +15,7 @@ namespace Backgammon.Tests
     {
         static bool GoalsLoaded(HostSession session)
         {
-            return session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0
-                && DailyGoalsManager.Instance.GetCurrentGoals().All(g => g != null && g.state == GoalState.Active), 60);
+            return session.RunToMenu() && session.RunUntil(() => DailyGoalsManager.Instance.GetCurrentGoals().All(g => g != null && g.state == GoalState.Active), 60);
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Backgammon.Host;
-using Backgammon.Host.Scenes;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -65,6 +64,26 @@ namespace Backgammon.Tests
         }
 
         public static string Scene => SceneManager.GetActiveScene().name;
+
+        /// <summary>Runs until the menu shows its locations, as it does once sign-in is over.</summary>
+        public bool RunToMenu()
+        {
+            return RunUntil(() => Scene == "Menu" && UnityEngine.Object.FindObjectsOfType<Zalnorel.Backgammon.UI.LocationMenu>().Length > 0, 60);
+        }
+
+        /// <summary>Quits, changes the account saved on the server, and starts again to the menu.</summary>
+        public bool RelaunchWith(Action<PlayFab.PlayFabAccount> change)
+        {
+            Engine.Reset();
+            var state = PlayFab.PlayFabServer.LoadState();
+            foreach (var account in state.Accounts.Values)
+            {
+                change(account);
+            }
+            PlayFab.PlayFabServer.SaveState(state);
+            Relaunch();
+            return RunToMenu();
+        }
 
         public static Button ActiveButton(string name)
         {

@@ -1,5 +1,4 @@
 using System.Linq;
-using PlayFab;
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
@@ -17,15 +16,12 @@ namespace Backgammon.Tests
             {
                 // The account saved one XP short of level 3, where the second location opens.
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
-                Engine.Reset();
-                var state = PlayFabServer.LoadState();
-                var account = state.Accounts.Values.Single();
-                account.Statistics["Level"] = 2;
-                account.Statistics["XP"] = PlayFabManager.TitleData.levelConfig.requiredXP[2] - 1;
-                PlayFabServer.SaveState(state);
-                session.Relaunch();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
+                Assert.True(session.RelaunchWith(account =>
+                {
+                    account.Statistics["Level"] = 2;
+                    account.Statistics["XP"] = PlayFabManager.TitleData.levelConfig.requiredXP[2] - 1;
+                }));
                 Assert.Equal(2, User.Instance.GetPlayerLevel());
                 Assert.True(LocationGoalManager.Instance.GetLocation("Location2").Locked);
                 int coins = User.Instance.GetCoins();

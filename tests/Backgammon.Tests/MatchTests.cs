@@ -1,9 +1,7 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.LevelingSystem;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
@@ -16,7 +14,7 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true, seed: 5))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 session.RunUntil(() => false, 1);
                 int gamesBefore = User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses();
                 int xpBefore = User.Instance.GetPlayerCurrentXp();
@@ -37,7 +35,7 @@ namespace Backgammon.Tests
                 // menu has run a few seconds, as the end-of-match flow finishes).
                 session.RunUntil(() => false, 5);
                 session.Relaunch();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 session.RunUntil(() => User.Instance.GetPlayerCurrentXp() == xp, 10);
                 Assert.Equal(gamesBefore + 1, User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses());
                 Assert.Equal(level, User.Instance.GetPlayerLevel());

@@ -5,7 +5,6 @@ using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.LevelingSystem;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
@@ -19,7 +18,7 @@ namespace Backgammon.Tests
         static void MenuWith(HostSession session, string itemId, int quantity, int price)
         {
             session.Start();
-            Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+            Assert.True(session.RunToMenu());
             bool bought = false;
             PlayFabManager.PurchaseItem(quantity, itemId, null, new VirtualCurrencyPrice { currency = "CO", amount = quantity * price }, (items, error) => bought = error == null);
             Assert.True(session.RunUntil(() => bought, 10));

@@ -15,7 +15,7 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true, seed: 5))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 session.RunUntil(() => false, 1);
                 Assert.True(session.Commands.Press("LocationButton(Clone)"));
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));

@@ -1,8 +1,6 @@
-using PlayFab;
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
@@ -15,19 +13,15 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true, seed: 5))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 session.RunUntil(() => false, 1);
 
                 // The saved account one experience point short of level 4, the first review level.
-                var state = PlayFabServer.LoadState();
-                foreach (var account in state.Accounts.Values)
+                Assert.True(session.RelaunchWith(account =>
                 {
                     account.Statistics["Level"] = 3;
                     account.Statistics["XP"] = PlayFabManager.TitleData.levelConfig.requiredXP[3] - 1;
-                }
-                PlayFabServer.SaveState(state);
-                session.Relaunch();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                }));
                 Assert.Equal(3, User.Instance.GetPlayerLevel());
 
                 Assert.True(session.Commands.Press("LocationButton(Clone)"));

@@ -5,7 +5,6 @@ using Xunit;
 using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.LevelingSystem;
 using Zalnorel.Backgammon.Persistence;
-using Zalnorel.Backgammon.UI;
 using Id = Zalnorel.Backgammon.BoardPosition.PositionId;
 using Color = Zalnorel.Backgammon.Player.PlayerColor;
 
@@ -137,7 +136,7 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true, seed: 11))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 session.RunUntil(() => false, 1);
                 Assert.True(session.Commands.Press("LocationButton(Clone)"));
 
@@ -169,7 +168,7 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true, seed: 4))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60));
+                Assert.True(session.RunToMenu());
                 session.RunUntil(() => false, 1);
                 int losses = User.Instance.GetPlayerTotalLosses();
                 Assert.True(session.Commands.Press("LocationButton(Clone)"));

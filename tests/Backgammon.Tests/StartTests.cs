@@ -1,5 +1,4 @@
 using System.Linq;
-using Backgammon.Host;
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
@@ -16,7 +15,7 @@ namespace Backgammon.Tests
             using (var session = new HostSession(tutorialDone: true))
             {
                 session.Start();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<LocationMenu>().Length > 0, 60),
+                Assert.True(session.RunToMenu(),
                     "the menu with its locations after sign-in");
                 session.RunUntil(() => false, 1);
 

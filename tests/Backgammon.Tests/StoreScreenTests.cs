@@ -1,11 +1,9 @@
-using System.Linq;
 using System.Reflection;
 using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Zalnorel.Backgammon;
-using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {

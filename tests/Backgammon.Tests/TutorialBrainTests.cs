@@ -5,7 +5,6 @@ using Xunit;
 using Zalnorel.Backgammon;
 using Zalnorel.Backgammon.AI;
 using Zalnorel.Backgammon.Persistence;
-using PositionId = Zalnorel.Backgammon.BoardPosition.PositionId;
 
 namespace Backgammon.Tests
 {

@@ -1,4 +1,3 @@
-using System.Linq;
 using Backgammon.Host.Scenes;
 using UnityEngine;
 using Xunit;
@@ -54,7 +53,7 @@ namespace Backgammon.Tests
 
                 // A second launch goes straight to sign-in and the menu.
                 session.Relaunch();
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Menu" && Object.FindObjectsOfType<Zalnorel.Backgammon.UI.LocationMenu>().Any(), 60), "the menu");
+                Assert.True(session.RunToMenu(), "the menu");
                 Assert.False(TutorialManager.activateTutorial);
             }
         }
