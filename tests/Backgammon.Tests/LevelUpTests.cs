@@ -26,9 +26,7 @@ namespace Backgammon.Tests
                 Assert.True(LocationGoalManager.Instance.GetLocation("Location2").Locked);
                 int coins = User.Instance.GetCoins();
 
-                Assert.True(session.Commands.Press("LocationButton(Clone)"));
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
-                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000));
+                Assert.True(MatchDriver.PlayMatchFromMenu(session));
 
                 // One press, once the panel is up, starts the flow; the prize box comes at its step,
                 // with the level's prize.

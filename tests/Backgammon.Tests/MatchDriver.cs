@@ -55,6 +55,13 @@ namespace Backgammon.Tests
             return id.StartsWith("Point") ? id.Substring(5) : id == "WhitePrison" ? "bar" : id == "WhiteHome" ? "off" : id;
         }
 
+        /// <summary>Opens the menu's first location and plays its match until the menu is back.</summary>
+        public static bool PlayMatchFromMenu(HostSession session)
+        {
+            return session.Commands.Press("LocationButton(Clone)") && session.RunUntil(() => HostSession.Scene == "Backgammon", 30)
+                && PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000);
+        }
+
         /// <summary>Plays until done() holds or the game time runs out.</summary>
         public static bool PlayUntil(Commands commands, Func<bool> done, float maxSeconds, bool acceptDoubles = true)
         {

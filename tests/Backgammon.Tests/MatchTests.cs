@@ -19,11 +19,8 @@ namespace Backgammon.Tests
                 int gamesBefore = User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses();
                 int xpBefore = User.Instance.GetPlayerCurrentXp();
 
-                Assert.True(session.Commands.Press("LocationButton(Clone)"));
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
-
                 // Played to the end: the game-over screen's button leads back to the menu.
-                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000), "the match ended and the menu came back");
+                Assert.True(MatchDriver.PlayMatchFromMenu(session), "the match ended and the menu came back");
                 bool won = LevelingController.Instance.win_Type != WinType.LOST;
                 Assert.True(session.RunUntil(() => User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses() == gamesBefore + 1, 30));
                 Assert.Equal(won ? 1 : 0, User.Instance.GetPlayerTotalWins());

@@ -17,9 +17,7 @@ namespace Backgammon.Tests
                 session.Start();
                 Assert.True(session.RunToMenu());
                 session.RunUntil(() => false, 1);
-                Assert.True(session.Commands.Press("LocationButton(Clone)"));
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
-                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000), "the match ended and the menu came back");
+                Assert.True(MatchDriver.PlayMatchFromMenu(session), "the match ended and the menu came back");
                 Assert.True(session.RunUntil(() => User.Instance.GetPlayerTotalWins() + User.Instance.GetPlayerTotalLosses() == 1, 30));
 
                 Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonProfile") != null, 10));

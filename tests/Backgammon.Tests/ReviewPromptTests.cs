@@ -24,9 +24,7 @@ namespace Backgammon.Tests
                 }));
                 Assert.Equal(3, User.Instance.GetPlayerLevel());
 
-                Assert.True(session.Commands.Press("LocationButton(Clone)"));
-                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon", 30));
-                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.Scene == "Menu", 3000), "the match ended and the menu came back");
+                Assert.True(MatchDriver.PlayMatchFromMenu(session), "the match ended and the menu came back");
                 Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonGameOverContinue") != null, 10));
                 session.RunUntil(() => false, 1);
                 Assert.True(session.Commands.Press("ButtonGameOverContinue"));
