@@ -1,6 +1,7 @@
 using PlayFab;
 using UnityEngine;
 using Xunit;
+using Zalnorel.Backgammon;
 
 namespace Backgammon.Tests
 {
@@ -53,6 +54,23 @@ namespace Backgammon.Tests
                 session.Output.GetStringBuilder().Clear();
                 session.Commands.Show();
                 Assert.Matches(@"SurveyStatus: SurveyState\s+Completed", session.Output.ToString());
+            });
+        }
+
+        [Fact]
+        public void LevelUpFromTheConsoleRunsTheEndGameFlowToItsEnd()
+        {
+            OnDevTitle(session =>
+            {
+                Press(session, "ButtonShowLevelUpDialog");
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonGameOverContinue") != null, 10));
+                Assert.Equal(2, User.Instance.GetPlayerLevel());
+                session.RunUntil(() => false, 1);
+                Press(session, "ButtonGameOverContinue");
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonPrizeBoxCollect") != null, 30), "the prize box showed");
+                Press(session, "ButtonPrizeBoxCollect");
+                Assert.True(session.RunUntil(() => GameObject.Find("Panel GameOver") == null, 30), "the flow ended");
+                Assert.Equal(0, Engine.ExceptionCount);
             });
         }
 

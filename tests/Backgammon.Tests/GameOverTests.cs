@@ -24,7 +24,7 @@ namespace Backgammon.Tests
                 (colors[25], amounts[25]) = (2, 13);
                 File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":1,\"dice\":[6,6,6,6],\"usedDice\":[],"
                     + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
-                    + "\"locationId\":\"Location1\",\"lastAI\":1,\"doubleDice\":1,\"lastPlayerBet\":0}");
+                    + "\"locationId\":\"01.United States\",\"lastAI\":1,\"doubleDice\":1,\"lastPlayerBet\":0}");
 
                 session.Start();
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon"
