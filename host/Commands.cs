@@ -107,7 +107,8 @@ namespace Backgammon.Host
 
         /// <summary>
         /// Presses the active button with this GameObject name (or, failing that, this label), as a
-        /// tap on it. "NAME N" picks the Nth of several buttons with the same name.
+        /// tap on it. "NAME N" picks the Nth of several buttons with the same name. With no such
+        /// button, flips the active toggle of that name or label.
         /// </summary>
         public bool Press(string name)
         {
@@ -124,6 +125,13 @@ namespace Backgammon.Host
             if (matches.Count == 0) matches = buttons.Where(b => string.Equals(LabelText(b), name, StringComparison.OrdinalIgnoreCase)).ToList();
             if (matches.Count < index)
             {
+                var toggle = UnityEngine.Object.FindObjectsOfType<Toggle>().FirstOrDefault(t => t.gameObject.activeInHierarchy && !OnHiddenScreen(t)
+                    && (string.Equals(t.gameObject.name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(LabelText(t), name, StringComparison.OrdinalIgnoreCase)));
+                if (toggle != null && toggle.Press())
+                {
+                    output.WriteLine("pressed " + toggle.gameObject.name + ": " + (toggle.isOn ? "on" : "off"));
+                    return true;
+                }
                 output.WriteLine("no active button '" + name + "'; active: " + string.Join(", ", buttons.Select(b => b.gameObject.name).Distinct()));
                 return false;
             }
@@ -137,7 +145,7 @@ namespace Backgammon.Host
             return true;
         }
 
-        static string LabelText(Button b)
+        static string LabelText(Component b)
         {
             var label = b.GetComponentInChildren<TMP_Text>();
             return label != null ? label.text : null;

@@ -65,8 +65,15 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleGroup m_Group;
+        [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
+
+        /// <summary>Raised with the new value whenever isOn changes.</summary>
+        public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public ToggleGroup group
         {
@@ -111,6 +118,7 @@ namespace UnityEngine.UI
             m_IsOn = value;
             if (value && m_Group != null)
                 m_Group.NotifyToggleOn(this);
+            m_OnValueChanged.Invoke(value);
         }
 
         /// <summary>A tap: flips isOn when the toggle can be pressed. Returns whether it did.</summary>
