@@ -250,10 +250,13 @@ namespace PlayFab
             return new Dictionary<string, object> { { "error", null }, { "VirtualCurrencies", Currencies(item) } };
         }
 
-        /// <summary>The Facebook reward is granted once per account; later calls answer a null reward.</summary>
+        /// <summary>
+        /// The Facebook reward is granted once per account linked to Facebook; an unlinked account and
+        /// later calls answer a null reward.
+        /// </summary>
         static object CollectFacebookReward(PlayFabAccount account, JObject args)
         {
-            if (GetTime(account, "facebookRewardCollected").HasValue)
+            if (GetTime(account, "facebookRewardCollected").HasValue || !LoadState().FacebookIds.ContainsValue(account.PlayFabId))
                 return new Dictionary<string, object> { { "reward", null } };
             var item = FindItem(null, Settings.FacebookRewardItem);
             Grant(account, item.ItemId);
