@@ -94,6 +94,7 @@ namespace Zalnorel.Backgammon.UI
             }
             
             if(OnMenuCreated!=null) OnMenuCreated(this, null);
+            SpecialOfferManager.ShowIfSessionThresholdAllows();
         }
 
         /// <summary>
