@@ -187,11 +187,13 @@ namespace Backgammon.Host.Scenes
             Common.Button(diceScreen.gameObject, "ButtonRoll", "Roll", () =>
             {
                 Call(screens, "Hide", "Panel Dice");
+                Call(screens, "Hide", "Panel Autoplay");
                 Call(white, "RollDice");
             });
             var doubleButton = Common.Button(diceScreen.gameObject, "ButtonDouble", "Double", () =>
             {
                 Call(screens, "Hide", "Panel Dice");
+                Call(screens, "Hide", "Panel Autoplay");
                 Call(screens, "Show", "Panel DoubleWaiting");
                 Call(cube, "PlayerRequestDoubleCube");
             });
@@ -410,6 +412,8 @@ namespace Backgammon.Host.Scenes
             var sixButton = PowerUpButton(Obj("ButtonDoubleSix", ((GameObject)Get(diceScreen, "powerUpB")).transform), doubleSix);
             Wire(wildButton, "OnPowerUpAvailable", screens, "Hide", "Panel Dice");
             Wire(sixButton, "OnPowerUpAvailable", screens, "Hide", "Panel Dice");
+            Wire(wildButton, "OnPowerUpAvailable", screens, "Hide", "Panel Autoplay");
+            Wire(sixButton, "OnPowerUpAvailable", screens, "Hide", "Panel Autoplay");
             var wild = Listener(wildDice);
             Wire(wild, "onPowerUpUsed", dice, "RollWildDice");
             Wire(wild, "onPowerUpUsed", white, "WildDiceUsed");
