@@ -41,6 +41,34 @@ namespace Backgammon.Tests
             }
         }
 
+        [Fact]
+        public void AResumedMatchKeepsTheCubeSoTheAIDoesNotDoubleItsOwnDoubleAgain()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                // A saved match on black's turn, the cube at 2 that black doubled last: black far
+                // ahead in a race, where the AI doubles when the cube is its to turn.
+                var colors = new int[28];
+                var amounts = new int[28];
+                for (int i = 0; i < 3; i++)
+                {
+                    (colors[i], amounts[i]) = (2, 5);
+                    (colors[6 + i], amounts[6 + i]) = (1, 5);
+                }
+                File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":2,\"dice\":[],\"usedDice\":[],"
+                    + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
+                    + "\"locationId\":\"Location1\",\"lastAI\":1,\"doubleDice\":2,\"lastPlayerBet\":2}");
+
+                session.Start();
+                var black = (System.Func<Player>)(() => Object.FindObjectsOfType<Player>().FirstOrDefault(p => p.Color == Player.PlayerColor.BLACK));
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon" && black() != null && black().RolledDice.Count > 0, 60), "black rolls");
+                Assert.Null(HostSession.ActiveButton("ButtonAccept"));
+                var cube = Object.FindObjectOfType<DoublingCube>();
+                Assert.Equal(2, cube.doublingCubeValue);
+                Assert.Equal(Player.PlayerColor.BLACK, cube.lastPlayerBet);
+            }
+        }
+
         /// <summary>Quits, relaunches on the same data folder, and finds the same turn, dice, cube and board.</summary>
         static void QuitAndRelaunch(HostSession session, System.Func<bool> resumed)
         {

@@ -93,11 +93,11 @@ namespace Zalnorel.Backgammon
                 whitePlayer.Initialize();
                 blackPlayer.Initialize();
 
+                doublingCube.SetDoubleCube(game.lastPlayerBet, game.doubleDice);
+
                 // First = false makes EnableInteraction hand control to the brain, not reprocess
                 // dice as an opening roll.
                 turnManager.SetSavedGamePlayerTurn(game.currentPlayerTurn, false);
-
-                doublingCube.SetDoubleCube(game.lastPlayerBet, game.doubleDice);
             }
             catch(System.Exception e)
             {
