@@ -117,7 +117,9 @@ namespace Backgammon.Host.Scenes
             var blackGo = Obj("BlackPlayer", root.transform);
             var white = p.WhitePlayer = Add(whiteGo, "Player");
             var black = p.BlackPlayer = Add(blackGo, "Player");
-            Set(turn, "players", new[] { white, black });
+            // Black at index 0 rolls its initiative die first; white at index 1 (Player.DiceRolled
+            // reads index 1 as the side whose opening turn plays the initiative dice).
+            Set(turn, "players", new[] { black, white });
             var initiative = Add(turnGo, "Initiative");
             Set(initiative, "resultDelay", 1.0f);
             Set(dice, "turnManager", turn);

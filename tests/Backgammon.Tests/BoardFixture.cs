@@ -65,7 +65,7 @@ namespace Backgammon.Tests
 
             f.White = BuildPlayer(root, "WhitePlayer", Player.PlayerColor.WHITE, whiteBrain, f);
             f.Black = BuildPlayer(root, "BlackPlayer", Player.PlayerColor.BLACK, blackBrain, f);
-            f.Turn.players = new[] { f.White, f.Black };
+            f.Turn.players = new[] { f.Black, f.White };
 
             // White's points run along the near side (z < 0), black's along the far side.
             for (int i = 0; i < 24; i++)

@@ -68,6 +68,23 @@ namespace Backgammon.Tests
         }
 
         [Fact]
+        public void RerollIsOfferedOnWhitesFirstRollWhenBlackOpens()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 10))
+            {
+                MenuWith(session, "re_roll", 1, 50);
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+
+                // Black wins the initiative and plays its dice; white's first roll is then its own.
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.ActiveButton("ButtonRoll") != null, 300));
+                var turn = Object.FindObjectOfType<Turn>();
+                Assert.Equal(Player.PlayerColor.BLACK, turn.players[turn.startedPlayerIndex].Color);
+                Assert.True(session.Commands.Press("ButtonRoll"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonReRoll") != null, 10), "the reroll offered");
+            }
+        }
+
+        [Fact]
         public void DoubleXPTakenBeforeTheMatchDoublesItsXP()
         {
             using (var session = new HostSession(tutorialDone: true, seed: 5))
