@@ -224,17 +224,22 @@ namespace Backgammon.Host
 
         /// <summary>
         /// Gives an Animator a state of the given length; when its method is given, an event at the
-        /// end of the state's clip calls it on the animator's object.
+        /// end of the state's clip calls it on the animator's object. Returns the state's clip.
         /// </summary>
-        public static void State(Animator animator, string state, float length, string method)
+        public static AnimationClip State(Animator animator, string state, float length, string method)
         {
             if (animator.runtimeAnimatorController == null)
             {
                 animator.runtimeAnimatorController = new RuntimeAnimatorController { name = animator.gameObject.name };
                 animator.runtimeAnimatorController.AddState("Idle", 0f);
             }
-            var events = method == null ? new AnimationEvent[0] : new[] { new AnimationEvent { time = length, functionName = method } };
-            animator.runtimeAnimatorController.AddState(state, length, events);
+            var clip = new AnimationClip { name = state, length = length };
+            if (method != null)
+            {
+                clip.AddEvent(new AnimationEvent { time = length, functionName = method });
+            }
+            animator.runtimeAnimatorController.AddState(clip);
+            return clip;
         }
     }
 }

@@ -58,6 +58,15 @@ namespace Backgammon.Host.Scenes
             var xpText = Common.Text(gameOver.gameObject, "EarnedXP", "");
             Common.Button(gameOver.gameObject, "ButtonGameOverContinue", "Continue", () => Call(director, "ExecuteNextEventOnFlow"));
 
+            // The dice won at a location's mastery: its clip on the director's animator shows the
+            // panel, the flow's end hides it.
+            var unlockDice = Obj("UnlockDicePanel", gameOver.transform);
+            unlockDice.SetActive(false);
+            var unlockDicePanel = Add(unlockDice, "UnlockDicePanel");
+            Set(unlockDicePanel, "imageDice", Add<Image>(Obj("ImageDice", unlockDice.transform)));
+            Set(unlockDicePanel, "textDice", Add<Image>(Obj("TextDice", unlockDice.transform)));
+            Wire(director, "OnGameOverScreenEnd", unlockDice, "SetActive", false);
+
             var sliderGo = Obj("LevelSlider", gameOver.transform);
             Add<Slider>(sliderGo);
             var levelSlider = Add(sliderGo, "LevelSlider");
@@ -122,7 +131,7 @@ namespace Backgammon.Host.Scenes
                     State(animator, "Anim_GameOver_Unlock_" + set + i, 0.5f, null);
                 }
             }
-            State(animator, "Anim_GameOver_Unlock_Dice", 0.5f, "ExecuteNextEventOnFlow");
+            State(animator, "Anim_GameOver_Unlock_Dice", 2f, "ExecuteNextEventOnFlow").AddActivation("Panel GameOver/UnlockDicePanel", true);
 
             Wire(director, "OnGameOverScreenEnd", levelText, "UpdateText");
             On(director, "OnGameOverScreenStart", () => xpText.text = "XP +" + Get(FindObject("Zalnorel.Backgammon.LevelingSystem.LevelingController"), "EarnedXP"));
