@@ -67,7 +67,9 @@ namespace Backgammon.Host.Scenes
             Set(unlockDicePanel, "textDice", Add<Image>(Obj("TextDice", unlockDice.transform)));
             Wire(director, "OnGameOverScreenEnd", unlockDice, "SetActive", false);
 
-            var sliderGo = Obj("LevelSlider", gameOver.transform);
+            // The level bar sits on the main menu, under the game-over screen and the daily bonus and
+            // goals prizes alike, which all fill it.
+            var sliderGo = Obj("LevelSlider", menu.transform);
             Add<Slider>(sliderGo);
             var levelSlider = Add(sliderGo, "LevelSlider");
             Set(levelSlider, "totalTimeToComplete", 1.0f);
