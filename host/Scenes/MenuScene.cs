@@ -254,6 +254,9 @@ namespace Backgammon.Host.Scenes
             var contact = Common.Button(options.gameObject, "ButtonContactUs", "Contact us", null);
             Wire(contact, "onClick", Add(contact.gameObject, "ContactUsBtn"), "ShowWebView");
             Set(options, "contactUsButton", contact);
+            var facebook = Common.Button(options.gameObject, "ButtonFacebookConnect", "Connect", null);
+            Set(options, "facebookConnectButton", facebook);
+            Wire(facebook, "onClick", FacebookFacade(options), "Loggin");
             Wire(Common.Button(options.gameObject, "ButtonOptionsClose", "Close", null), "onClick", screens, "Hide", "Panel Options");
         }
 
@@ -294,21 +297,30 @@ namespace Backgammon.Host.Scenes
         }
 
         /// <summary>
-        /// The incentive panel's Connect button: FacebookFacade signs in with Facebook, with a
-        /// "Connecting" note (hidden at start) while it runs; a sign-in grants the incentive's
-        /// prizes and closes the panel, a failure hides the note again.
+        /// The incentive panel's Connect button: FacebookFacade signs in with Facebook; a sign-in
+        /// grants the incentive's prizes and closes the panel.
         /// </summary>
         static void FacebookConnect(Component screens, Component incentive, Component incentivizer)
         {
-            var facade = Add(incentive.gameObject, "FacebookFacade");
-            var connecting = Obj("Connecting", incentive.transform);
-            Common.Text(connecting, "Text", "Connecting to Facebook");
-            Add(connecting, "FacebookButtonSupport");
+            var facade = FacebookFacade(incentive);
             Wire(Common.Button(incentive.gameObject, "ButtonIncentiveConnect", "Connect", null), "onClick", facade, "IncentivizedLoggin");
-            Wire(facade, "onLoginProcessStarted", connecting, "SetActive", true);
-            Wire(facade, "onLoadingFacebookFailed", connecting, "SetActive", false);
             Wire(facade, "onIncentivizedLoggedIn", incentivizer, "GrantPrizes");
             Wire(facade, "onIncentivizedLoggedIn", screens, "Hide", "Panel FacebookIncentive");
+        }
+
+        /// <summary>
+        /// A screen's FacebookFacade with its "Connecting" note (hidden at start), shown while the
+        /// sign-in runs and hidden again when it fails.
+        /// </summary>
+        static Component FacebookFacade(Component screen)
+        {
+            var facade = Add(screen.gameObject, "FacebookFacade");
+            var connecting = Obj("Connecting", screen.transform);
+            Common.Text(connecting, "Text", "Connecting to Facebook");
+            Add(connecting, "FacebookButtonSupport");
+            Wire(facade, "onLoginProcessStarted", connecting, "SetActive", true);
+            Wire(facade, "onLoadingFacebookFailed", connecting, "SetActive", false);
+            return facade;
         }
 
         /// <summary>
