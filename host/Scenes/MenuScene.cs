@@ -435,6 +435,10 @@ namespace Backgammon.Host.Scenes
             Common.Text(success.gameObject, "Text", "Thank you for your purchase!");
             var popup = Add(success.gameObject, "SuccessPopupSupport");
             Set(popup, "imageRef", Add<Image>(Obj("Item", success.transform)));
+            foreach (var (field, sprite) in new[] { ("wildDice", "WildDice"), ("reRoll", "Reroll"), ("doubleSix", "DoubleSix"), ("doubleXP", "DoubleXP") })
+            {
+                Set(popup, field, Resources.Load<Sprite>("Sprites/Store/" + sprite));
+            }
             Set(popup, "screenManager", screens);
             var ok = Common.Button(success.gameObject, "ButtonPurchaseSuccessOk", "OK", null);
             Wire(ok, "onClick", popup, "Collect");
