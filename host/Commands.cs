@@ -56,6 +56,9 @@ namespace Backgammon.Host
                     case "wait":
                         Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
                         return !Engine.QuitRequested;
+                    case "back":
+                        output.WriteLine(AndroidPlugins.PressBack() ? "pressed back" : "back: no page is open");
+                        break;
                     case "show":
                         Show();
                         return true;

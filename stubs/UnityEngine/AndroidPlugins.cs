@@ -2,20 +2,39 @@
 // .WebViewPlugin, .LocalNotifications) reached through AndroidJavaClass/AndroidJavaObject. They
 // answer from the simulated device (Application, SystemInfo): an English phone on Wi-Fi. As on a
 // device, SystemInfo's Initialize reports reachability back by UnitySendMessage to the
-// "SystemInfoManager" object on a later frame. Other classes answer their type's default.
+// "SystemInfoManager" object on a later frame. A WebViewPlugin answers, on a later frame, the
+// object named at its creation: Init with onInitComplete, LoadURL with onLoadComplete (the page's
+// address is printed, as OpenURL's is); the device's back button (PressBack, a host command) closes
+// the last page shown with onClosed. Other classes answer their type's default.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    internal static class AndroidPlugins
+    public static class AndroidPlugins
     {
-        /// <summary>The value for a call, or null when the plug-in has nothing to say.</summary>
-        internal static object Answer(string cls, string method, object[] args)
+        /// <summary>The objects of the web views opened and not destroyed, the last shown last.</summary>
+        static readonly List<string> s_WebViews = new List<string>();
+
+        /// <summary>The value for a call, or null when the plug-in has nothing to say. objectName is
+        /// the name the plug-in object was created with, if any.</summary>
+        internal static object Answer(string cls, string method, object[] args, string objectName)
         {
             switch (cls + "." + method)
             {
+                case "com.zalnorel.core.WebViewPlugin.Init":
+                    s_WebViews.Add(objectName);
+                    Engine.Post(() => UnitySendMessage(objectName, "onInitComplete", ""));
+                    return null;
+                case "com.zalnorel.core.WebViewPlugin.LoadURL":
+                    string url = args[0] as string;
+                    Console.Error.WriteLine("[WebView] " + url);
+                    Engine.Post(() => UnitySendMessage(objectName, "onLoadComplete", url));
+                    return null;
+                case "com.zalnorel.core.WebViewPlugin.Destroy":
+                    s_WebViews.Remove(objectName);
+                    return null;
                 case "com.zalnorel.core.SystemInfo.Initialize":
                     string reach = Application.internetReachability == NetworkReachability.NotReachable ? "NotReachable"
                         : Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork ? "ReachableViaWWAN" : "ReachableViaWiFi";
@@ -34,6 +53,17 @@ namespace UnityEngine
                     return null;
             }
             return null;
+        }
+
+        /// <summary>The device's back button on a shown web page: the plug-in closes the last one
+        /// opened and tells its object onClosed on the next frame. False when no page is open.</summary>
+        public static bool PressBack()
+        {
+            s_WebViews.RemoveAll(n => GameObject.Find(n) == null);
+            if (s_WebViews.Count == 0) return false;
+            string name = s_WebViews[s_WebViews.Count - 1];
+            Engine.Post(() => UnitySendMessage(name, "onClosed", ""));
+            return true;
         }
 
         /// <summary>Unity's native-to-script message: SendMessage to the active object of that name.</summary>

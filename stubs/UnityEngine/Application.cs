@@ -179,12 +179,14 @@ namespace UnityEngine
         public static readonly List<string> Calls = new List<string>();
 
         protected readonly string m_ClassName;
-        public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; }
+        /// <summary>The name given at creation (a plug-in's way back to its GameObject), or null.</summary>
+        protected readonly string m_ObjectName;
+        public AndroidJavaObject(string className, params object[] args) { m_ClassName = className; m_ObjectName = args != null && args.Length > 0 ? args[0] as string : null; }
 
         protected T Reply<T>(string method, object[] args)
         {
             Calls.Add(m_ClassName + "." + method);
-            var r = Answer?.Invoke(m_ClassName, method, args, typeof(T)) ?? AndroidPlugins.Answer(m_ClassName, method, args);
+            var r = Answer?.Invoke(m_ClassName, method, args, typeof(T)) ?? AndroidPlugins.Answer(m_ClassName, method, args, m_ObjectName);
             if (r is T t) return t;
             if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(method);
             return default(T);
