@@ -66,7 +66,7 @@ namespace Backgammon.Host
                         Moves();
                         return true;
                     case "help":
-                        output.WriteLine("commands: press NAME | tap POINT (1-24, bar, off) | type FIELD TEXT | wait SECONDS | show | moves | quit");
+                        output.WriteLine("commands: press NAME | tap POINT (1-24, bar, off) | type FIELD TEXT | back | wait SECONDS | show | moves | quit");
                         return true;
                     default:
                         output.WriteLine("unknown command: " + verb + " (try help)");
