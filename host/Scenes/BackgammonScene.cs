@@ -472,31 +472,7 @@ namespace Backgammon.Host.Scenes
             var store = Common.Screen(screens.gameObject, "Panel PowerUpStore", "Zalnorel.Backgammon.UI.PowerUpScreen");
             var config = Add(store.gameObject, "Zalnorel.Backgammon.UI.PowerUpStoreConfig");
             Set(config, "StoreName", Common.Text(store.gameObject, "Title", ""));
-            var checkout = Add(store.gameObject, "StoreCheckout");
-            var loading = Common.Text(store.gameObject, "Loading", "Please wait...").gameObject;
-            loading.SetActive(false);
-            Set(checkout, "buyLoading", loading);
-            Set(checkout, "buyLoading_PowerUp", loading);
-
-            Component Display(string name, string storeType, string panel)
-            {
-                var display = Add(Obj(name, store.transform), "Zalnorel.Backgammon.Store.StoreDisplay");
-                Set(display, "storeType", storeType);
-                Set(display, "conteiner", Obj("Content", display.transform).transform);
-                Set(display, "checkout", checkout);
-                Set(display, "panelToDisplay", Resources.Load<GameObject>("Prefabs/Store/" + panel));
-                return display;
-            }
-            var expandable = Add(store.gameObject, "ExpandableStoreController");
-            var powerUps = Display("PowerUps", "PowerUps", "PowerUpPanel");
-            var coins = Display("Coins", "Coins", "CoinsPanel");
-            coins.gameObject.SetActive(false);
-            Set(expandable, "normalStore", powerUps);
-            Set(expandable, "normalStoreObject", powerUps.gameObject);
-            Set(expandable, "expandedStore", coins);
-            Set(expandable, "expandedStoreObject", coins.gameObject);
-            Wire(Common.Button(coins.gameObject, "ButtonStorePowerUps", "Power-ups", null), "onClick", expandable, "RetractStore");
-            Wire(checkout, "onNotEnoughCoins", expandable, "ExpandStore");
+            Common.StoreCheckout(store, out _);
             Wire(Common.Button(store.gameObject, "ButtonStoreClose", "Close", null), "onClick", screens, "Hide", "Panel PowerUpStore");
 
             foreach (var button in buttons)

@@ -84,5 +84,42 @@ namespace Backgammon.Host.Scenes
             }
             return button;
         }
+
+        /// <summary>
+        /// A store screen's StoreCheckout, with its "Please wait" note while it buys, selling the
+        /// power-ups and the coin packs on the Prefabs/Store panels: the ExpandableStoreController
+        /// (given back) opens the coin packs when the coins fall short, and their button goes back.
+        /// </summary>
+        public static Component StoreCheckout(Component store, out Component expandable)
+        {
+            var checkout = Add(store.gameObject, "StoreCheckout");
+            var loading = Text(store.gameObject, "Loading", "Please wait...").gameObject;
+            loading.SetActive(false);
+            Set(checkout, "buyLoading", loading);
+            Set(checkout, "buyLoading_PowerUp", loading);
+
+            expandable = Add(store.gameObject, "ExpandableStoreController");
+            var powerUps = StoreDisplay(checkout, "PowerUps", "StoreDisplay", "PowerUps", "PowerUpPanel");
+            var coins = StoreDisplay(checkout, "Coins", "StoreDisplay", "Coins", "CoinsPanel");
+            coins.gameObject.SetActive(false);
+            Set(expandable, "normalStore", powerUps);
+            Set(expandable, "normalStoreObject", powerUps.gameObject);
+            Set(expandable, "expandedStore", coins);
+            Set(expandable, "expandedStoreObject", coins.gameObject);
+            Wire(Button(coins.gameObject, "ButtonStorePowerUps", "Power-ups", null), "onClick", expandable, "RetractStore");
+            Wire(checkout, "onNotEnoughCoins", expandable, "ExpandStore");
+            return checkout;
+        }
+
+        /// <summary>A store display (its type in Zalnorel.Backgammon.Store) on the checkout's screen, filled from a Prefabs/Store panel.</summary>
+        public static Component StoreDisplay(Component checkout, string name, string type, string storeType, string panel)
+        {
+            var display = Add(Obj(name, checkout.transform), "Zalnorel.Backgammon.Store." + type);
+            Set(display, "storeType", storeType);
+            Set(display, "conteiner", Obj("Content", display.transform).transform);
+            Set(display, "checkout", checkout);
+            Set(display, "panelToDisplay", Resources.Load<GameObject>("Prefabs/Store/" + panel));
+            return display;
+        }
     }
 }

@@ -398,33 +398,9 @@ namespace Backgammon.Host.Scenes
             Wire(Common.Button(menu.gameObject, "ButtonStore", "Store", null), "onClick", screens, "Show", "Panel Store");
             var store = Common.Screen(canvas, "Panel Store", "Zalnorel.Backgammon.UI.InAppScreen");
             Common.Text(store.gameObject, "Title", "Store");
-            var checkout = Add(store.gameObject, "StoreCheckout");
-            var loading = Common.Text(store.gameObject, "Loading", "Please wait...").gameObject;
-            loading.SetActive(false);
-            Set(checkout, "buyLoading", loading);
-            Set(checkout, "buyLoading_PowerUp", loading);
-
-            Component Display(string name, string type, string storeType, string panel)
-            {
-                var display = Add(Obj(name, store.transform), "Zalnorel.Backgammon.Store." + type);
-                Set(display, "storeType", storeType);
-                Set(display, "conteiner", Obj("Content", display.transform).transform);
-                Set(display, "checkout", checkout);
-                Set(display, "panelToDisplay", Resources.Load<GameObject>("Prefabs/Store/" + panel));
-                return display;
-            }
-            var expandable = Add(store.gameObject, "ExpandableStoreController");
-            var powerUps = Display("PowerUps", "StoreDisplay", "PowerUps", "PowerUpPanel");
-            var coins = Display("Coins", "StoreDisplay", "Coins", "CoinsPanel");
-            coins.gameObject.SetActive(false);
-            Set(expandable, "normalStore", powerUps);
-            Set(expandable, "normalStoreObject", powerUps.gameObject);
-            Set(expandable, "expandedStore", coins);
-            Set(expandable, "expandedStoreObject", coins.gameObject);
-            Wire(Common.Button(powerUps.gameObject, "ButtonStoreCoins", "Coins", null), "onClick", expandable, "ExpandStore");
-            Wire(Common.Button(coins.gameObject, "ButtonStorePowerUps", "Power-ups", null), "onClick", expandable, "RetractStore");
-            Wire(checkout, "onNotEnoughCoins", expandable, "ExpandStore");
-            var bundles = Display("Bundles", "StaticStoreDisplay", "Bundles", "BundlePanel");
+            var checkout = Common.StoreCheckout(store, out var expandable);
+            Wire(Common.Button(((Component)Get(expandable, "normalStore")).gameObject, "ButtonStoreCoins", "Coins", null), "onClick", expandable, "ExpandStore");
+            var bundles = Common.StoreDisplay(checkout, "Bundles", "StaticStoreDisplay", "Bundles", "BundlePanel");
             for (int i = 0; i < 2; i++)
             {
                 Object.Instantiate((GameObject)Get(bundles, "panelToDisplay"), (Transform)Get(bundles, "conteiner"));
