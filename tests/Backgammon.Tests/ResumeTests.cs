@@ -55,9 +55,7 @@ namespace Backgammon.Tests
                     (colors[i], amounts[i]) = (2, 5);
                     (colors[6 + i], amounts[6 + i]) = (1, 5);
                 }
-                File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":2,\"dice\":[],\"usedDice\":[],"
-                    + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
-                    + "\"locationId\":\"Location1\",\"lastAI\":1,\"doubleDice\":2,\"lastPlayerBet\":2}");
+                SaveMatch(session, 2, colors, amounts, "\"doubleDice\":2,\"lastPlayerBet\":2");
 
                 session.Start();
                 var black = (System.Func<Player>)(() => Object.FindObjectsOfType<Player>().FirstOrDefault(p => p.Color == Player.PlayerColor.BLACK));
@@ -67,6 +65,42 @@ namespace Backgammon.Tests
                 Assert.Equal(2, cube.doublingCubeValue);
                 Assert.Equal(Player.PlayerColor.BLACK, cube.lastPlayerBet);
             }
+        }
+
+        [Fact]
+        public void AQuitAfterATurnWithNoMovesKeepsWhitesNextRoll()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 7))
+            {
+                // White on the bar against black's closed home board, at white's roll prompt.
+                var colors = new int[28];
+                var amounts = new int[28];
+                for (int i = 0; i < 6; i++)
+                {
+                    (colors[i], amounts[i]) = (2, 2);
+                    (colors[18 + i], amounts[18 + i]) = (1, 2);
+                }
+                (colors[6], amounts[6]) = (2, 3);
+                (colors[26], amounts[26]) = (1, 3);
+                SaveMatch(session, 1, colors, amounts, "\"doubleDice\":1");
+                session.Start();
+                Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon" && HostSession.ActiveButton("ButtonRoll") != null, 60));
+
+                // No moves: black plays and white is back at its roll prompt with no dice of its own,
+                // then a quit and relaunch bring back that same prompt.
+                Assert.True(session.Commands.Press("ButtonRoll"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonRoll") == null, 10));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonRoll") != null, 60), "white's next roll prompt");
+                Assert.Empty(White.RolledDice);
+                QuitAndRelaunch(session, () => HostSession.ActiveButton("ButtonRoll") != null);
+            }
+        }
+
+        static void SaveMatch(HostSession session, int turn, int[] colors, int[] amounts, string cube)
+        {
+            File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":" + turn + ",\"dice\":[],\"usedDice\":[],"
+                + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
+                + "\"locationId\":\"01.United States\",\"lastAI\":1," + cube + "}");
         }
 
         /// <summary>Quits, relaunches on the same data folder, and finds the same turn, dice, cube and board.</summary>

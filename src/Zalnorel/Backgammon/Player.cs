@@ -268,7 +268,7 @@ namespace Zalnorel.Backgammon
             RolledDice = dice.RolledDice;
             UsedDice = dice.UsedDice;
 
-            // Counts rolls within the turn. EndTurn resets the count, but EndTurnNoMoves does not.
+            // Counts rolls within the turn. EndTurn and EndTurnNoMoves reset the count.
             turnDiceRolls++;
             
             if (turnDiceRolls == 1)
@@ -394,12 +394,14 @@ namespace Zalnorel.Backgammon
 
         /// <summary>
         /// Called by name through Invoke from CallOutOfMovesEvent, so renaming it breaks that call
-        /// without an error. Unlike EndTurn it leaves the dice lists, selection and roll count
-        /// untouched.
+        /// without an error. Like EndTurn it clears the dice lists and the roll count.
         /// </summary>
         public void EndTurnNoMoves()
         {
+            RolledDice.Clear();
+            UsedDice.Clear();
             brain.EndTurn();
+            turnDiceRolls = 0;
             EndTurnAnalyticsCheck();
         }
 
