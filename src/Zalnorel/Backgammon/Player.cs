@@ -394,7 +394,8 @@ namespace Zalnorel.Backgammon
 
         /// <summary>
         /// Called by name through Invoke from CallOutOfMovesEvent, so renaming it breaks that call
-        /// without an error. Like EndTurn it clears the dice lists and the roll count.
+        /// without an error. Like EndTurn it clears the dice lists and the roll count; unlike it, it
+        /// leaves the selection untouched.
         /// </summary>
         public void EndTurnNoMoves()
         {
