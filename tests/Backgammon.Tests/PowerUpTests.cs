@@ -13,7 +13,8 @@ namespace Backgammon.Tests
     {
         /// <summary>
         /// Signs in to the menu and buys power-ups with the starting coins through the game's
-        /// server calls, then reloads the inventory as a purchase does.
+        /// server calls, holding their unlock item as a level prize leaves it, then reloads the
+        /// inventory as a purchase does.
         /// </summary>
         static void MenuWith(HostSession session, string itemId, int quantity, int price)
         {
@@ -22,6 +23,9 @@ namespace Backgammon.Tests
             bool bought = false;
             PlayFabManager.PurchaseItem(quantity, itemId, null, new VirtualCurrencyPrice { currency = "CO", amount = quantity * price }, (items, error) => bought = error == null);
             Assert.True(session.RunUntil(() => bought, 10));
+            var state = PlayFabServer.LoadState();
+            PlayFabServer.GrantItem(state.Accounts.Values.Single(), PlayFabServer.GetCatalog(null).Catalog.Single(i => i.ItemId == itemId + "_unlockable"), new System.Collections.Generic.List<PlayFab.ClientModels.ItemInstance>());
+            PlayFabServer.SaveState(state);
             User.Instance.Inventory.Reload();
             Assert.True(session.RunUntil(() => User.Instance.Inventory.GetConsumableById(itemId)?.Count == quantity, 10));
         }
@@ -64,6 +68,36 @@ namespace Backgammon.Tests
                 session.Commands.Tap(move.to);
                 Assert.True(session.RunUntil(() => !Object.FindObjectOfType<Board>().Locked && white.RolledDice.Count == 1, 10), "one wild die spent");
                 Assert.Equal(before + 1, target.OccupyingCheckersAmount);
+            }
+        }
+
+        [Fact]
+        public void ALevelPrizeUnlocksItsPowerUpWhoseButtonShowsPlusOnceNoneIsHeld()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                // The saved account one XP short of level 2, whose prize unlocks the wild dice.
+                session.Start();
+                Assert.True(session.RunToMenu());
+                Assert.True(session.RelaunchWith(account =>
+                {
+                    account.Statistics["Level"] = 1;
+                    account.Statistics["XP"] = PlayFabManager.TitleData.levelConfig.requiredXP[1] - 1;
+                }));
+                Assert.True(MatchDriver.PlayMatchFromMenu(session));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonGameOverContinue") != null, 10));
+                session.RunUntil(() => false, 1);
+                Assert.True(session.Commands.Press("ButtonGameOverContinue"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonPrizeBoxCollect") != null, 30), "the prize box showed");
+                Assert.True(session.Commands.Press("ButtonPrizeBoxCollect"));
+                Assert.True(session.RunUntil(() => GameObject.Find("Panel GameOver") == null, 30), "the flow ended");
+
+                // The prize's wild dice used up (the server drops it at 0 uses), then a relaunch.
+                Assert.True(session.RelaunchWith(account => account.Inventory.RemoveAll(i => i.ItemId == "wild_dice")));
+                Assert.True(session.Commands.Press("LocationButton(Clone)"));
+                Assert.True(MatchDriver.PlayUntil(session.Commands, () => HostSession.ActiveButton("ButtonWildDice") != null, 300), "the wild dice offered");
+                session.Commands.Show();
+                Assert.Contains("ButtonWildDice [WildDice, Wild Dice, +]", session.Output.ToString());
             }
         }
 
