@@ -106,6 +106,8 @@ namespace Backgammon.Host.Scenes
 
             var xpItem = Common.Screen(canvas, "Panel XPItem", "AnimatorScreen");
             Set(director, "screenToShowXPItem", xpItem);
+            // An XP prize's fill opens it; the flow's end closes it.
+            Wire(levelSlider, "onStartTweenIndependent", screens, "Show", "Panel XPItem");
 
             var bonus = Add(Obj("DailyLoginBonusManager", canvas.transform), "DailyLoginBonusManager");
             Set(director, "dailyLoginBonusManager", bonus);
