@@ -293,7 +293,7 @@ namespace Backgammon.Host
             }
             foreach (var image in root.GetComponentsInChildren<Image>())
             {
-                if (image.sprite != null && image.GetComponentInParent<Button>() == null) output.WriteLine(indent + image.gameObject.name + ": picture " + image.sprite.name);
+                if (image.sprite != null && image.GetComponentInParent<Button>() == null) output.WriteLine(indent + image.gameObject.name + ": picture " + image.sprite.name + (image.color != Color.white ? " " + image.color : ""));
             }
             var buttons = root.GetComponentsInChildren<Button>();
             if (buttons.Length > 0)
