@@ -6,7 +6,7 @@ using Zalnorel.Backgammon.UI;
 
 namespace Backgammon.Tests
 {
-    /// <summary>The end-of-match flow when the match's XP raises the level.</summary>
+    /// <summary>The end-of-match flow, and an XP prize's, when the XP raises the level.</summary>
     public class LevelUpTests
     {
         [Fact]
@@ -44,6 +44,31 @@ namespace Backgammon.Tests
                 Assert.False(LocationGoalManager.Instance.GetLocation("Location2").Locked);
                 Assert.True(harbour.locationButton.interactable);
                 Assert.Equal("3", GameObject.Find("Level").GetComponent<TMPro.TextMeshProUGUI>().text);
+            }
+        }
+
+        [Fact]
+        public void AnXPPrizeFromTheDailyBonusThatCrossesALevelEndsWithTheMenuShowingTheNewLevel()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 9))
+            {
+                // Day three's box, which holds 50 XP with this seed, for an account 40 XP short of level 2.
+                session.Start();
+                Assert.True(session.RunToMenu());
+                Assert.True(session.RelaunchWith(account =>
+                {
+                    account.Statistics["XP"] = 60;
+                    account.UserData["DailyLoginBonus"] = new PlayFab.ClientModels.UserDataRecord { Value = "{\"dailyLoginBonusInfo\":{\"currentDay\":3,\"currentSetup\":\"DRB_First\"}}" };
+                    account.InternalData.Remove("lastDailyLoginBonus");
+                }));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonCollect") != null, 30));
+                Assert.True(session.Commands.Press("ButtonCollect"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonDailyBonusOk") != null && User.Instance.GetPlayerLevel() == 2, 10));
+                Assert.True(session.Commands.Press("ButtonDailyBonusOk"));
+                Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonPrizeBoxCollect") != null, 10), "the level's prize box");
+                Assert.True(session.Commands.Press("ButtonPrizeBoxCollect"));
+                Assert.True(session.RunUntil(() => GameObject.Find("Panel XPItem") == null, 10), "the flow ended");
+                Assert.Equal("2", GameObject.Find("Level").GetComponent<TMPro.TextMeshProUGUI>().text);
             }
         }
     }
