@@ -59,7 +59,6 @@ namespace Backgammon.Host.Scenes
             var catalog = Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
             Set(catalog, "storeConfigData", Resources.Load<ScriptableObject>("Data/StoreConfig"));
             Set(dailyGoals, "timeToHidePrizePopup", 3f);
-            Add(Manager("PlayFabCatalog"), "PlayFabCatalog");
             Add(Manager("AudioManager"), "Zalnorel.Backgammon.Audio.AudioManager");
             Add(Manager("LoginManager"), "Zalnorel.Backgammon.LoginManager");
             Add(Manager("SceneOverlord"), "SceneOverlord");
