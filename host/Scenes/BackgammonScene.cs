@@ -458,8 +458,9 @@ namespace Backgammon.Host.Scenes
             Wire(support, "OnBothPowerUpsLocked", title.gameObject, "SetActive", false);
 
             var manager = Add(powerUps, "Zalnorel.Backgammon.PowerUps.PowerUpManager");
-            Set(manager, "buttons", new[] { wildButton, sixButton, rerollButton, xpButton });
-            PowerUpStore(screens, new[] { wildButton, sixButton, rerollButton, xpButton });
+            var buttons = new[] { wildButton, sixButton, rerollButton, xpButton };
+            Set(manager, "buttons", buttons);
+            PowerUpStore(screens, buttons);
         }
 
         /// <summary>
