@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,9 +22,7 @@ namespace Backgammon.Tests
                 (colors[5], amounts[5]) = (2, 2);
                 (colors[24], amounts[24]) = (1, 11);
                 (colors[25], amounts[25]) = (2, 13);
-                File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":1,\"dice\":[6,6,6,6],\"usedDice\":[],"
-                    + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
-                    + "\"locationId\":\"01.United States\",\"lastAI\":1,\"doubleDice\":1,\"lastPlayerBet\":0}");
+                session.SaveMatch(1, new[] { 6, 6, 6, 6 }, colors, amounts);
 
                 session.Start();
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon"

@@ -71,6 +71,18 @@ namespace Backgammon.Tests
             return RunUntil(() => Scene == "Menu" && UnityEngine.Object.FindObjectsOfType<Zalnorel.Backgammon.UI.LocationMenu>().Length > 0, 60);
         }
 
+        /// <summary>
+        /// A match saved in the data folder as the game saves it on quitting, at the first location:
+        /// whose turn (1 white, 2 black), its dice in hand, each board position's colour and
+        /// checkers, and the cube's value and who doubled last.
+        /// </summary>
+        public void SaveMatch(int turn, int[] dice, int[] colors, int[] amounts, int cube = 1, int lastPlayerBet = 0)
+        {
+            File.WriteAllText(Path.Combine(DataFolder, "Current.json"), "{\"currentPlayerTurn\":" + turn + ",\"dice\":[" + string.Join(",", dice) + "],\"usedDice\":[],"
+                + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
+                + "\"locationId\":\"01.United States\",\"lastAI\":1,\"doubleDice\":" + cube + ",\"lastPlayerBet\":" + lastPlayerBet + "}");
+        }
+
         /// <summary>Quits, changes the account saved on the server, and starts again to the menu.</summary>
         public bool RelaunchWith(Action<PlayFab.PlayFabAccount> change)
         {

@@ -55,7 +55,7 @@ namespace Backgammon.Tests
                     (colors[i], amounts[i]) = (2, 5);
                     (colors[6 + i], amounts[6 + i]) = (1, 5);
                 }
-                SaveMatch(session, 2, colors, amounts, "\"doubleDice\":2,\"lastPlayerBet\":2");
+                session.SaveMatch(2, new int[0], colors, amounts, 2, 2);
 
                 session.Start();
                 var black = (System.Func<Player>)(() => Object.FindObjectsOfType<Player>().FirstOrDefault(p => p.Color == Player.PlayerColor.BLACK));
@@ -82,7 +82,7 @@ namespace Backgammon.Tests
                 }
                 (colors[6], amounts[6]) = (2, 3);
                 (colors[26], amounts[26]) = (1, 3);
-                SaveMatch(session, 1, colors, amounts, "\"doubleDice\":1");
+                session.SaveMatch(1, new int[0], colors, amounts);
                 session.Start();
                 Assert.True(session.RunUntil(() => HostSession.Scene == "Backgammon" && HostSession.ActiveButton("ButtonRoll") != null, 60));
 
@@ -94,13 +94,6 @@ namespace Backgammon.Tests
                 Assert.Empty(White.RolledDice);
                 QuitAndRelaunch(session, () => HostSession.ActiveButton("ButtonRoll") != null);
             }
-        }
-
-        static void SaveMatch(HostSession session, int turn, int[] colors, int[] amounts, string cube)
-        {
-            File.WriteAllText(Path.Combine(session.DataFolder, "Current.json"), "{\"currentPlayerTurn\":" + turn + ",\"dice\":[],\"usedDice\":[],"
-                + "\"board\":{\"colorArray\":[" + string.Join(",", colors) + "],\"amountArray\":[" + string.Join(",", amounts) + "]},"
-                + "\"locationId\":\"01.United States\",\"lastAI\":1," + cube + "}");
         }
 
         /// <summary>Quits, relaunches on the same data folder, and finds the same turn, dice, cube and board.</summary>
