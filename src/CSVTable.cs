@@ -5,6 +5,7 @@ public class CSVTable {
 	public List<string> cols = new List<string>();
 	public Dictionary<string, string[]> rows = new Dictionary<string, string[]>();
 	public List<string[]> indexedRows = new List<string[]>();
+	bool hasRowHeaders;
 
 	protected CSVTable() {}
 
@@ -31,6 +32,7 @@ public class CSVTable {
 		if (hasRowHeaders) {
 			table.cols.RemoveAt(0);
 		}
+		table.hasRowHeaders = hasRowHeaders;
 
 
 		// Keys start at 2 for the first data row, so row keys are offset from indexedRows
@@ -95,6 +97,10 @@ public class CSVTable {
 
 	public T GetValue<T>(String colKey, int rowIndex) where T : IConvertible {
 		var colIndex = this.cols.IndexOf(colKey);
+		// indexedRows keeps the row header, so a named column sits one further right there.
+		if (hasRowHeaders && colIndex >= 0) {
+			colIndex++;
+		}
 		var row = this.indexedRows[rowIndex];
 		var val = row[colIndex];
 
