@@ -22,10 +22,9 @@ public class ResetDialog : PresentableCanvas
         // open.
         ConfirmDialog.Show((bool confirmed) => {
             if (confirmed) {
-                // The handler runs here with true and again inside Dismiss(true), so a confirmed
-                // reset reports twice.
+                // The handler runs once here with true; the plain Dismiss only closes the dialog.
                 if (completionHandler != null) { completionHandler(true); }
-                Dismiss(true);
+                Dismiss();
                 AnalyticsManager.Health_FB_Login_InvalidTokenDialog("Reset");
             }
         });
