@@ -75,8 +75,8 @@ public class DebugListener {
     }
 
     static public void Clear() {
-        // characterCount is not reset here, so after Clear the trim limit is reached earlier.
         loggedStatements.Clear();
+        characterCount = 0;
     }
 
     static public string Console {
