@@ -74,6 +74,41 @@ namespace Backgammon.Tests
             });
         }
 
+        [Fact]
+        public void AfterClearingAFullConsoleTheNextEntryShows()
+        {
+            string title = PlayFabSettings.TitleId;
+            try
+            {
+                PlayFabSettings.TitleId = DevTitle;
+                DebugListener.Start();
+                for (int i = 0; i < 120; i++)
+                    DebugListener.LogForcedToDebug(new string('x', 100));
+                DebugListener.Clear();
+                DebugListener.LogForcedToDebug("after clearing".PadRight(100, '.'));
+                Assert.Contains("after clearing", DebugListener.Console);
+            }
+            finally
+            {
+                PlayFabSettings.TitleId = title;
+                DebugListener.Stop();
+            }
+        }
+
+        [Fact]
+        public void AConfirmedResetReportsOnce()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                var reports = new System.Collections.Generic.List<bool>();
+                ResetDialog.Show(reset => reports.Add(reset));
+                Engine.Step();
+                Press(session, "ButtonReset");
+                Press(session, "ButtonConfirmReset");
+                Assert.Equal(new[] { true }, reports);
+            }
+        }
+
         /// <summary>A tap on a button, and a moment for the game to answer it.</summary>
         static void Press(HostSession session, string button)
         {
