@@ -35,7 +35,7 @@ public class HorizontalFlowLayout : FlowLayout
         else if (isCenter)
             return -CalculateRequiredWidth() / 2f + padding.left;
         else
-            return me.rect.width / 2f - padding.right - CalculateRequiredWidth();
+            return me.rect.width / 2f - CalculateRequiredWidth() + padding.left;
     }
 
     /// <summary>

@@ -80,12 +80,12 @@ public class HorizontalScrollSnap : MonoBehaviour
             // are 0, 1/3, 2/3 and 1.
             for (int i = 0; i < _screens; ++i)
             {
-                _scroll_rect.horizontalNormalizedPosition = (float)i / (float)(_screens - 1);
+                _scroll_rect.horizontalNormalizedPosition = (float)i / (float)Mathf.Max(_screens - 1, 1);
                 _positions.Add(ScreensContainer.localPosition);
             }
         }
-        // Starts on the first page; with one screen this is 0/0, which gives NaN.
-        _scroll_rect.horizontalNormalizedPosition = (float)(_startingScreen - 1) / (float)(_screens - 1);
+        // Starts on the first page; one screen divides by 1, so its position is 0.
+        _scroll_rect.horizontalNormalizedPosition = (float)(_startingScreen - 1) / (float)Mathf.Max(_screens - 1, 1);
         // Stores the right offset that DistributePages set, which is the total scroll width used
         // by CurrentScreen.
         _containerSize = (int)ScreensContainer.gameObject.GetComponent<RectTransform>().offsetMax.x;
@@ -265,7 +265,8 @@ public class HorizontalScrollSnap : MonoBehaviour
         // The clamp keeps the result below _screens, so an offset at the full width maps to the
         // last page.
         absPoz = Mathf.Clamp(absPoz, 1, _containerSize - 1);
-        float calc = (absPoz / _containerSize) * _screens;
+        // One page leaves no scroll width, so it is page 0.
+        float calc = _containerSize > 0 ? (absPoz / _containerSize) * _screens : 0;
         return (int)calc;
     }
 
