@@ -22,6 +22,7 @@ namespace Zalnorel.Backgammon.Localization
 				if (languageToRemove.ToLower() == m_languages[i].m_DefaultLanguage.ToLower())
 				{
 					m_languages.Remove(m_languages[i]);
+					i--;
 				}
 			}
 		}

@@ -18,7 +18,7 @@ namespace Zalnorel.Backgammon.ReviewSystem
 
         public void DoneClick()
         {
-            if (inputField.GetComponentInChildren<Text>().text.Length > 0)
+            if (inputField.transform.Find("Text").GetComponent<Text>().text.Length > 0)
             {
                 // Only children named "Text" are logged. Other Text children are ignored.
                 Text[] x = inputField.GetComponentsInChildren<Text>();
