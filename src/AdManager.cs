@@ -129,6 +129,11 @@ public class AdManager : MonoBehaviour
         MoPubManager.OnRewardedVideoFailedToPlayEvent += ((string adUnitId, string error) => {
             DebugLog("RewardedVideoFailedToPlayEvent");
             loadedIncentivizedAds[adUnitId] = false;
+
+            if (incentivizedCompletionHandler != null) {
+                incentivizedCompletionHandler(error, 0);
+                incentivizedCompletionHandler = null;
+            }
         });
 
         MoPubManager.OnRewardedVideoLeavingApplicationEvent += ((string adUnitId) => {
@@ -235,17 +240,25 @@ public class AdManager : MonoBehaviour
 
 	public void InterstitialExpired(string adUnitId) {
 		DebugLog("Interstitial expired");
+		interstitialState = AdManager.State.AdFailed;
+		interstitialsLoaded[adUnitId] = false;
+		PrepareInterstitial(false);
 	}
 
 	/// <summary>
 	/// AdFailed lets _requestInterstitialAd ask again, since it refuses only while requesting or
-	/// available.
+	/// available. A show that fails still runs its completion handler, as a dismissal does.
 	/// </summary>
 	public void InterstitialFailed(string adUnitId, string error) {
 		nextCheckTime = Time.time + 10.0f;
 		interstitialState = AdManager.State.AdFailed;
 		DebugLog("Interstitial failed");
 		interstitialsLoaded[adUnitId] = false;
+
+		if (interstitialCompletionHandler != null) {
+			interstitialCompletionHandler();
+			interstitialCompletionHandler = null;
+		}
 	}
 
 	public void InterstitialShown(string adUnitId) {
@@ -642,7 +655,7 @@ public class AdManager : MonoBehaviour
 			return;
 		}
 
-		// Each show replaces the stored handler. Only dismissal calls it.
+		// Each show replaces the stored handler. Only dismissal or a failure calls it.
 		interstitialCompletionHandler = completionHandler;
 
 		MoPubAndroid.ShowInterstitialAd(MoPubConfiguration.GameInterstitial);

@@ -117,9 +117,9 @@ public class SceneOverlord : MonoBehaviour
 
         loadNext = LoadSceneAsync(sceneName, false);
         PercentageController.Instance.SetOperation(loadNext);
-        // Keeps waiting only while an ad shows and the load is under 0.9; with no ad, activation
-        // is allowed at once.
-        while (loadNext.progress < 0.9f && (showingAd == true))
+        // Keeps waiting while the load is under 0.9 or an ad still shows, so the scene activates
+        // only once both are done.
+        while (loadNext.progress < 0.9f || (showingAd == true))
         {
             yield return null;
         }

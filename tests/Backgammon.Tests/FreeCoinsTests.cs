@@ -86,6 +86,25 @@ namespace Backgammon.Tests
         }
 
         [Fact]
+        public void RewardedVideoThatFailsToPlayShowsItsError()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                session.Start();
+                RunToMenu(session);
+                int before = Account().VirtualCurrency["CO"];
+
+                // The debug console's test show played the unit's video a moment before, so this
+                // show fails to play.
+                AdManager.Test_ShowRewardedVideo("CURRENCY_DRIP_CVA");
+                Assert.True(session.Commands.Press("ButtonWatchVideo"));
+                Assert.True(session.RunUntil(() => Object.FindObjectOfType<ErrorDialog>() != null, 10), "the error dialog");
+                session.RunUntil(() => false, 2);
+                Assert.Equal(before, Account().VirtualCurrency["CO"]);
+            }
+        }
+
+        [Fact]
         public void InterstitialShowsBetweenScenesInALaterSession()
         {
             var errors = new List<string>();
