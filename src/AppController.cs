@@ -282,12 +282,12 @@ public class AppController : MonoBehaviour {
         LoginManager.Instance.OnLoginSucceeded -= OnLoginSuccessful;
         LoginManager.Instance.OnLoginFailed -= OnLoginFalied;
 
+        error = "Facebook Login was cancelled";
         string alertStr = LocalizationManager.GetLocalizedString("STRING_RESET_PROMPT", error);
         GameAlert.Show(alertStr, 
                        new string[] { ResetButtonText},
                        delegate(string clickedOn)
         {
-            error = "Facebook Login was cancelled";
             if (clickedOn == ResetButtonText)
             {
                 Debug.Log("reset app");
@@ -498,6 +498,7 @@ public class AppController : MonoBehaviour {
                     {
                         Application.OpenURL(PlayFabManager.TitleData.configuration.settings.appDownloadUrl);
                     }
+                    done = true;
                 }, true);
 
                 while (!done)
@@ -559,7 +560,7 @@ public class AppController : MonoBehaviour {
 
         FacebookManager.ShowLoginUI(delegate (FacebookSigninResult loginResult)
         {
-            AnalyticsManager.LogCompletedRegistration(source, loginResult == null);
+            AnalyticsManager.LogCompletedRegistration(source, loginResult.IsSuccess);
 
             if (loginResult.IsSuccess)
             {
@@ -709,6 +710,7 @@ public class AppController : MonoBehaviour {
         if (InitialTime > 0) {
             float diffTime = Time.realtimeSinceStartup - InitialTime;
             User.Instance.AjustTotalTime((int)diffTime);
+            InitialTime = 0;
         }
 
 		sharedController.UpdateCurrentState(ApplicationState.MainMenu);

@@ -32,9 +32,10 @@ public class PlayFabTimer
                 callBack(serverTime, null);
             }, error =>
             {
-                // On failure the callback is never invoked and nothing is cached, so the next call
-                // retries the request.
+                // On failure the callback gets the device's clock with the error and nothing is
+                // cached, so the next call retries the request.
                 UnityEngine.Debug.LogError(error.ErrorMessage);
+                callBack(DateTime.UtcNow, error);
             });
         }
     }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
@@ -71,6 +72,61 @@ namespace Backgammon.Tests
                 finally
                 {
                     System.Environment.SetEnvironmentVariable("BACKGAMMON_OFFLINE", null);
+                }
+            }
+        }
+
+        [Fact]
+        public void UpdateRequiredAlertShowsAgainAfterUpdateIsPressed()
+        {
+            // The title asks for a newer version than the app's (1.0.0).
+            System.Action requireNewer = () => PlayFabManager.TitleData.configuration.settings.MinBundleVersion = "9.0.0";
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                PlayFabManager.onLogin += requireNewer;
+                try
+                {
+                    session.Start();
+                    string update = LocalizationManager.GetLocalizedString("STRING_BUTTON_UPDATE");
+                    Assert.True(session.RunUntil(() => Object.FindObjectOfType<GameAlert>() != null, 60), "the update alert");
+                    session.RunUntil(() => false, 0.5f);
+                    Assert.True(session.Commands.Press(update));
+
+                    // Back from the store, the alert is there again.
+                    session.RunUntil(() => false, 0.5f);
+                    Assert.True(session.Commands.Press(update), "the update alert again");
+                    Assert.NotEqual("Menu", HostSession.Scene);
+                }
+                finally
+                {
+                    PlayFabManager.onLogin -= requireNewer;
+                }
+            }
+        }
+
+        [Fact]
+        public void ServerTimeThatFailsStillEndsSignInAtTheMenu()
+        {
+            // A new process has no server time read yet.
+            typeof(PlayFabTimer).GetField("timeAtReading", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1f);
+            // The server stops answering once the store is ready, just before sign-in asks for its time.
+            System.Action dropConnection = () => PlayFab.PlayFabServer.Offline = true;
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                Zalnorel.Backgammon.Store.Purchaser.PurchaserInitialized += dropConnection;
+                try
+                {
+                    session.Start();
+                    Assert.True(session.RunUntil(() => PlayFab.PlayFabServer.Offline, 60), "the store ready");
+                    Zalnorel.Backgammon.Store.Purchaser.PurchaserInitialized -= dropConnection;
+                    session.RunUntil(() => false, 0.5f);
+                    PlayFab.PlayFabServer.Offline = false;
+                    Assert.True(session.RunToMenu(), "the menu after sign-in");
+                }
+                finally
+                {
+                    Zalnorel.Backgammon.Store.Purchaser.PurchaserInitialized -= dropConnection;
+                    PlayFab.PlayFabServer.Offline = false;
                 }
             }
         }
