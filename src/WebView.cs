@@ -164,7 +164,7 @@ public class WebViewRequest
     }
 
     /// <summary>
-    /// Joins the pairs into key=value&amp;key=value form, with no URL encoding of keys or values.
+    /// Joins the pairs into key=value&amp;key=value form, with keys and values URL encoded.
     /// </summary>
     public static WebViewRequest PostRequest(string url, Dictionary<string, string> postData)
     {
@@ -179,7 +179,7 @@ public class WebViewRequest
             {
                 builder.Append("&");
             }
-            builder.AppendFormat("{0}={1}", key, postData[key]);
+            builder.AppendFormat("{0}={1}", WWW.EscapeURL(key), WWW.EscapeURL(postData[key]));
         }
         request.postData = builder.ToString();
         Debug.Log("WebViewRequest.postData: " + request.postData);
