@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using PlayFab;
@@ -42,7 +43,7 @@ public class AppsFlyerManager : MonoBehaviour
     }
 
     public static void TrackRichEvent (string eventName, Dictionary<string, string> parameters) {
-        sharedImplementation.TrackRichEvent (eventName, parameters);
+        sharedManager.TrackRichEvent (eventName, parameters);
     }
     
     void Start()
@@ -53,7 +54,7 @@ public class AppsFlyerManager : MonoBehaviour
             float revenue = (float)PlayFabManager.TitleData.configuration.adConfiguration.RewardedVideoValue / 1000;
             Dictionary<string, string> eventValue = new Dictionary<string, string>();
             eventValue.Add("af_currency", "USD");
-            eventValue.Add("af_revenue", revenue.ToString());
+            eventValue.Add("af_revenue", revenue.ToString(CultureInfo.InvariantCulture));
             eventValue.Add("af_quantity", "1");
 
             AppsFlyer.trackRichEvent("ad_watched", eventValue);
@@ -63,7 +64,7 @@ public class AppsFlyerManager : MonoBehaviour
             float revenue = (float)PlayFabManager.TitleData.configuration.adConfiguration.InterstitialAdValue / 1000;
             Dictionary<string, string> eventValue = new Dictionary<string, string>();
             eventValue.Add("af_currency", "USD");
-            eventValue.Add("af_revenue", revenue.ToString());
+            eventValue.Add("af_revenue", revenue.ToString(CultureInfo.InvariantCulture));
             eventValue.Add("af_quantity", "1");
 
             AppsFlyer.trackRichEvent("ad_watched", eventValue);
@@ -90,7 +91,7 @@ public class AppsFlyerManager : MonoBehaviour
         public virtual void OnApplicationPause (bool isPaused) {}
         public virtual void TrackRichEvent (string eventName, Dictionary<string, string> parameters) {}
         protected String getRevString (decimal purchasePrice) {
-            return (purchasePrice * 0.7M).ToString("N3");
+            return (purchasePrice * 0.7M).ToString("F3", CultureInfo.InvariantCulture);
         }
     }
 
