@@ -23,7 +23,7 @@ public class SessionManager : MonoBehaviour {
     bool isNewMinorVersion;
     bool isNewMajorVersion;
 
-    float pauseTime;
+    DateTime pauseTime = DateTime.UtcNow;
 
     static float sessionStartTime;
     static float LastRecordedTime;
@@ -114,9 +114,9 @@ public class SessionManager : MonoBehaviour {
     {
         if (pauseStatus)
         {
-            // Pause uses scaled time while resume sets unscaled time; both are compared to each
-            // other only within their own clock.
-            pauseTime = Time.time;
+            // The pause is measured on the device clock, which runs on while the app is in the
+            // background; the frame clocks stop there.
+            pauseTime = DateTime.UtcNow;
             RecordPlayTime();
         }
         else {
@@ -124,7 +124,7 @@ public class SessionManager : MonoBehaviour {
             // moment.
             LastRecordedTime = Time.unscaledTime; // Record Resume Time
             
-            var timeSincePause = Time.time - pauseTime;
+            var timeSincePause = (DateTime.UtcNow - pauseTime).TotalSeconds;
 
             // A pause longer than 300 seconds starts a new session and resets the
             // session-threshold offer flag through the notification.
