@@ -18,26 +18,29 @@ public class ContactUsBtn : MonoBehaviour
         string bundleVersionParam = "&bundleVersion=" + SystemInfoManager.BundleVersion;
         string bundleIdParam = "&bundleId=" + SystemInfoManager.BundleIdentifier;
         string osVersionParam = "&osVersion=" + WWW.EscapeURL(SystemInfo.operatingSystem);
-        string deviceTypeParam = "&deviceType=" + WWW.EscapeURL(SystemInfo.operatingSystem);
+        string deviceTypeParam = "&deviceType=" + WWW.EscapeURL(SystemInfo.deviceModel);
         string categoryFilter = "&categoryFilter=" + PlayFabManager.TitleData.contactUsInfo.categoryFilter;
         string playfabIdParam = "&playfabId=" + PlayFabManager.PlayFabId;
 
         // Order matters: tags carries the "?" so it must come first, and every later parameter
-        // starts with "&". Only the OS string is escaped; the other values are appended as they
-        // are.
+        // starts with "&". Only the OS and device strings are escaped; the other values are
+        // appended as they are.
         url += tagsParam + bundleVersionParam + bundleIdParam + osVersionParam + deviceTypeParam + categoryFilter + playfabIdParam;
 
         var request = WebViewRequest.GetRequest(url);
-        WebView.Show(request, ShowCompleted);
         if (loadingPanel)
             loadingPanel.SetActive(true);
+        WebView.Show(request, ShowCompleted);
     }
 
     public void ShowCompleted(WebViewImpl webViewImpl)
     {
 
-        // A null result means no view was created, so no close handler is attached.
+        // A null result means no view was created, so no close handler is attached and the
+        // loading panel is hidden at once.
         if(webViewImpl == null){
+            if (loadingPanel)
+                loadingPanel.SetActive(false);
             return;
         }
 
