@@ -64,7 +64,7 @@ public class SystemInfoManager
         Dictionary<string, object> o = new Dictionary<string, object>()
         {
             {"bundleVersion", BundleVersion},
-            {"bundleIdentifier", "com.eltera.backgammon"},
+            {"bundleIdentifier", BundleIdentifier},
             {"deviceModel", SystemInfo.deviceModel},
             {"unity:deviceType", SystemInfo.deviceType},
             {"deviceType", deviceType},

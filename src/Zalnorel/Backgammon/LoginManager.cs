@@ -151,15 +151,17 @@ namespace Zalnorel.Backgammon
 
                 done = false;
                 // Subscribing before Initialize ensures a completion event raised during that call
-                // is not missed.
-                Store.Purchaser.PurchaserInitialized += () => {
+                // is not missed; the handler is removed once it fired, so logins don't pile them up.
+                Action onPurchaserInitialized = () => {
                     done = true;
                 };
+                Store.Purchaser.PurchaserInitialized += onPurchaserInitialized;
                 Store.Purchaser.Initialize(PlayFabCatalog.Instance.GetAllProducts());
                 while (!done)
                 {
                     yield return null;
                 }
+                Store.Purchaser.PurchaserInitialized -= onPurchaserInitialized;
 
                 done = false;
                 PlayFabTimer.GetServerTime((DateTime time, PlayFabError timeError) => {
