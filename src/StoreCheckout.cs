@@ -39,9 +39,9 @@ public class StoreCheckout : MonoBehaviour
 
     void Start()
     {
-        // IsInitialized reflects Purchaser, so this block only runs once the purchaser already
-        // exists. On first load it is skipped.
-        if (IsInitialized)
+        // IsInitialized reflects Purchaser, so this block only runs while the purchaser is not
+        // initialized yet, as on first load. Once it is, the block is skipped.
+        if (!IsInitialized)
         {
             catalog = PlayFabCatalog.Instance;
             if (catalog.HasItens)

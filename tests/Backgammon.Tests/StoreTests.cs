@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -136,6 +137,17 @@ namespace Backgammon.Tests
             Assert.Equal(0, succeeded);
             Assert.Equal(500, PlayFabManager.GetCurrencyBalance("CO"));
             Assert.Null(PlayFabDataStore.InventoryItemForId("coins.small"));
+        }
+
+        [Fact]
+        public void ACheckoutOpenedBeforeThePurchaserStartsItOnceTheCatalogArrives()
+        {
+            // A new app session: no purchaser has started yet.
+            typeof(Purchaser).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
+            SignInAndOpenStore();
+
+            Assert.True(Engine.RunUntil(() => Purchaser.IsInitialized, 10f));
         }
 
         [Fact]
