@@ -66,6 +66,10 @@ public class StoreCheckout : MonoBehaviour
     {
         Purchaser.PurchaseFailed -= StoreCheckout_PurchaseFailed;
         Purchaser.PurchaseSuccedded -= StoreCheckout_ItemBought;
+        if (catalog != null)
+        {
+            catalog.onGotItens -= InitializePurchaser;
+        }
     }
 
 
