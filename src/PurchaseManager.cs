@@ -109,7 +109,7 @@ public class PurchaseManager : MonoBehaviour
 								AnalyticsManager.LogHealthEvent("PurchaseManager_Purchase", "result", "success", "success", customData.purchaseItem);
 
 								// Post Notification
-								PurchaseCompletedNotification.Post("Offer", triggerId, "Offer", catalogItem);
+								PurchaseCompletedNotification.Post(sharedManager, "Offer", triggerId, catalogItem);
 								NotificationManager.PostNotification(null, SpecialOfferPurchaseNotification, offerItem);
 								
 								// Return Result
