@@ -347,7 +347,7 @@ public class PurchaseResult
 
 	public bool isSuccess {
 		get {
-			return !isError && !isCancelled;
+			return !isError && !isCancelled && !inProgress;
 		}
 	}
 
