@@ -48,7 +48,7 @@ public class PurchaseManager : MonoBehaviour
 	public static string PreviousPurchaseId() {
 		string id = null;
 		var items = PurchasedItems;
-		if(items.Count > 1) {
+		if(items.Count > 0) {
 			id = items[items.Count-1];
 		}
 		return id;
