@@ -220,10 +220,10 @@ public class PurchaseManager : MonoBehaviour
 	public static void Purchase(string storeId, string itemId, string source, string trigger, Action<PurchaseResult> handler)
 	{
 		GetStoreItem(storeId, itemId, (storeItem, error) => {
-			if(error == null) {
+			if(error == null && storeItem != null) {
 				Purchase(storeId, storeItem, source, trigger, handler);
 			} else {
-				handler(PurchaseResult.FromError(error));
+				handler(error == null ? PurchaseResult.ItemUnavailable : PurchaseResult.FromError(error));
 			}
 		});
 	}
