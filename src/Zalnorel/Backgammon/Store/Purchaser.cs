@@ -175,13 +175,16 @@ namespace Zalnorel.Backgammon.Store
 				PurchaseSuccedded();
 			}
             
-			myStoreController.ConfirmPendingPurchase(currentProduct);
+			myStoreController.ConfirmPendingPurchase(e != null ? e.purchasedProduct : currentProduct);
+			// The model is that of the product validated here: a purchase the store delivers again
+			// at start had no TryToBuy this session, and a later one may have run since.
+			ProductModel productModel = e != null ? PlayFabCatalog.Instance.GetProducts(new string[] { e.purchasedProduct.definition.id })[0] : currentProductModel;
 			if (e != null)
 			{
 				NotificationManager.PostNotification(this, "StoreManagerProductPurchased", e);
 			}
 
-			AnalyticsManager.LogPurchase(new StoreProduct(currentProductModel.CatalogRef), "Backgammon", "InAppPurchase");
+			AnalyticsManager.LogPurchase(new StoreProduct(productModel.CatalogRef), "Backgammon", "InAppPurchase");
 
 			// IsFirstPurchase returns before its PlayFab callback runs, so this branch sees the
 			// default false unless the callback has already completed.
@@ -189,7 +192,7 @@ namespace Zalnorel.Backgammon.Store
 			{
 				Dictionary<string,object> dict = new Dictionary<string, object>()
 				{
-					{"SKU", currentProductModel.id},
+					{"SKU", productModel.id},
 				};
 
 				PlayFabManager.LogEvent("Purchases_FirstIAP_SKU", dict);
@@ -220,7 +223,7 @@ namespace Zalnorel.Backgammon.Store
 				CurrencyCode = e.purchasedProduct.metadata.isoCurrencyCode,
 				PurchasePrice = (int)(e.purchasedProduct.metadata.localizedPrice * 100),
 				ReceiptData = receipt,
-			}, SuccessPurchaseIOS, FailPurchase, e);
+			}, SuccessPurchaseIOS, error => FailPurchase(error, e), e);
 		}
 
 		void ValidateAndroidPurchase(PurchaseEventArgs e)
@@ -235,7 +238,7 @@ namespace Zalnorel.Backgammon.Store
 				PurchasePrice = (uint)(e.purchasedProduct.metadata.localizedPrice * 100),
 				ReceiptJson = purchase.PayloadData.json,
 				Signature = purchase.PayloadData.signature
-			}, SuccessPurchaseAndroid, FailPurchase, e);
+			}, SuccessPurchaseAndroid, error => FailPurchase(error, e), e);
 		}
 
 		void SuccessPurchaseIOS(ValidateIOSReceiptResult obj)
@@ -247,7 +250,7 @@ namespace Zalnorel.Backgammon.Store
 			SuccessPurchase(obj.CustomData as PurchaseEventArgs);
 		}
 
-		void FailPurchase(PlayFabError obj)
+		void FailPurchase(PlayFabError obj, PurchaseEventArgs e)
 		{
 			if (PurchaseFailed != null)
 			{
@@ -258,7 +261,7 @@ namespace Zalnorel.Backgammon.Store
 			AnalyticsManager.Log_PurchaseFailed("FailPurchase --- " + obj.ErrorMessage);
 			// A purchase that fails validation is still confirmed, so the store will not deliver
 			// it again.
-			myStoreController.ConfirmPendingPurchase(currentProduct);
+			myStoreController.ConfirmPendingPurchase(e.purchasedProduct);
 			currentProduct = null;
 		}
 
