@@ -186,9 +186,8 @@ namespace Zalnorel.Backgammon.Store
 
 			AnalyticsManager.LogPurchase(new StoreProduct(productModel.CatalogRef), "Backgammon", "InAppPurchase");
 
-			// IsFirstPurchase returns before its PlayFab callback runs, so this branch sees the
-			// default false unless the callback has already completed.
-			if(IsFirstPurchase())
+			// The first-purchase events are logged once the player's profile has answered.
+			IsFirstPurchase(() =>
 			{
 				Dictionary<string,object> dict = new Dictionary<string, object>()
 				{
@@ -208,7 +207,7 @@ namespace Zalnorel.Backgammon.Store
 				
 				PlayFabManager.LogEvent("Purchases_FirstIAP_Level", dict);
 				AnalyticsManager.LogFacebookEvent("Purchases_FirstIAP_Level", parameters: dict);
-			}
+			});
 
 			currentProduct = null;
 		}
@@ -271,10 +270,8 @@ namespace Zalnorel.Backgammon.Store
 			Debug.Log("Purchase deferred: " + item.definition.id);
 		}
 
-		private bool IsFirstPurchase()
+		private void IsFirstPurchase(Action onFirstPurchase)
 		{
-			bool first = false;
-
 			PlayFabClientAPI.GetPlayerProfile(new GetPlayerProfileRequest()
 			{
 				PlayFabId = PlayFabManager.PlayFabId
@@ -284,19 +281,13 @@ namespace Zalnorel.Backgammon.Store
 	        	// as not first.
 	        	if(result.PlayerProfile.TotalValueToDateInUSD.HasValue && result.PlayerProfile.TotalValueToDateInUSD == 0)
 				{
-	            	first = true;
-				}
-				else
-				{
-					first = false;
+	            	onFirstPurchase();
 				}
 
 	        },(PlayFabError error) => 
 			{
 					Debug.Log(error.ErrorMessage);
 			});
-
-			return first;
 		}
 	}
 
