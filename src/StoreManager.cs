@@ -111,9 +111,9 @@ public abstract class StoreManager : MonoBehaviour {
 
     public static string GetCachedPrice(string itemId)
     {
-        // TryGetValue sets price to null on a miss, so the "?" default is never returned.
+        // TryGetValue sets price to null on a miss, so the "?" default is set again then.
         string price = "?";
-        cachedPrices.TryGetValue(itemId, out price);
+        if (!cachedPrices.TryGetValue(itemId, out price)) price = "?";
 
         return price;
     }
