@@ -44,11 +44,12 @@ namespace Zalnorel.Backgammon.UI {
         IEnumerator UpdateTime () {
             while(true) {
                 try {
-                    promotionTimeLeft = promotionTimeLeft.Subtract(updateRate);
+                    promotionTimeLeft = promotionTimeLeft > updateRate ? promotionTimeLeft.Subtract(updateRate) : TimeSpan.Zero;
                     UpdateDisplay();
                 }catch {
                     break;
                 }
+                if (promotionTimeLeft == TimeSpan.Zero) break;
                 yield return timeToWait;
             }
         }
