@@ -24,6 +24,7 @@ namespace Zalnorel.Backgammon.UI {
             textString = new StringBuilder(string.Empty, 11);
         }
         private void OnEnable () {
+            StopAllCoroutines();
             ConsumableItem item = User.Instance.Inventory.GetConsumableById(offerId);
             // A missing, unusable or undated offer shows all zeros and starts no countdown.
             if (item == null || !item.CanConsume() || !item.ExpirationDate.HasValue || !item.PurchaseDate.HasValue) {
