@@ -52,14 +52,16 @@ public class CurrencyDripManager : MonoBehaviour {
 		}
 		// Assigning a non-null item starts an asynchronous catalog lookup that fills in
 		// SoftCurrencyAmount and then recomputes the state, so the amount reads as zero until that
-		// callback runs.
+		// callback runs, and stays zero when no catalog item matches.
 		set {
 			_currencyDripItem = value;
 			if (value == null) {
 				return;
 			}
 			GetCurrencyDripItem(delegate(CurrencyDripCatalogItem item) {
-				_currencyDripItem.SoftCurrencyAmount = item.SoftCurrency;
+				if (item != null) {
+					_currencyDripItem.SoftCurrencyAmount = item.SoftCurrency;
+				}
 				UpdateState();
 			});
 		}

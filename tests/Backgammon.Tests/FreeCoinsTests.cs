@@ -68,6 +68,21 @@ namespace Backgammon.Tests
         }
 
         [Fact]
+        public void DripWithNoCatalogItemForThePlayersLevelStillReachesTheMenu()
+        {
+            using (var session = new HostSession(tutorialDone: true))
+            {
+                // An account whose level currency is 0: no drip item (levels 1 and 5) matches it.
+                session.Start();
+                RunToMenu(session);
+                Assert.True(session.RelaunchWith(account => account.VirtualCurrency["LV"] = 0), "the menu");
+                Assert.Equal(0, Engine.ExceptionCount);
+                Assert.Equal(0u, CurrencyDripManager.SoftCurrencyAmount);
+                Assert.NotEqual(CurrencyDripManager.State.Unknown, CurrencyDripManager.CurrentState);
+            }
+        }
+
+        [Fact]
         public void RewardedVideoGivesItsCoins()
         {
             using (var session = new HostSession(tutorialDone: true))
