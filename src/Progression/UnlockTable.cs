@@ -111,8 +111,8 @@ namespace Progression
 
 		/// Look up the StoreItem by level, makes sure the level is always valid (less then or equal to the total number of store items)
 		private StoreItem LevelUpStoreItem(int level) {
-			if (level >= levelLookupTable.Count) {
-				level = levelLookupTable.Count - 1;
+			if (level > levelLookupTable.Count) {
+				level = levelLookupTable.Count;
 			}
 			return levelLookupTable[level];
 		}
@@ -134,8 +134,8 @@ namespace Progression
 		public string[] UnlockedLeagues(int level) {
 			List<string> leagues = new List<string>();
 
-			if (level >= levelLookupTable.Count) {
-				level = levelLookupTable.Count - 1;
+			if (level > levelLookupTable.Count) {
+				level = levelLookupTable.Count;
 			}
 				
 			for(int findLevel = level; findLevel > 0; findLevel--) {
@@ -156,8 +156,8 @@ namespace Progression
 		public string[] UnlockedBuyins(int level) {
 			List<string> buyins = new List<string>();
 
-			if (level >= levelLookupTable.Count) {
-				level = levelLookupTable.Count - 1;
+			if (level > levelLookupTable.Count) {
+				level = levelLookupTable.Count;
 			}
 
 			for(int findLevel = level; findLevel > 0; findLevel--) {
