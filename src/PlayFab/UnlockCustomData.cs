@@ -68,9 +68,9 @@ public class Rewards
         if (catalogItem != null)
         {
             if (catalogItem.Bundle != null)
-                return Parse(catalogItem.Bundle.BundledVirtualCurrencies);
+                return Parse(catalogItem.Bundle.BundledVirtualCurrencies ?? new Dictionary<string, uint>());
             else if (catalogItem.Container != null)
-                return Parse(catalogItem.Container.VirtualCurrencyContents);
+                return Parse(catalogItem.Container.VirtualCurrencyContents ?? new Dictionary<string, uint>());
         }
         return null;
     }
