@@ -83,7 +83,8 @@ namespace Zalnorel.Backgammon.LevelingSystem
 
         public void RaiseGameOverEvent(int xpAmount, WinType type)
         {
-            onGameOver(xpAmount, type);
+            if (onGameOver != null)
+                onGameOver(xpAmount, type);
         }
 
         public void SetDoubleXP(bool toggle)
