@@ -68,10 +68,17 @@ namespace Zalnorel.Backgammon.UI
         /// <summary>
         /// Spawns goalsCount minus 1 keys, evenly spaced, and adds the scene's lastKey as the final
         /// slot. For example, a width of 300 with 3 goals puts keys at x 85 and 185 (spacing 100
-        /// plus the shift of -15), and Count becomes 3.
+        /// plus the shift of -15), and Count becomes 3. The keys of an earlier call are dropped first.
         /// </summary>
         private void Assemble(string locationId)
         {
+            foreach (LocationKey key in keys)
+            {
+                if (key != lastKey)
+                    Destroy(key.gameObject);
+            }
+            keys.Clear();
+
             int goalsCount = User.Instance.LocationGoals.NumberOfGoalsFor(locationId);
 
             float width = keysParent.rect.width / goalsCount;
