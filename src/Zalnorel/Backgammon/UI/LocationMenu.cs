@@ -86,9 +86,11 @@ namespace Zalnorel.Backgammon.UI
             location.Unlock();
             lockerObject.SetActive(false);
             locationButton.interactable = true;
-            // Listeners are added on every call and never removed, so each extra Unlock adds
-            // another pair of handlers to the button. LocationSet is added before OnClick so the
-            // selection is stored before the game-start flow begins.
+            // The pair added by an earlier Unlock is removed first, so the button holds one pair
+            // of handlers. LocationSet is added before OnClick so the selection is stored before
+            // the game-start flow begins.
+            locationButton.onClick.RemoveListener(LocationSet);
+            locationButton.onClick.RemoveListener(OnClick);
             locationButton.onClick.AddListener(LocationSet);
             locationButton.onClick.AddListener(OnClick);
             if (playAnim)
