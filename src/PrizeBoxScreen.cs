@@ -40,7 +40,7 @@ public class PrizeBoxScreen : MonoBehaviour
         // A bundle id the catalog does not return leaves the screen unchanged.
         if (product.Count > 0)
         {
-            var items = product[0].CatalogRef.Bundle.BundledItems;
+            var items = product[0].CatalogRef.Bundle.BundledItems ?? new System.Collections.Generic.List<string>();
             var curs = product[0].CatalogRef.Bundle.BundledVirtualCurrencies;
            
             PopulateBundledItem(items);
