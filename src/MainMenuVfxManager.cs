@@ -36,7 +36,9 @@ public class MainMenuVfxManager : VfxManager
 
     public static WaitForEffectCompletion ShowCashReward(int amount, Action handler = null)
     {
-        // Unlike the other calls, this dereferences sharedManager without a null check.
+        if (sharedManager == null)
+            return WaitForEffectCompletion.GetCompleted();
+
         Vector3 targetPosition = PositionManager.GetRegisteredPosition(PositionManager.SoftCurrencyPositionKey);
         return sharedManager.ShowEffect(sharedManager.cashRewardEffectPrefab, amount, targetPosition, handler);
     }
@@ -51,18 +53,23 @@ public class MainMenuVfxManager : VfxManager
         }
         Vector3 startPosition = PositionManager.GetRegisteredPosition(PositionManager.CoinDripPositionKey);
         Vector3 targetPosition = PositionManager.GetRegisteredPosition(PositionManager.SoftCurrencyPositionKey);
-        // Uses the cash reward prefab; coinDripRewardEffectPrefab is never read in the shown code.
-        return sharedManager.ShowEffect(sharedManager.cashRewardEffectPrefab, amount, startPosition, targetPosition, handler);
+        return sharedManager.ShowEffect(sharedManager.coinDripRewardEffectPrefab, amount, startPosition, targetPosition, handler);
     }
 
     public static WaitForEffectCompletion ShowXPReward(int amount, Action handler = null)
     {
+        if (sharedManager == null)
+            return WaitForEffectCompletion.GetCompleted();
+
         Vector3 targetPosition = PositionManager.GetRegisteredPosition(PositionManager.ExperiencePositionKey);
         return sharedManager.ShowEffect(sharedManager.xpRewardEffectPrefab, amount, targetPosition, handler);
     }
 
     public static WaitForEffectCompletion ShowUnlockBuyin(Vector3 position, Action handler = null)
     {
+        if (sharedManager == null)
+            return WaitForEffectCompletion.GetCompleted();
+
         return sharedManager.ShowEffect(sharedManager.UnlockBuyinPrefab, position, handler);
     }
 
