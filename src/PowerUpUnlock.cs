@@ -30,13 +30,20 @@ public class PowerUpUnlock : MonoBehaviour
     {
         // Waits one frame so User.Instance exists before subscribing.
         yield return null;
-        // The handler subscribes once per login callback; several logins would add OnPrizeGiven
-        // more than once.
+        // Each login callback subscribes again, so the handler is removed first to stay
+        // subscribed once.
         User.Instance.OnLoggedIn((obj, sender) => {
             playerLevel = User.Instance.GetPlayerLevelObject();
+            playerLevel.onPrizeGiven -= OnPrizeGiven;
             playerLevel.onPrizeGiven += OnPrizeGiven;
             powerUpData.Setup();
         });
+    }
+
+    private void OnDestroy()
+    {
+        if (playerLevel != null)
+            playerLevel.onPrizeGiven -= OnPrizeGiven;
     }
 
     private void OnPrizeGiven(string prizeBundleID) {
