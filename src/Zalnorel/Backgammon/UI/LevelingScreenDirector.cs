@@ -304,6 +304,7 @@ namespace Zalnorel.Backgammon.UI {
         /// progress to the new one.
         /// </summary>
         private void AfterGoalsUpdated (float progression, float oldProgression, string location) {
+            user.onGoalUpdated -= AfterGoalsUpdated;
 
             Debug.Log("AfterGoalsUpdated");
             EndFlowEventArgs args = new EndFlowEventArgs( 2 /* priority */);
