@@ -355,14 +355,18 @@ public class DailyGoalsVisual : MonoBehaviour
     {
         print("--- CHECKING PRE COMPLETED GOALS FLOW --- ");
 
-        // After a two-second pause every panel is refreshed, and a second full pass is queued.
+        // After a two-second pause every filled panel is refreshed, and a second full pass is
+        // queued.
         if(manager.CheckPreCompletedGoalTasks())
         {
             yield return new WaitForSeconds(2f);
 
             for (int i = 0; i < currentDailyGoals.Length; i++)
             {
-                PopulateGoalPanel(currentDailyGoals[i], i);
+                if (currentDailyGoals[i] != null)
+                {
+                    PopulateGoalPanel(currentDailyGoals[i], i);
+                }
             }
 
             secondFlowCheckPending = true;

@@ -253,6 +253,7 @@ namespace Zalnorel.Backgammon
             else
             {
                 Debug.LogError("Error getting day validity for DailyGoals. Error: " + error.GenerateErrorReport());
+                OnDayNotValid.Invoke();
             }
 
             // Raised after every check, including failed ones.
@@ -399,6 +400,7 @@ namespace Zalnorel.Backgammon
                 {
                     Debug.LogError("Error: Table result was null. ");
                 }
+                OnPrizeCollectedFailed.Invoke();
             }
         }
 

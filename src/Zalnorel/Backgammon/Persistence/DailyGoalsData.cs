@@ -162,7 +162,7 @@ namespace Zalnorel.Backgammon.Persistence
 
             for (int i = 0; i < dailyGoalsInfo.currentDailyGoals.Length; i++)
             {
-                if (dailyGoalsInfo.currentDailyGoals[i].state == GoalState.Completed)
+                if (dailyGoalsInfo.currentDailyGoals[i] != null && dailyGoalsInfo.currentDailyGoals[i].state == GoalState.Completed)
                 {
                     // AddToPrizeBar can fill the bar partway through this loop, so GatherGoal
                     // checks again. Later completed goals stay Completed and are gathered after
