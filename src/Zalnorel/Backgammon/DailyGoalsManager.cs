@@ -162,9 +162,9 @@ namespace Zalnorel.Backgammon
 
         public GoalSlotsStatus CheckGoalRefillAvailability()
         {
-            // data.CheckFillNewGoals replaces and saves the slots it lists, so this availability
-            // check also refills them.
-            List<int> indexToFill = data.CheckFillNewGoals();
+            // Only lists the slots a refill would replace; the refill itself waits for a passing
+            // day check.
+            List<int> indexToFill = data.CheckFillNewGoals(false);
             if (indexToFill.Count > 0)
             {
                 return GoalSlotsStatus.ReadyToRefill;

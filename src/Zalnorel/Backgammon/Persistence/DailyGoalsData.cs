@@ -194,9 +194,10 @@ namespace Zalnorel.Backgammon.Persistence
         /// <summary>
         /// Decides which slots to replace and replaces them. Empty or None slots are always
         /// replaced. A fixed goal is kept until it has been gathered. A random goal is replaced
-        /// while Active or Gathered but kept while Completed, so it can still be gathered.
+        /// while Active or Gathered but kept while Completed, so it can still be gathered. With
+        /// fill false the slots are only listed.
         /// </summary>
-        public List<int> CheckFillNewGoals()
+        public List<int> CheckFillNewGoals(bool fill = true)
         {
             List<int> indexChanged = new List<int>();
 
@@ -230,7 +231,7 @@ namespace Zalnorel.Backgammon.Persistence
                 }
             }
 
-            if (indexChanged.Count > 0)
+            if (fill && indexChanged.Count > 0)
             {
                 for (int j = 0; j < indexChanged.Count; j++)
                 {
