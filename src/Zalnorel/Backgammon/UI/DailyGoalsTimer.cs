@@ -23,7 +23,7 @@ namespace Zalnorel.Backgammon.UI {
         private TimeSpan timeLeft;
         private TimeSpan updateRate;
         private StringBuilder textString;
-        private int lastDayCheckResult;
+        private long lastDayCheckResult;
 
         private DailyGoalsManager manager;
 
@@ -73,7 +73,7 @@ namespace Zalnorel.Backgammon.UI {
             // Cancels any countdown already running so that two loops never tick the same text.
             StopAllCoroutines();
             // The elapsed time since the last day check, in milliseconds; -1 is treated as ready.
-            lastDayCheckResult = (int)DailyGoalsManager.Instance.lastDayCheckResult;
+            lastDayCheckResult = DailyGoalsManager.Instance.lastDayCheckResult;
             // Integer division, so the Ceil has no effect: any value of 86,400,000 ms (24 h) or
             // more counts as ready. A result of 0 shows nothing.
             if (lastDayCheckResult == -1 || Mathf.Ceil(lastDayCheckResult / 86400000) >= 1) {
