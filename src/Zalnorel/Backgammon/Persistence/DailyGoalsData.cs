@@ -328,10 +328,10 @@ namespace Zalnorel.Backgammon.Persistence
             int location = 0;
             if (difficulty == GoalDifficulty.easy)
             {
-                // The draw covers 0..100 inclusive and the comparison is inclusive. A configured
-                // 30 therefore accepts 31 of the 101 outcomes.
-                int chance = UnityEngine.Random.Range(0, 101);
-                if (chance <= config.locationAssociationChance)
+                // The draw covers 0..99 and the comparison is exclusive. A configured 30 therefore
+                // accepts 30 of the 100 outcomes.
+                int chance = UnityEngine.Random.Range(0, 100);
+                if (chance < config.locationAssociationChance)
                 {
                     List<Location> nextLocations = LocationGoalManager.Instance.allLocations;
                     int usableLocations = 0;
@@ -372,7 +372,7 @@ namespace Zalnorel.Backgammon.Persistence
         {
             // Get the total sum of all the weights.
             int weightSum = 0;
-            // Each step draws from 0 to the remaining sum, inclusive. It stops at the current
+            // Each step draws from 0 to the remaining sum, exclusive. It stops at the current
             // index if the draw is below that index's weight, otherwise it removes that weight and
             // moves on.
             for (int i = 0; i < weights.Length; i++)
@@ -381,13 +381,13 @@ namespace Zalnorel.Backgammon.Persistence
             }
             int index = 0;         // begin with index #0
             // The last index is returned without a draw. For weights {2,1,1}, the first step picks
-            // index 0 on draws 0 or 1 out of 0..4.
+            // index 0 on draws 0 or 1 out of 0..3.
             int lastIndex = weights.Length - 1;
             // Begin traversing the weights list...
             while (index < lastIndex)
             {
                 // See if the next weight is chosen...
-                if (UnityEngine.Random.Range(0, weightSum + 1) < weights[index])
+                if (UnityEngine.Random.Range(0, weightSum) < weights[index])
                     return index;
                 else       // Otherwise move past index weight.
                     weightSum -= weights[index++];
