@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using PlayFab;
 using UnityEngine;
 using Xunit;
 using Zalnorel.Backgammon;
@@ -16,6 +18,38 @@ namespace Backgammon.Tests
         static bool GoalsLoaded(HostSession session)
         {
             return session.RunToMenu() && session.RunUntil(() => DailyGoalsManager.Instance.GetCurrentGoals().All(g => g != null && g.state == GoalState.Active), 60);
+        }
+
+        /// <summary>
+        /// A new account's goals, the third (a random one) completed, as last filled some days ago.
+        /// </summary>
+        static DailyGoal[] GoalsFilledDaysAgo(HostSession session, int days)
+        {
+            Assert.True(GoalsLoaded(session));
+            DailyGoal[] goals = DailyGoalsManager.Instance.GetCurrentGoals();
+            Assert.False(goals[2].isFixed);
+            goals[2].currentAmount = goals[2].targetAmount;
+            goals[2].state = GoalState.Completed;
+            var state = PlayFabServer.LoadState();
+            foreach (var account in state.Accounts.Values)
+            {
+                account.InternalData["dailyGoalsFilled"] = System.DateTime.UtcNow.AddDays(-days).ToString("o", CultureInfo.InvariantCulture);
+            }
+            PlayFabServer.SaveState(state);
+            return goals;
+        }
+
+        /// <summary>Opens the goals screen and runs until its checks are over and it takes presses.</summary>
+        static bool OpenGoalsScreen(HostSession session)
+        {
+            Assert.True(session.Commands.Press("ButtonDailyGoals"));
+            var panel = GameObject.Find("Panel DailyGoals").GetComponent<CanvasGroup>();
+            return session.RunUntil(() => panel.interactable, 20);
+        }
+
+        static string Text(string name)
+        {
+            return GameObject.Find(name).GetComponent<TMPro.TextMeshProUGUI>().text;
         }
 
         [Fact]
@@ -95,6 +129,95 @@ namespace Backgammon.Tests
                 {
                     Assert.Equal(thrown[i + 1], goals[i].currentAmount);
                 }
+            }
+        }
+
+        [Fact]
+        public void TheTimerLeavesTheGoalsItsDayCheckRefilled()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                session.Start();
+                DailyGoal[] goals = GoalsFilledDaysAgo(session, 2);
+                DailyGoal refilled = null;
+                DailyGoalsManager.Instance.OnGoalsUpdated.AddListener(updated => refilled = goals[2]);
+
+                // The screen gathers the completed goal, and its day check puts a new one in the slot.
+                Assert.True(OpenGoalsScreen(session));
+                Assert.NotNull(refilled);
+                Assert.Same(refilled, goals[2]);
+            }
+        }
+
+        [Fact]
+        public void AfterAMonthAwayTheTimerSaysTheFixedGoalsComeFirst()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                // Back after 30 days with the prize box unopened: no slot can be refilled yet.
+                session.Start();
+                GoalsFilledDaysAgo(session, 30);
+                DailyGoalsManager.Instance.GetDailyGoalsData().GetData().prizeReadyToCollect = true;
+
+                Assert.True(OpenGoalsScreen(session));
+                Assert.Equal(string.Empty, Text("Timer"));
+                Assert.Equal(LocalizationManager.GetLocalizedString("STRING_DAILYGOAL_FIXED_LOCKED"), Text("TimerState"));
+            }
+        }
+
+        [Fact]
+        public void GoalsTheServerCouldNotFillAtSignInAreFilledOnTheGoalsScreen()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                // The goals load once signed in and send their day check: its answer fails.
+                session.Start();
+                Assert.True(session.RunUntil(() => DailyGoalsManager.Instance != null && DailyGoalsManager.Instance.GetDailyGoalsData()?.GetData() != null, 60));
+                PlayFabServer.Offline = true;
+                try
+                {
+                    Engine.Step();
+                }
+                finally
+                {
+                    PlayFabServer.Offline = false;
+                }
+                Assert.True(session.RunToMenu());
+                DailyGoal[] goals = DailyGoalsManager.Instance.GetCurrentGoals();
+                Assert.All(goals, Assert.Null);
+
+                Assert.True(OpenGoalsScreen(session));
+                Assert.All(goals, goal => Assert.Equal(GoalState.Active, goal.state));
+            }
+        }
+
+        [Fact]
+        public void TheGoalsScreenEndsItsWaitsWhenTheServerCannotBeReached()
+        {
+            using (var session = new HostSession(tutorialDone: true, seed: 5))
+            {
+                session.Start();
+                Assert.True(GoalsLoaded(session));
+                DailyGoalsManager.Instance.GetDailyGoalsData().GetData().prizeReadyToCollect = true;
+                GameObject loading;
+                PlayFabServer.Offline = true;
+                try
+                {
+                    // The day check fails: the screen still takes presses.
+                    Assert.True(OpenGoalsScreen(session), "the goals screen took presses");
+
+                    // The prize box's drop table fails: the loading note goes, the prize stays.
+                    loading = GameObject.Find("Panel DailyGoals").transform.Find("Loading").gameObject;
+                    Assert.True(session.Commands.Press("ButtonPrizeBox"));
+                    Assert.True(loading.activeSelf);
+                    session.RunUntil(() => false, 1);
+                }
+                finally
+                {
+                    PlayFabServer.Offline = false;
+                }
+                Assert.False(loading.activeSelf, "the loading note went");
+                Assert.True(DailyGoalsManager.Instance.GetDailyGoalsData().GetPrizeReadyToCollect());
             }
         }
     }
