@@ -126,8 +126,8 @@ public class DailyLoginBonusManager : MonoBehaviour
         DailyLoginBonusData.LoadData(() => { loadedDataDone = true; });
         while (!loadedDataDone) yield return null;
 
-        // When the drop table call fails, weeklySetupConsulted stays false and this loop waits
-        // forever, so the panel never appears.
+        // When the drop table call fails, weeklySetupConsulted is still set and the week goes on
+        // with the stored setup.
         if (CheckSetupConfiguration(true))
         {
             while (!weeklySetupConsulted) yield return null;
@@ -165,7 +165,7 @@ public class DailyLoginBonusManager : MonoBehaviour
     private void ConfigureNewSetup()
     {
         // The first week ever takes a fixed setup and skips the server. The flag is set at once
-        // because no callback will set it.
+        // because no callback will set it; otherwise it is cleared until the table answers.
         if (!data.GetData().firstExperienceDone)
         {
             data.SetFirstSetup();
@@ -173,6 +173,7 @@ public class DailyLoginBonusManager : MonoBehaviour
         }
         else
         {
+            weeklySetupConsulted = false;
             ConsultWeeklySetupDropTable(weeklySetupDropTableID);
         }
     }
@@ -217,8 +218,8 @@ public class DailyLoginBonusManager : MonoBehaviour
             visualManager.RepopulationEffect(false);
             yield return new WaitForSeconds(0.5f);
 
-            // The weekly flag is never reset to false, so after the first setup this wait passes
-            // at once, even before the new drop table answers.
+            // ConfigureNewSetup clears the weekly flag, so this waits for the new drop table's
+            // answer.
             if (CheckSetupConfiguration(true))
             {
                 while (!weeklySetupConsulted) yield return null;
@@ -408,6 +409,7 @@ public class DailyLoginBonusManager : MonoBehaviour
         else
         {
             Debug.LogError("Error evaluating Drop Table for DRB Setup " + error.GenerateErrorReport());
+            weeklySetupConsulted = true;
         }
     }
 
