@@ -437,6 +437,7 @@ public class DailyLoginBonusManager : MonoBehaviour
         {
             if(error != null) Debug.LogError("Error evaluating Drop Table for Prize Box " + error.GenerateErrorReport());
             if(tableResult == null) Debug.LogError("Error: Table result was null. ");
+            OnPrizeCollectedFailed.Invoke();
         }
     }
 
