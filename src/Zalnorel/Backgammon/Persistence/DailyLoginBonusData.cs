@@ -28,13 +28,13 @@ namespace Zalnorel.Backgammon.Persistence
 
         public static DailyLoginBonusData Instance
         {
-            // Before LoadData has finished, each read returns a new, unstored object, and its
-            // methods then use the static instance, which is still null.
+            // Before LoadData has finished, the first read stores a default object (day 0, no
+            // setup), which the methods then use until LoadData replaces it.
             get
             {
                 if (instance == null)
                 {
-                    return new DailyLoginBonusData();
+                    return instance = new DailyLoginBonusData();
                 }
                 else
                 {
