@@ -29,11 +29,16 @@ public class DailyGoalCompletedFeedback : MonoBehaviour
 	void OnEnable()
 	{
 		manager.OnGoalCompleted.AddListener(OnGoalCompleted);
+		// A run that a disable stopped goes on with the goals still queued.
+		if(goalsCompletedQueue.Count > 0)
+			StartCoroutine(ShowQueuedGoals());
 	}
 	
 	void OnDisable()
 	{
 		manager.OnGoalCompleted.RemoveListener(OnGoalCompleted);
+		// Disabling stops a running pass, which then never clears the flag itself.
+		showing = false;
 	}
 
 	/// <summary>
@@ -50,7 +55,7 @@ public class DailyGoalCompletedFeedback : MonoBehaviour
 
 	/// <summary>
 	/// Each pass shows one goal and then, after the wait, starts another pass if more goals are
-	/// queued. The showing flag stays true the whole time.
+	/// queued. The showing flag stays true the whole time, until a disable stops the run.
 	/// </summary>
 	IEnumerator ShowQueuedGoals()
 	{
