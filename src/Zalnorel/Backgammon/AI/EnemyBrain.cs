@@ -313,7 +313,11 @@ namespace Zalnorel.Backgammon.AI
                 player.RollArtificialDiceSet(dice_2);
                 if (debug)
                     Debug.Log("[Enemy AI]: Set 2 Artificial Rolled: " + player.RolledDice[0].Value + " " + player.RolledDice[1].Value);
+                // The cache keys positions without the dice left to play, so set 2 is searched
+                // without set 1's scores, and the search after the real roll without set 2's.
+                ClearMoves();
                 Move bestMove2 = GetBestMove();
+                ClearMoves();
                 if (bestMove2 == null)
                 {
                     Debug.Log("Best Move 2 was null. Aborting RollTwoSets. ");
