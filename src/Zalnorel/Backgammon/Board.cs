@@ -362,12 +362,16 @@ namespace Zalnorel.Backgammon
 
 		public bool CheckBackgammonCondition(Player.PlayerColor winner)
         {
-			// This is a backgammon when the loser still has a checker on the bar, or on a point of
-			// the winner's home board. That is Point19–24 when white wins and Point1–6 when black
-			// wins.
+			// This is a backgammon when the loser has borne off no checker and still has one on the
+			// bar, or on a point of the winner's home board. That is Point19–24 when white wins and
+			// Point1–6 when black wins.
 			if (winner == Player.PlayerColor.WHITE)
             {
-				if (GetPrison(Player.PlayerColor.BLACK).OccupyingCheckersAmount > 0)
+				if (GetHome(Player.PlayerColor.BLACK).OccupyingCheckersAmount > 0)
+				{
+					return false;
+				}
+				else if (GetPrison(Player.PlayerColor.BLACK).OccupyingCheckersAmount > 0)
 				{
 					return true;
 				}
@@ -385,7 +389,11 @@ namespace Zalnorel.Backgammon
             }
             else if (winner == Player.PlayerColor.BLACK)
             {
-				if (GetPrison(Player.PlayerColor.WHITE).OccupyingCheckersAmount > 0)
+				if (GetHome(Player.PlayerColor.WHITE).OccupyingCheckersAmount > 0)
+				{
+					return false;
+				}
+				else if (GetPrison(Player.PlayerColor.WHITE).OccupyingCheckersAmount > 0)
 				{
 					return true;
 				}
