@@ -216,8 +216,8 @@ namespace Zalnorel.Backgammon
 		}
 
 		/// <summary>
-		/// Each new tween kills the previous one with the same id, so only the latest target
-		/// counts.
+		/// Each move, tweened or teleported, kills the previous tween with the same id, so only the
+		/// latest target counts.
 		/// </summary>
 		public void MoveTo (Vector3 position, Action<Checker> onMovementEndCallback = null, bool teleport = false) {
 			if (!teleport) 
@@ -232,6 +232,7 @@ namespace Zalnorel.Backgammon
 					tweenCore.OnComplete( () => onMovementEndCallback(this) );	
 				}
 			} else {
+				DOTween.Kill(GetInstanceID());
 				transform.position = position;
 				// Teleports still report completion one frame later, matching the asynchronous
 				// timing of a tweened move.
