@@ -142,9 +142,10 @@ namespace Zalnorel.Backgammon.AI {
             if(CaptureBlot) {
                 // Captures must be applied before the colour at Destiny is overwritten below,
                 // because the prison slot is chosen from the captured piece's colour still stored
-                // there.
+                // there. The slot takes that colour too, as an emptied slot has none.
                 resultingGameState.board.amountArray[(int)Destiny] = 0;
                 resultingGameState.board.amountArray[(int)BoardData.GetPrisonPosition(resultingGameState.board.colorArray[(int)Destiny])]++;
+                resultingGameState.board.colorArray[(int)BoardData.GetPrisonPosition(resultingGameState.board.colorArray[(int)Destiny])] = resultingGameState.board.colorArray[(int)Destiny];
             }
 
             resultingGameState.board.colorArray[(int)Destiny] = resultingGameState.board.colorArray[(int)Origin];
