@@ -63,8 +63,11 @@ namespace Zalnorel.Backgammon.Persistence
         {
             board = new BoardData(data.board);
             currentPlayerTurn = data.currentPlayerTurn;
-            dice = new int[data.dice.Length];
-            Array.Copy(data.dice, dice, data.dice.Length);
+            if (data.dice != null)
+            {
+                dice = new int[data.dice.Length];
+                Array.Copy(data.dice, dice, data.dice.Length);
+            }
         }
 
         /// <summary>
