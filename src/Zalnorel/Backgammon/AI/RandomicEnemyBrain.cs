@@ -58,8 +58,7 @@ namespace Zalnorel.Backgammon.AI {
 
         public override void CanInteract() {
             if (DecideDoubleRequest()) {
-                // The cube request always names BLACK, whatever this player's color.
-                player.doublingCube.RequestDoubleCube(Player.PlayerColor.BLACK);
+                player.doublingCube.RequestDoubleCube(player.Color);
             }
             else {
                 player.StartCoroutine(DelayedFunctionCall(RollDice, timeBetweenMovesAndRolls));
