@@ -100,7 +100,7 @@ namespace Zalnorel.Backgammon
                     dieMesh.transform.rotation = Quaternion.Euler(rotation);
                     break;
                 case 16:
-                    rotation = new Vector3(275, 0, -180);
+                    rotation = new Vector3(270, 0, -180);
                     dieMesh.transform.rotation = Quaternion.Euler(rotation);
                     break;
                 case 32:
