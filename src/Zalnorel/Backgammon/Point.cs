@@ -69,7 +69,7 @@ namespace Zalnorel.Backgammon
 				position += direction * GetSpaceBetweenCheckers(checkArray.Length);
 				checkArray[i].MoveTo(position);
 
-				checkArray[i].transform.localRotation = Quaternion.Euler(new Vector3(0, this.transform.localRotation.y - 180, 0));
+				checkArray[i].transform.localRotation = Quaternion.Euler(new Vector3(0, this.transform.localRotation.eulerAngles.y - 180, 0));
 				checkArray[i].SetSpriteOrderInLayer(checkArray.Length-i-1);
 			}
 		}
