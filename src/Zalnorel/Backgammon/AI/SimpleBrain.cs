@@ -23,8 +23,7 @@ namespace Zalnorel.Backgammon.AI {
         }
 
         public override void AskForInitiative() {
-            // Waits timeBetweenActions here, not initiativeRollDelay.
-            player.StartCoroutine(DelayedFunctionCall(RollInitiativeDie, timeBetweenActions));
+            player.StartCoroutine(DelayedFunctionCall(RollInitiativeDie, initiativeRollDelay));
         }
 
         public override void CanInteract() {

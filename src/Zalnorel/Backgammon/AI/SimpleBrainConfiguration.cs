@@ -6,7 +6,7 @@ namespace Zalnorel.Backgammon.AI {
     public class SimpleBrainConfiguration : PlayerBrainConfiguration {
 
         /// <summary>
-        /// Delays in seconds; initiativeRollDelay is read but never used for waiting.
+        /// Delays in seconds.
         /// </summary>
         [Header("Configuration")]
         public float initiativeRollDelay;
