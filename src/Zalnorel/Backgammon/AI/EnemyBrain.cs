@@ -951,7 +951,8 @@ namespace Zalnorel.Backgammon.AI
 
         /// <summary>
         /// Counts this player's single checkers that have an opposing checker up to 8 points away
-        /// in the direction the opponent comes from. The scan includes the blot's own point.
+        /// in the direction the opponent comes from: above the blot for White, since Black moves
+        /// down, and below it for Black. The scan includes the blot's own point.
         /// </summary>
         private static int GetVulnerableBluntCount(Persistence.BoardData board, Player.PlayerColor player)
         {
@@ -963,7 +964,7 @@ namespace Zalnorel.Backgammon.AI
                     bool vulnerable = false;
                     if (player == Player.PlayerColor.WHITE)
                     {
-                        for (int j = i; j > i - 9 && j > 0; j--)
+                        for (int j = i; j < i + 9 && j < 24; j++)
                         {
                             if (board.colorArray[j] == Player.PlayerColor.BLACK && board.amountArray[j] > 0)
                             {
@@ -973,7 +974,7 @@ namespace Zalnorel.Backgammon.AI
                     }
                     else
                     {
-                        for (int j = i; j < i + 9 && j < 24; j++)
+                        for (int j = i; j > i - 9 && j >= 0; j--)
                         {
                             if (board.colorArray[j] == Player.PlayerColor.WHITE && board.amountArray[j] > 0)
                             {
@@ -1004,7 +1005,7 @@ namespace Zalnorel.Backgammon.AI
                     bool vulnerable = false;
                     if (player == Player.PlayerColor.WHITE)
                     {
-                        for (int j = i; j > i - 9 && j > 0; j--)
+                        for (int j = i; j < i + 9 && j < 24; j++)
                         {
                             if (board.colorArray[j] == Player.PlayerColor.BLACK && board.amountArray[j] > 0)
                             {
@@ -1014,7 +1015,7 @@ namespace Zalnorel.Backgammon.AI
                     }
                     else
                     {
-                        for (int j = i; j < i + 9 && j < 24; j++)
+                        for (int j = i; j > i - 9 && j >= 0; j--)
                         {
                             if (board.colorArray[j] == Player.PlayerColor.WHITE && board.amountArray[j] > 0)
                             {
