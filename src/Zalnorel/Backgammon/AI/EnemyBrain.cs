@@ -1135,6 +1135,7 @@ namespace Zalnorel.Backgammon.AI
 				{
                     Debug.Log("[Enemy AI]: What? Just one move available! I hope this changes in the next turn, otherwise I may lose my job.");
                 }
+                availableMoves[0].Score = EvaluateMoves(new List<Move> { availableMoves[0] });
                 bestMoves.Add(availableMoves[0]);
             }
             else if (availableMoves.Count > 0)
