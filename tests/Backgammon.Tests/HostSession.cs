@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Backgammon.Host;
 using UnityEngine;
@@ -26,6 +27,7 @@ namespace Backgammon.Tests
             Environment.SetEnvironmentVariable("BACKGAMMON_DATA", DataFolder);
             Environment.SetEnvironmentVariable("BACKGAMMON_OFFLINE", null);
             PlayFabManager.ResetLogin();
+            ForgetObservers();
             // A new process has no match end to show, though an earlier test's match may have left one.
             Zalnorel.Backgammon.UI.LevelingScreenDirector.NeedToShow = false;
             Engine.Reset();
@@ -61,6 +63,24 @@ namespace Backgammon.Tests
             Engine.Reset();
             PlayFabManager.ResetLogin();
             Start();
+        }
+
+        /// <summary>
+        /// A new process has no notification observers and no handlers on the ads SDK's or the
+        /// login's static events. Those that an earlier run's managers added would each answer
+        /// every later post or event, and they pile up from run to run.
+        /// </summary>
+        static void ForgetObservers()
+        {
+            typeof(NotificationManager).GetField("__sharedManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(PlayFabManager).GetField("onLogin", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            foreach (var field in typeof(MoPubManager).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                {
+                    field.SetValue(null, null);
+                }
+            }
         }
 
         public static string Scene => SceneManager.GetActiveScene().name;
