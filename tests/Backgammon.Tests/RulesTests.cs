@@ -136,7 +136,7 @@ namespace Backgammon.Tests
             // White has borne off all 15; black has borne off two, then was hit and is on the bar.
             var f = Table(Game((Id.WhiteHome, Color.WHITE, 15), (Id.BlackHome, Color.BLACK, 2), (Id.BlackPrison, Color.BLACK, 1), (Id.Point3, Color.BLACK, 12)));
             Assert.False(f.Board.CheckBackgammonCondition(Color.WHITE));
-            Assert.NotEqual(WinType.BACKGAMMON, f.Board.GetWinType(Color.WHITE));
+            Assert.Equal(WinType.NORMAL, f.Board.GetWinType(Color.WHITE));
         }
 
         [Fact]

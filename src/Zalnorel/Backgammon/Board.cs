@@ -584,8 +584,8 @@ namespace Zalnorel.Backgammon
 		#endregion
 		#endregion
 		/// <summary>
-		/// The result starts as NORMAL. It is raised to GAMMON when the opponent's blotHit count is
-		/// zero. BACKGAMMON overrides both.
+		/// The result starts as NORMAL. It is raised to GAMMON when the opponent has borne off no
+		/// checker. BACKGAMMON overrides both.
 		/// </summary>
 		public WinType GetWinType(Player.PlayerColor color)
 		{
@@ -593,12 +593,12 @@ namespace Zalnorel.Backgammon
 			//Has Gammon
 			if (color == Player.PlayerColor.WHITE)
 			{
-				if (blackPlayer.MatchStatus().blotHit == 0)
+				if (GetHome(Player.PlayerColor.BLACK).OccupyingCheckersAmount == 0)
 					type = WinType.GAMMON;
 			}
 			else
 			{
-				if (whitePlayer.MatchStatus().blotHit == 0)
+				if (GetHome(Player.PlayerColor.WHITE).OccupyingCheckersAmount == 0)
 					type = WinType.GAMMON;
 			}
 
