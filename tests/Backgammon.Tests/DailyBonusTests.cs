@@ -1,4 +1,3 @@
-using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
@@ -18,26 +17,15 @@ namespace Backgammon.Tests
                 session.Start();
                 Assert.True(session.RunToMenu());
                 Engine.Reset();
-                var state = PlayFabServer.LoadState();
-                foreach (var account in state.Accounts.Values)
-                {
+                HostSession.ChangeAccounts(account => {
                     account.UserData["DailyLoginBonus"] = new UserDataRecord { Value = "{\"dailyLoginBonusInfo\":{\"currentDay\":0,\"currentSetup\":\"DRB_Week_A\",\"firstExperienceDone\":true}}" };
                     account.InternalData.Remove("lastDailyLoginBonus");
-                }
-                PlayFabServer.SaveState(state);
+                });
                 session.Relaunch();
 
                 // The week loads and asks the weekly setup's drop table: its answer fails.
                 Assert.True(session.RunUntil(() => DailyLoginBonusData.Instance.GetData().currentSetup == "DRB_Week_A" && DailyLoginBonusData.Instance.GetData().currentDay == 1, 60));
-                PlayFabServer.Offline = true;
-                try
-                {
-                    Engine.Step();
-                }
-                finally
-                {
-                    PlayFabServer.Offline = false;
-                }
+                HostSession.StepOffline();
 
                 Assert.True(session.RunUntil(() => HostSession.ActiveButton("ButtonCollect") != null, 10), "the bonus showed");
             }

@@ -30,12 +30,7 @@ namespace Backgammon.Tests
             Assert.False(goals[2].isFixed);
             goals[2].currentAmount = goals[2].targetAmount;
             goals[2].state = GoalState.Completed;
-            var state = PlayFabServer.LoadState();
-            foreach (var account in state.Accounts.Values)
-            {
-                account.InternalData["dailyGoalsFilled"] = System.DateTime.UtcNow.AddDays(-days).ToString("o", CultureInfo.InvariantCulture);
-            }
-            PlayFabServer.SaveState(state);
+            HostSession.ChangeAccounts(account => account.InternalData["dailyGoalsFilled"] = System.DateTime.UtcNow.AddDays(-days).ToString("o", CultureInfo.InvariantCulture));
             return goals;
         }
 
@@ -173,15 +168,7 @@ namespace Backgammon.Tests
                 // The goals load once signed in and send their day check: its answer fails.
                 session.Start();
                 Assert.True(session.RunUntil(() => DailyGoalsManager.Instance != null && DailyGoalsManager.Instance.GetDailyGoalsData()?.GetData() != null, 60));
-                PlayFabServer.Offline = true;
-                try
-                {
-                    Engine.Step();
-                }
-                finally
-                {
-                    PlayFabServer.Offline = false;
-                }
+                HostSession.StepOffline();
                 Assert.True(session.RunToMenu());
                 DailyGoal[] goals = DailyGoalsManager.Instance.GetCurrentGoals();
                 Assert.All(goals, Assert.Null);

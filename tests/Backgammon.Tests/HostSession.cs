@@ -107,14 +107,34 @@ namespace Backgammon.Tests
         public bool RelaunchWith(Action<PlayFab.PlayFabAccount> change)
         {
             Engine.Reset();
+            ChangeAccounts(change);
+            Relaunch();
+            return RunToMenu();
+        }
+
+        /// <summary>Changes the accounts saved on the server.</summary>
+        public static void ChangeAccounts(Action<PlayFab.PlayFabAccount> change)
+        {
             var state = PlayFab.PlayFabServer.LoadState();
             foreach (var account in state.Accounts.Values)
             {
                 change(account);
             }
             PlayFab.PlayFabServer.SaveState(state);
-            Relaunch();
-            return RunToMenu();
+        }
+
+        /// <summary>Runs one frame with the game server out of reach, so the calls it answers then fail.</summary>
+        public static void StepOffline()
+        {
+            PlayFab.PlayFabServer.Offline = true;
+            try
+            {
+                Engine.Step();
+            }
+            finally
+            {
+                PlayFab.PlayFabServer.Offline = false;
+            }
         }
 
         public static Button ActiveButton(string name)
